@@ -1,0 +1,7 @@
+namespace GARLAVEX.Platform.Data
+{
+  /// <summary>
+  /// Supplies a fresh DTO on each call.
+  /// </summary>
+  public delegate DTO CreateDTOCallback();
+}

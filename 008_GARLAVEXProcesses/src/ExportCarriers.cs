@@ -1,0 +1,8 @@
+namespace GARLAVEX.Processes
+{
+    public enum ExportCarriers
+    {
+        UPS = 0,
+        FedEx = 1
+    }
+}
