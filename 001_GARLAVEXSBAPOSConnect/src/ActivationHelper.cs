@@ -41,7 +41,7 @@ namespace GARLAVEX.SBA.POSConnect
                 posLicense = new POSLib.License(strCompanyLogin);
 
                 posReturnVal = posLicense.CheckLicense();
-                if (posReturnVal == POSLib.License.Status.Active)
+                if (posReturnVal == POSLib.License.Status.Activated)
                 {
                     _activationStatus = true;
                     return true;
@@ -50,7 +50,7 @@ namespace GARLAVEX.SBA.POSConnect
                 posReturnVal = posLicense.ActivateLicense();
                 switch (posReturnVal)
                 {
-                    case POSLib.License.Status.LicExists:
+                    case POSLib.License.Status.NotFound:
                         MessageBox.Show("Unable to find license information, please reinstall product.", strProdName + " Licensing", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         _activationStatus = false;
                         break;

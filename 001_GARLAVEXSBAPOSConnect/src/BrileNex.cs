@@ -339,7 +339,7 @@ namespace GARLAVEX.SBA.POSConnect
 		internal static void ShowHelp(Control parent, string page)
 		{
 			ModuleConfiguration config =
-				GlobalRegistry.SolutionManifest.GetModuleConfig("SBA_Connector",  VSFLayer.BusinessLogic );
+				GlobalRegistry.SolutionManifest.GetModuleConfig("SBA_Connector",  VSFLayer.Business );
 			// Without module configuration there is no install path, so help is not shown.
 			if (config == null) return;
 

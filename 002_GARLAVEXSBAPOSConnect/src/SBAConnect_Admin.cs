@@ -161,7 +161,7 @@ namespace GARLAVEX.SBA.POSConnect
 			return inst;
 		}
 
-		public SBAConnect_Admin() : base("SBA_Connector", VSFLayer.POSConnector)
+		public SBAConnect_Admin() : base("SBA_Connector", VSFLayer.Connector)
 		{
 		}
 
@@ -223,7 +223,7 @@ namespace GARLAVEX.SBA.POSConnect
 			catch( Exception ex )
 			{
 				string s = string.Format( "Unable to copy Connector Assemblies. e={0}", ex.Message );
-				Logger.LogError( Logger.Logs.Installer, "InstallModule", null, this, s );
+				Logger.LogError( Logger.Logs.Install, "InstallModule", null, this, s );
 				// Rethrowing fails the install, so the database lookups and module registration
 				// are never reached.
 				throw new Exception(s);
@@ -233,7 +233,7 @@ namespace GARLAVEX.SBA.POSConnect
 			// updates to database.
 			MapUtils.InstallDatabaseLookups();
 
-			base.InstallModule( updateFilemask, Assembly.GetExecutingAssembly(), ModuleLocation.OnePerStore, setupParms );
+			base.InstallModule( updateFilemask, Assembly.GetExecutingAssembly(), ModuleLocation.ApplicationPath, setupParms );
 		}
 
 		public override void UpgradeModule( string currSetupFilepath, StringDictionary setupParms )
@@ -271,7 +271,7 @@ namespace GARLAVEX.SBA.POSConnect
 			{
 				string s = string.Format( "Unable to delete Connector Assemblies. e={0}", ex.Message );
 				// Only a warning, so base.UnInstallModule still runs after a failed delete.
-				Logger.LogWarning( Logger.Logs.Installer, "InstallModule", null, this, s );
+				Logger.LogWarning( Logger.Logs.Install, "InstallModule", null, this, s );
 			}
 
 			base.UnInstallModule();

@@ -324,7 +324,7 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 						break;
 					default:
 						string m = string.Format("Unhandled Type Field {0} in Load!", typeField);
-						Logger.LogError(Logger.Logs.MAPPING, "MapComponent.OrderTypeMap()", null, this, m);
+						Logger.LogError(Logger.Logs.DataMapper, "MapComponent.OrderTypeMap()", null, this, m);
 						throw new Exception(m);
 				}
 			} else {
@@ -335,7 +335,7 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 						break;
 					default:
 						string m = string.Format("Unhandled Order Type {0} in Save!", orderType);
-						Logger.LogError(Logger.Logs.MAPPING, "MapComponent.OrderTypeMap()", null, this, m);
+						Logger.LogError(Logger.Logs.DataMapper, "MapComponent.OrderTypeMap()", null, this, m);
 						throw new Exception(m);
 				}
 			}

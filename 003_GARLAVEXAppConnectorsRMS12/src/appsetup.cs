@@ -332,7 +332,7 @@ namespace GARLAVEX.AppConnectors.RMS12
 			InstallFiles(setupParms);
 
 			// Call Base to Install Module
-			base.InstallModule(updateFilemask, System.Reflection.Assembly.GetExecutingAssembly(), ModuleLocation.MachineRegistry, setupParms);
+			base.InstallModule(updateFilemask, System.Reflection.Assembly.GetExecutingAssembly(), ModuleLocation.ApplicationPath, setupParms);
 
 			if (ModuleName == RMS12AppConnector.MSPOSConnectorName)
 			{
@@ -381,25 +381,25 @@ namespace GARLAVEX.AppConnectors.RMS12
 				// The three files here must match the names GetTableLibaryFilename,
 				// GetEntityMapFilename and GetProcLibraryFilename return for the same connector.
 				InstallConfigFile(RMS12AppConnector.MSPOSTableLibraryFilename,installPath, 
-					ConfigFileType.Module, true);
+					ConfigFileType.Common, true);
 				InstallConfigFile(RMS12AppConnector.MSPOSEntityMapFilename, installPath,
-					ConfigFileType.Module, true);
+					ConfigFileType.Common, true);
 				InstallConfigFile(RMS12AppConnector.MSPOSProcLibraryFilename,installPath, 
-					ConfigFileType.Module, true);
+					ConfigFileType.Common, true);
 			}
 			else
 			{
 				InstallConfigFile(RMS12AppConnector.RMS12TableLibraryFilename,installPath, 
-					ConfigFileType.Module, true);
+					ConfigFileType.Common, true);
 				InstallConfigFile(RMS12AppConnector.RMS12EntityMapFilename, installPath,
-					ConfigFileType.Module, true);
+					ConfigFileType.Common, true);
 				InstallConfigFile(RMS12AppConnector.RMS12ProcLibraryFilename,installPath, 
-					ConfigFileType.Module, true);
+					ConfigFileType.Common, true);
 			}
 		}
 
         /// <summary> Constructor</summary>
         /// <remarks> Hard code the connector name for use during setup</remarks>
-        public RMS12Admin(string RMSClientModuleName) : base(RMSClientModuleName,VSFLayer.VSFBackOffice) {}
+        public RMS12Admin(string RMSClientModuleName) : base(RMSClientModuleName,VSFLayer.Connector) {}
 	}
 }

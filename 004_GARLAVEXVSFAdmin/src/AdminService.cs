@@ -187,7 +187,7 @@ namespace GARLAVEX.VSF.Admin
 			catch (Exception err) 
 			{
 				message = string.Format("Unhandled exception caught by the Admin Service. e={0}", err.Message);
-				GARLAVEX.Platform.Logger.LogError(GARLAVEX.Platform.Logger.Logs.Update, "DoProcessing()", "", this, message);
+				GARLAVEX.Platform.Logger.LogError(GARLAVEX.Platform.Logger.Logs.UpdateEngine, "DoProcessing()", "", this, message);
 			}
 		}
 
@@ -202,13 +202,13 @@ namespace GARLAVEX.VSF.Admin
 			// Check to see if an update is being performed by another service
 			if (UpdateEngine.IsUpdateInProgress() == true)
 			{
-				Platform.Logger.LogNotice(GARLAVEX.Platform.Logger.Logs.Update, "DoSystemUpdates()", "", this, "Existing update is already in progress.  So DoSystemUpdates will be skipped.");
+				Platform.Logger.LogNotice(GARLAVEX.Platform.Logger.Logs.UpdateEngine, "DoSystemUpdates()", "", this, "Existing update is already in progress.  So DoSystemUpdates will be skipped.");
 				return;
 			}
 
 			if (timed == false) // running after a file change
 			{
-				Platform.Logger.LogNotice(GARLAVEX.Platform.Logger.Logs.Update, "DoSystemUpdates()", "", this, "Checking for updates");
+				Platform.Logger.LogNotice(GARLAVEX.Platform.Logger.Logs.UpdateEngine, "DoSystemUpdates()", "", this, "Checking for updates");
 			} 
 
 			try
@@ -252,13 +252,13 @@ namespace GARLAVEX.VSF.Admin
 				{
 					if (timed == false) // running after a file change
 					{
-						Platform.Logger.LogNotice(GARLAVEX.Platform.Logger.Logs.Update, "DoSystemUpdates()", "", this, "No updates found.");
+						Platform.Logger.LogNotice(GARLAVEX.Platform.Logger.Logs.UpdateEngine, "DoSystemUpdates()", "", this, "No updates found.");
 					}
 				}
 			}
 			catch(Exception ex)
 			{
-				Platform.Logger.LogError(GARLAVEX.Platform.Logger.Logs.Update, "DoSystemUpdates()", "", this, ex);
+				Platform.Logger.LogError(GARLAVEX.Platform.Logger.Logs.UpdateEngine, "DoSystemUpdates()", "", this, ex);
 				// Rethrown after logging so DoProcessing records it as unhandled as well.
 				throw ex;
 			}
@@ -271,17 +271,17 @@ namespace GARLAVEX.VSF.Admin
 			// and have that completed if so...
 			if (UpdateEngine.IsUpdateInProgress() == true) 
 			{
-				Platform.Logger.Log(Platform.Logger.Logs.Update, "AdminService.Main()", "", null, "Completing System Update...");
+				Platform.Logger.Log(Platform.Logger.Logs.UpdateEngine, "AdminService.Main()", "", null, "Completing System Update...");
 				UpdateEngine engine = new UpdateEngine();
 				try
 				{
 					engine.CompleteUpdates();
-					Platform.Logger.Log(Platform.Logger.Logs.Update, "AdminService.Main()", "", null, "System Update Complete.");
+					Platform.Logger.Log(Platform.Logger.Logs.UpdateEngine, "AdminService.Main()", "", null, "System Update Complete.");
 				}
 				catch (Exception ex)
 				{
 					string message = string.Format("There was an error attempting to update the solution. {0}", ex.Message);
-					Platform.Logger.LogError(GARLAVEX.Platform.Logger.Logs.Update, "AdminService.Main()", "", this, message);
+					Platform.Logger.LogError(GARLAVEX.Platform.Logger.Logs.UpdateEngine, "AdminService.Main()", "", this, message);
 				}
 			}
 

@@ -5,8 +5,6 @@ using System.Data.SqlClient;
 
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.DB;
-using GARLAVEX.Platform.DB.Where;
-using GARLAVEX.Platform.Support;
 
 namespace GARLAVEX.Platform
 {

@@ -16,7 +16,10 @@ namespace GARLAVEX.Platform
 		Vertical,
 		Connector,
 		Customization,
-    Content
+    Content,
+    Component,
+    Data,
+    Solution
 	}
 
   public enum ModuleFileType

@@ -14,7 +14,7 @@ namespace GARLAVEX.Platform
 	/// </summary>
 	public class Logger
 	{
-		public enum Levels : int { Info = 0, Notice, Warning, Error }
+		public enum Levels : int { Info = 0, Notice, Warning, Error, Fatal }
 		/// <summary>
 		/// The member names become file names, so renaming a member renames its log file.
 		/// </summary>
@@ -75,6 +75,17 @@ namespace GARLAVEX.Platform
             SbaConnector,
 			License,
 			Test,
+			Trans,
+			Trace,
+			RMS,
+			INTEGRATION,
+			EVTPOS,
+			EVTUPDATE,
+			SYSTEM,
+			WARN,
+			PosClient,
+			Console,
+			Exception,
 		}
 
 		const Logs DefaultLogs = Logs.Main;

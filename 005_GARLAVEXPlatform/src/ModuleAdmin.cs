@@ -28,7 +28,9 @@ namespace GARLAVEX.Platform
 		{
 			OK,
 			Fail,
-			Upgrade
+			Upgrade,
+			NoAccess,
+			NoDataSettings
 		}
 		#endregion
 

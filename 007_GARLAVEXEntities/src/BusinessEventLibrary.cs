@@ -12,7 +12,7 @@ namespace GARLAVEX.Entities
         /// Initializes a new instance of the BusinessEventLibrary class.
         /// </summary>
         public BusinessEventLibrary() : 
-                base("BusinessLayerEventLibrary", QUAVAZOLayer.Logic)
+                base("BusinessLayerEventLibrary", VSFLayer.Business)
         {
             // Events are registered by numeric id, and the order of AddEvent calls does not follow
             // the ids, since 5 is added before 4. The rule library subscribes to ids 3 and 5, so

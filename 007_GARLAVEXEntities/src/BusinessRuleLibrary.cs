@@ -4,7 +4,6 @@ namespace GARLAVEX.Entities
     using System.Collections;
     using GARLAVEX.Platform;
     using GARLAVEX.Platform.BusinessTypes;
-    using GARLAVEX.Platform.Exceptions;
     using GARLAVEX.Platform.Framework;
 
     /// <summary>

@@ -1,10 +1,7 @@
 namespace GARLAVEX.Entities
 {
-    using GARLAVEX.Framework;
     using GARLAVEX.Platform;
     using GARLAVEX.Platform.BusinessTypes;
-    using GARLAVEX.Platform.Configuration;
-    using GARLAVEX.Platform.STF;
 
     /// <summary>
     /// Per-register client details, kept as plain ints and strings instead of business types.

@@ -3,7 +3,6 @@ namespace GARLAVEX.Entities
     using System;
     using GARLAVEX.Platform;
     using GARLAVEX.Platform.BusinessTypes;
-    using GARLAVEX.Platform.Exceptions;
     using GARLAVEX.Platform.Framework;
 
     /// <summary>

@@ -3,7 +3,6 @@ namespace GARLAVEX.Entities
     using System;
     using GARLAVEX.Platform;
     using GARLAVEX.Platform.BusinessTypes;
-    using GARLAVEX.Platform.Exceptions;
     using GARLAVEX.Platform.Framework;
 
     /// <summary>
@@ -24,6 +23,7 @@ namespace GARLAVEX.Entities
         private Customer customer = null;
         private BusinessId productId;
         private Product product;
+        private BusinessId ruleId;
         private BusinessQuantity qtyBalance;
         private BusinessMoney balance;
         private BusinessDateTime lastPurchased;
@@ -172,6 +172,22 @@ namespace GARLAVEX.Entities
                         ProductId = product.Id;
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the discount rule id.
+        /// </summary>
+        /// <value>The rule id.</value>
+        public BusinessId RuleId
+        {
+            get
+            {
+                return ruleId;
+            }
+            set
+            {
+                ruleId = value;
             }
         }
 

@@ -1,10 +1,7 @@
 using System;
 using System.Data;
 using GARLAVEX.Platform;
-using GARLAVEX.Framework.Exceptions;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Platform.Configuration;
-using GARLAVEX.Framework.Authorization;
 
 namespace GARLAVEX.Entities
 {

@@ -1,5 +1,4 @@
 using GARLAVEX.Platform;
-using GARLAVEX.Platform.Configuration;
 using GARLAVEX.Platform.BusinessTypes;
 using System.Security;
 

@@ -1,6 +1,5 @@
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Platform.Configuration;
 
 namespace GARLAVEX.Entities
 {

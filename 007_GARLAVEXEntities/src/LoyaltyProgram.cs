@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using GARLAVEX.Platform;
-using GARLAVEX.Framework;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Platform.Configuration;
 using GARLAVEX.Platform.Framework;
 using System.Data;
-using GARLAVEX.Framework.Interface;
 
 namespace GARLAVEX.Entities
 {

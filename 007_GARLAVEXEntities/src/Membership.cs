@@ -1,13 +1,7 @@
 using System;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Platform.Configuration;
-using GARLAVEX.Framework;
-using GARLAVEX.Framework.Exceptions;
 using GARLAVEX.Platform.Entities;
-using GARLAVEX.Framework.Authorization;
-using GARLAVEX.Framework.Interface;
-using GARLAVEX.Framework.Service;
 
 namespace GARLAVEX.Entities
 {

@@ -73,6 +73,9 @@ namespace GARLAVEX.Entities
         /// numbers of any levels after the insertion point.
         /// </summary>
         Base, MSRP, Level1, Level2, Level3, All}
+    public enum OrderLinePriceSource
+    {
+        BasePrice=1, PriceLevel1, PriceLevel2, PriceLevel3}
     public enum ProductStatus
     {
         /// <summary>
@@ -234,6 +237,14 @@ namespace GARLAVEX.Entities
         DataSet QueryOpenPurchaseOrders(string[] properties);
         DataSet QueryClosedPurchaseOrders(string[] properties, string order);
         DataSet QueryPurchaseOrderData(string[] properties, BusinessId purchaseOrderId , int detailLevel);
+    }
+    /// <summary> ISalesTransactionQuery Interface </summary>
+    public interface ISalesTransactionQuery
+    {
+    }
+    /// <summary> ILoyaltyDiscountQuery Interface </summary>
+    public interface ILoyaltyDiscountQuery
+    {
     }
     /// <summary> IProductQuery Interface </summary>
     public interface IProductQuery

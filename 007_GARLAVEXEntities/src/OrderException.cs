@@ -1,7 +1,6 @@
 namespace GARLAVEX.Entities
 {
 	using GARLAVEX.Platform.BusinessTypes;
-	using GARLAVEX.Platform.Util;
 	using GARLAVEX.Platform;
 
 	/// <summary>

@@ -4,7 +4,6 @@ namespace GARLAVEX.Entities
 
     using GARLAVEX.Platform.BusinessTypes;
     using GARLAVEX.Platform.Entities;
-    using GARLAVEX.Platform.Entities.BusinessTypes;
     using GARLAVEX.Platform;
 
 	/// <summary>

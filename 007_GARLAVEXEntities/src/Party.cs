@@ -3,7 +3,6 @@ using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
 
 using GARLAVEX.Platform.Entities;
-using GARLAVEX.Platform.Entities.BusinessTypes;
 
 
 namespace GARLAVEX.Entities

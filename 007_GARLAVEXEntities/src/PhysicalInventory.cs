@@ -1,5 +1,6 @@
 using System;
 using GARLAVEX.Platform;
+using GARLAVEX.Platform.BusinessTypes;
 
 namespace GARLAVEX.Entities
 {

@@ -1,4 +1,5 @@
 using GARLAVEX.Platform;
+using GARLAVEX.Platform.BusinessTypes;
 
 namespace GARLAVEX.Entities
 {

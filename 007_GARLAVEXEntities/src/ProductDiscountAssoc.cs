@@ -2,7 +2,6 @@ namespace GARLAVEX.Entities
 {
     using GARLAVEX.Platform;
     using GARLAVEX.Platform.BusinessTypes;
-    using GARLAVEX.Platform.Exceptions;
     using GARLAVEX.Platform.Framework;
 
     /// <summary>

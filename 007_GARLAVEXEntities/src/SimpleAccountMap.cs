@@ -1,6 +1,5 @@
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Platform.Definition;
 using GARLAVEX.Platform.Entities;
 
 namespace GARLAVEX.Entities

@@ -79,7 +79,7 @@ namespace GARLAVEX.Processes
 				if( orderGroup.Load( new BusinessId( _orderGroupId ) ) == false )
 				{
 					string errMsg = "Cannot create orders.  The Order Group was not found.";
-					Logger.LogError( Logger.Logs.GUI, "CreateClubOrders.Execute()", null, this, errMsg );
+					Logger.LogError( Logger.Logs.UI, "CreateClubOrders.Execute()", null, this, errMsg );
 					throw new BusinessException( errMsg, typeof( OrderGroup ), _orderGroupId );
 				}
 			}
@@ -115,7 +115,7 @@ namespace GARLAVEX.Processes
 			if( club.Load( new BusinessId( _clubId ) ) == false )
 			{
 				string errMsg = "Cannot create orders.  Club was not found.";
-				Logger.LogError( Logger.Logs.GUI, "CreateClubOrders.Execute()", null, this, errMsg );
+				Logger.LogError( Logger.Logs.UI, "CreateClubOrders.Execute()", null, this, errMsg );
 				throw new BusinessException( errMsg, typeof( Club ), _clubId );
 			}
 
@@ -126,7 +126,7 @@ namespace GARLAVEX.Processes
 			if( club.OrderTemplate == null )
 			{
 				string errMsg = "Cannot create orders.  Order Template was not found.";
-				Logger.LogError( Logger.Logs.GUI, "CreateClubOrders.Execute()", null, this, errMsg );
+				Logger.LogError( Logger.Logs.UI, "CreateClubOrders.Execute()", null, this, errMsg );
 				throw new BusinessException( errMsg, typeof( OrderTemplate ), (int)0 );
 			}
 

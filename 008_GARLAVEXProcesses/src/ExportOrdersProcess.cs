@@ -174,7 +174,7 @@ namespace GARLAVEX.Processes
 			catch ( Exception ex )
 			{
 				string message		= String.Format( "Exporting to file {0} Failed!", file );
-				Logger.LogError( Logger.Logs.UserInterface, "ExportOrdersProcess.Execute()", message, this, ex );
+				Logger.LogError( Logger.Logs.UI, "ExportOrdersProcess.Execute()", message, this, ex );
 			}
 			finally
 			{

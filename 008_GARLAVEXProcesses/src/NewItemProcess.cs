@@ -48,7 +48,7 @@ namespace GARLAVEX.Processes
             }
             catch (Exception e)
             {
-                Logger.LogError(Logger.Logs.PROCESSING, "NewItemProcess.Execute()", null, this, e);
+                Logger.LogError(Logger.Logs.Process, "NewItemProcess.Execute()", null, this, e);
                 status = false;
             }
             finally

@@ -30,7 +30,7 @@ namespace GARLAVEX.Processes
             }
             else {
             	string message = string.Format("Failure processing operation.  file {0}", file);
-            	Logger.LogWarning(Logger.Logs.PROCESSING,"ProcessUtils.ProcessedFile()", null, null, message);            	
+            	Logger.LogWarning(Logger.Logs.Process,"ProcessUtils.ProcessedFile()", null, null, message);            	
                     
                 if (GlobalRegistry.MachineConfig.DeleteOnFailure) {
                     GARLAVEX.Platform.IO.FileHandler.DeleteFile(file);

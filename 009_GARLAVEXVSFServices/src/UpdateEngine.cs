@@ -100,8 +100,8 @@ namespace GARLAVEX.VSF.Services
 					ModuleUpgradeManifest updateManifest = ModuleUpgradeManifest.Load(updateRequest.UpdateSetupFile);
 					switch(updateRequest.Module.Layer)
 					{
-						case VSFLayer.VSFPlatform:
-						case VSFLayer.VSFBusinessService:
+						case VSFLayer.Platform:
+						case VSFLayer.Business:
 						case VSFLayer.Vertical:
 						case VSFLayer.Connector:
 							bDoUpdate = flags.DoVSFUpdates;
@@ -307,7 +307,7 @@ namespace GARLAVEX.VSF.Services
 				this.InstallModuleAssembly(updateRequest, manifest.AdminDLL);
 				foreach(ModuleFileDefinition item in manifest.ModuleFiles)
 				{
-					if(item.Type == ModuleFileType.AdminAssembly || item.Type == ModuleFileType.ApplicationAssembly)
+					if(item.Type == ModuleFileType.DLL || item.Type == ModuleFileType.EXE)
 					{
 						this.InstallModuleAssembly(updateRequest, item);
 					}
@@ -381,11 +381,11 @@ namespace GARLAVEX.VSF.Services
 			Logger.LogNotice(Logger.Logs.Exception, "UpdateEngine.InstallModuleAssembly()", moduleFile.Name, this, "Installing updated assemblies...");
 			string updateFile = updateRequest.UpdatePath + moduleFile.Name;
 
-			if(moduleFile.Location == ModuleLocation.VSFApp)
+			if(moduleFile.Location == ModuleLocation.ApplicationPath)
 			{
 				File.Copy(updateFile, updateRequest.Module.ApplicationPath + moduleFile.Name, true);
 			}
-			else if(moduleFile.Location == ModuleLocation.GARLAVEXWinsolutions)
+			else if(moduleFile.Location == ModuleLocation.GARLAVEXSolutions)
 			{
 				CopyFileToGARLAVEXSolutionsDir(updateFile, updateRequest.UpdatePath, moduleFile.Name);
 			}
@@ -422,13 +422,13 @@ namespace GARLAVEX.VSF.Services
 			{
 				switch(item.Location)
 				{
-					case ModuleLocation.VSFApp:
+					case ModuleLocation.ApplicationPath:
 						srcFile = module.ApplicationPath + item.Name;
 						destFile = this.BuildBackupFileName(srcFile);
 						File.Delete(destFile);
 						File.Move(srcFile, destFile);
 						break;
-					case ModuleLocation.GARLAVEXWinsolutions:
+					case ModuleLocation.GARLAVEXSolutions:
 						string updatePath, filename;
 						FileHandler.SplitPath(updateSetupFile, out updatePath, out filename);
 						updatePath = GetLocalPathFromCentralPath(updatePath);
@@ -461,12 +461,12 @@ namespace GARLAVEX.VSF.Services
 			{
 				switch(item.Location)
 				{
-					case ModuleLocation.VSFApp:
+					case ModuleLocation.ApplicationPath:
 						destFile = module.ApplicationPath + item.Name;
 						srcFile = this.BuildBackupFileName(destFile);
 						File.Copy(srcFile, destFile, true);
 						break;
-					case ModuleLocation.GARLAVEXWinsolutions:
+					case ModuleLocation.GARLAVEXSolutions:
 						string updatePath, filename;
 						FileHandler.SplitPath(updateSetupFile, out updatePath, out filename);
 						updatePath = GetLocalPathFromCentralPath(updatePath);
@@ -501,11 +501,11 @@ namespace GARLAVEX.VSF.Services
 			Logger.LogNotice(Logger.Logs.Exception, "UpdateEngine.InstallModuleFile()", moduleFile.Name, this, "");
 			string updateFile = updateRequest.UpdatePath + @"\" + moduleFile.Name;
 
-			if(moduleFile.Location == ModuleLocation.VSFApp)
+			if(moduleFile.Location == ModuleLocation.ApplicationPath)
 			{
 				File.Copy(updateFile, updateRequest.Module.ApplicationPath + moduleFile.Name, true);
 			}
-			else if(moduleFile.Location == ModuleLocation.GARLAVEXWinsolutions)
+			else if(moduleFile.Location == ModuleLocation.GARLAVEXSolutions)
 			{
 				CopyFileToGARLAVEXSolutionsDir(updateFile, updateRequest.UpdatePath, moduleFile.Name);
 			}

@@ -32,11 +32,10 @@ namespace GARLAVEX.Platform.DB
 		public bool IsPropertyType() { return (_property != null); }
 		public bool IsFieldType() { return (_field != null); }
 		/// <summary>
-		/// A direction of None counts as both Load and Save. The field starts as Both, which
-		/// matches neither test here, so a map left at its default is neither loaded nor saved.
+		/// A direction of Both counts as both Load and Save; the field starts as Both.
 		/// </summary>
-		public bool IsLoadDirection() { return ((_componentDirection == ComponentDirections.None) || (_componentDirection == ComponentDirections.Load)); }
-		public bool IsSaveDirection() { return ((_componentDirection == ComponentDirections.None) || (_componentDirection == ComponentDirections.Save)); }
+		public bool IsLoadDirection() { return ((_componentDirection == ComponentDirections.Both) || (_componentDirection == ComponentDirections.Load)); }
+		public bool IsSaveDirection() { return ((_componentDirection == ComponentDirections.Both) || (_componentDirection == ComponentDirections.Save)); }
 		public bool IsAlwaysDirective() { return (_executeDirective == ExecuteDirectives.Always); }
 		/// <summary>
 		/// Always satisfies Import, Export and Search alike. The field starts as Always, so an

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using System.Reflection;
-using GARLAVEX.Platform.Collections;
 using GARLAVEX.Platform.Entities;
 using GARLAVEX.Platform.BusinessTypes;
 
@@ -2310,7 +2309,7 @@ namespace GARLAVEX.Platform.DB
         parm.Value = synctype;
 
         parm = sqlCmd.Parameters.Add("@SinceCentralDateTime", SqlDbType.DateTime);
-        if (synctype == DataSyncType.EntityFirstTimeSync)
+        if (synctype == DataSyncType.Full)
         {
           parm.Value = DBNull.Value;
         }

@@ -1,6 +1,5 @@
 using System.Collections;
 using GARLAVEX.Platform.Framework;
-using GARLAVEX.Platform.Logging;
 using GARLAVEX.Platform.Entities;
 
 namespace GARLAVEX.Platform.Engines

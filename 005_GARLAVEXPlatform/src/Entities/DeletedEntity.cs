@@ -1,5 +1,4 @@
 using System;
-using GARLAVEX.Platform.Logging;
 
 namespace GARLAVEX.Platform.Entities
 {

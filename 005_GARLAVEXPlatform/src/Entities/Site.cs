@@ -1,4 +1,3 @@
-using GARLAVEX.Platform.Logging;
 using GARLAVEX.Platform.BusinessTypes;
 using GARLAVEX.Platform.Data;
 using GARLAVEX.Platform.Entities;

@@ -1,5 +1,4 @@
 using System;
-using GARLAVEX.Platform.Logging;
 using GARLAVEX.Platform.BusinessTypes;
 
 namespace GARLAVEX.Platform.Entities

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.Engines;
-using GARLAVEX.Platform.Logging;
 using GARLAVEX.Platform.Data;
 using GARLAVEX.Platform.Entities;
 using GARLAVEX.Platform.BusinessTypes;

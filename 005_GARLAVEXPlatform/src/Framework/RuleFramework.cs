@@ -5,7 +5,6 @@ using System.Text;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.IO;
 using GARLAVEX.Platform.Data;
-using GARLAVEX.Platform.Logging;
 using GARLAVEX.Platform.Engines;
 using GARLAVEX.Platform.Entities;
 using GARLAVEX.Platform.BusinessTypes;

@@ -7,7 +7,9 @@ namespace GARLAVEX.Platform.Framework
 			Cashier,
 			Shopper,
 			Manager,
-			Owner
+			Owner,
+			None,
+			Informational
 		}
 		public string Message;
 		public AlertType Alert;

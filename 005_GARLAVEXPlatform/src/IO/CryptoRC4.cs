@@ -15,7 +15,9 @@ namespace GARLAVEX.Platform.IO
 		private char[] m_OutputBuffer = null;
 
 		// Default Encoding for output stream
-		private Encoding m_EncDefault = Encoding.Default;
+		// Latin-1 maps every byte to one char and back, as the ANSI code page does on Windows;
+		// Mono's default encoding is UTF-8, which is not byte-preserving.
+		private Encoding m_EncDefault = Encoding.GetEncoding(28591);
 
 
 

@@ -1,0 +1,26 @@
+#!/usr/bin/env bash
+# Builds the solution and runs every test under Mono; prints "N passed, N failed".
+# Run from a checkout: bash test.sh
+set -uo pipefail
+cd "$(dirname "$0")"
+root=$(pwd)
+run="$root/test-run"
+rm -rf "$run" && mkdir -p "$run"
+
+dotnet build GARLAVEX.sln -nologo -v q || { echo "0 passed, 1 failed"; echo "build failed"; exit 1; }
+
+# The project's settings under Mono: the registry (XML files) and the Folder setting live in
+# the test run's folder; paths built with "\" are mapped by MONO_IOMAP.
+export MONO_REGISTRY_PATH="$run/registry" GARLAVEX_TEST_ROOT="$run" MONO_IOMAP=all
+export MONO_EVENTLOG_TYPE="local:$run/eventlog"
+
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+mono "$runner" tests/GARLAVEX.Tests/bin/GARLAVEX.Tests.dll -noshadow -nologo -xml "$run/results.xml" | tee "$run/xunit.log"
+rc=${PIPESTATUS[0]}
+total=$(grep -o 'Total: [0-9]*' "$run/xunit.log" | tail -1 | grep -o '[0-9]*')
+failed=$(grep -o 'Failed: [0-9]*' "$run/xunit.log" | tail -1 | grep -o '[0-9]*')
+errors=$(grep -o 'Errors: [0-9]*' "$run/xunit.log" | tail -1 | grep -o '[0-9]*')
+skipped=$(grep -o 'Skipped: [0-9]*' "$run/xunit.log" | tail -1 | grep -o '[0-9]*')
+total=${total:-0}; failed=$(( ${failed:-0} + ${errors:-0} )); skipped=${skipped:-0}
+echo "$(( total - failed - skipped )) passed, $failed failed"
+[ "$rc" -eq 0 ] && [ "$total" -gt 0 ] && [ "$failed" -eq 0 ]
