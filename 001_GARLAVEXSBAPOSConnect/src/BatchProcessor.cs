@@ -245,7 +245,7 @@ namespace GARLAVEX.SBA.POSConnect
       decimal runningTotal = 0;
       // The level of the Sales map sets how finely sales are split. 0 gives one line, 1 splits by
       // department, and 2 splits by department and category.
-      AccountMap salesAccountMap = MapUtils.GetAccountMap(AccountMap.AcctId.Sales);
+      AccountMap salesAccountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdSales);
       int level = salesAccountMap.Level;
 
       //Get the total sales for the batch
@@ -295,7 +295,7 @@ namespace GARLAVEX.SBA.POSConnect
 
         // itemId is always null here, so mapping never goes below category.
         ItemAccountMap itemAccountMap =
-            MapUtils.GetItemAccountMap(AccountMap.AcctId.Sales, departmentId, categoryId, itemId);
+            MapUtils.GetItemAccountMap(AccountMap.AcctId.AcctIdSales, departmentId, categoryId, itemId);
 
         // If mapping not found, query user
         if (itemAccountMap == null)
@@ -309,14 +309,14 @@ namespace GARLAVEX.SBA.POSConnect
           // The dialog edits the top-level Sales map, not one for this department or category.
           // Choosing OK sends this row, and any later unmapped rows, to that one account.
           ItemAccountMap mainItemMap = BusinessRegistry.Factory.CreateItemAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.Sales), null, null, null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdSales), null, null, null);
 
           // No top-level map exists yet, so a new one is created and tagged as Sales so that the
           // dialog saves it under the right account.
           if (mainItemMap == null)
           {
             mainItemMap = BusinessRegistry.Factory.CreateItemAccountMap();
-            mainItemMap.PosAcctId = AccountMap.AcctId.Sales;
+            mainItemMap.PosAcctId = AccountMap.AcctId.AcctIdSales;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, salesAccountMap, mainItemMap, false);
@@ -375,7 +375,7 @@ namespace GARLAVEX.SBA.POSConnect
           // The remainder always goes to the top-level Sales account, whatever level the rows
           // used.
           ItemAccountMap itemAccountMap =
-              MapUtils.GetItemAccountMap(AccountMap.AcctId.Sales, null, null, null);
+              MapUtils.GetItemAccountMap(AccountMap.AcctId.AcctIdSales, null, null, null);
 
           // If mapping does not exist, query user
           if (itemAccountMap == null)
@@ -387,12 +387,12 @@ namespace GARLAVEX.SBA.POSConnect
               );
 
             ItemAccountMap mainItemMap = BusinessRegistry.Factory.CreateItemAccountMap().Query.GetAccountMap(
-                new BusinessId((int)AccountMap.AcctId.Sales), null, null, null);
+                new BusinessId((int)AccountMap.AcctId.AcctIdSales), null, null, null);
 
             if (mainItemMap == null)
             {
               mainItemMap = BusinessRegistry.Factory.CreateItemAccountMap();
-              mainItemMap.PosAcctId = AccountMap.AcctId.Sales;
+              mainItemMap.PosAcctId = AccountMap.AcctId.AcctIdSales;
             }
 
             Form configureAccountForm = new ConfigureAccountForm(_iSbi, salesAccountMap, mainItemMap, false);
@@ -440,12 +440,12 @@ namespace GARLAVEX.SBA.POSConnect
     {
       bool result = true;
       string[] columns = null;
-      BusinessId salesTaxMapId = new BusinessId((int)AccountMap.AcctId.SalesTax);
+      BusinessId salesTaxMapId = new BusinessId((int)AccountMap.AcctId.AcctIdTaxCollected);
       DataSet ds;
       BusinessId taxId = null;
       decimal total = 0;
       decimal runningTotal = 0;
-      AccountMap salesTaxAccountMap = MapUtils.GetAccountMap(AccountMap.AcctId.SalesTax);
+      AccountMap salesTaxAccountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdTaxCollected);
       // Tax supports level 0, which gives one line, or level 1, which splits by tax id. A higher
       // level would leave extra null column names.
       int level = salesTaxAccountMap.Level;
@@ -483,7 +483,7 @@ namespace GARLAVEX.SBA.POSConnect
           taxId = new BusinessId(Convert.ToInt32(dataRow["TaxId"]));
 
         TaxAccountMap taxAccountMap =
-            MapUtils.GetTaxAccountMap(AccountMap.AcctId.SalesTax, taxId);
+            MapUtils.GetTaxAccountMap(AccountMap.AcctId.AcctIdTaxCollected, taxId);
 
         // If mapping not found, query user
         if (taxAccountMap == null)
@@ -495,12 +495,12 @@ namespace GARLAVEX.SBA.POSConnect
 
           // The dialog edits the top-level tax map, so an OK here covers all unmapped tax ids.
           TaxAccountMap mainTaxMap = BusinessRegistry.Factory.CreateTaxAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.SalesTax), null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdTaxCollected), null);
 
           if (mainTaxMap == null)
           {
             mainTaxMap = BusinessRegistry.Factory.CreateTaxAccountMap();
-            mainTaxMap.PosAcctId = AccountMap.AcctId.SalesTax;
+            mainTaxMap.PosAcctId = AccountMap.AcctId.AcctIdTaxCollected;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, salesTaxAccountMap, mainTaxMap, false);
@@ -547,7 +547,7 @@ namespace GARLAVEX.SBA.POSConnect
         if (result && difference != 0)
         {
           TaxAccountMap taxAccountMap =
-              MapUtils.GetTaxAccountMap(AccountMap.AcctId.SalesTax, null);
+              MapUtils.GetTaxAccountMap(AccountMap.AcctId.AcctIdTaxCollected, null);
 
           // If mapping does not exist, query user
           if (taxAccountMap == null)
@@ -557,12 +557,12 @@ namespace GARLAVEX.SBA.POSConnect
               );
 
             TaxAccountMap mainTaxMap = BusinessRegistry.Factory.CreateTaxAccountMap().Query.GetAccountMap(
-                new BusinessId((int)AccountMap.AcctId.SalesTax), null);
+                new BusinessId((int)AccountMap.AcctId.AcctIdTaxCollected), null);
 
             if (mainTaxMap == null)
             {
               mainTaxMap = BusinessRegistry.Factory.CreateTaxAccountMap();
-              mainTaxMap.PosAcctId = AccountMap.AcctId.SalesTax;
+              mainTaxMap.PosAcctId = AccountMap.AcctId.AcctIdTaxCollected;
             }
 
             Form configureAccountForm = new ConfigureAccountForm(_iSbi, salesTaxAccountMap, mainTaxMap, false);
@@ -628,7 +628,7 @@ namespace GARLAVEX.SBA.POSConnect
           continue;
 
         // loaded is true only when a map record exists. It may still have no ledger account set.
-        bool loaded = mainTaxMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.DebitSurcharge);
+        bool loaded = mainTaxMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdSurchargeDebit);
 
         // If mapping does not exist, query user
         if (!loaded || (loaded && BusinessId.NullId(mainTaxMap.SbaAcctId)))
@@ -637,7 +637,7 @@ namespace GARLAVEX.SBA.POSConnect
             "Debit surcharge map not found, asking user"
           );
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.DebitSurcharge);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdSurchargeDebit);
 
           SimpleAccountMap mapToConfigure = null;
           // There is a record but no account. The dialog edits that record, and loaded is cleared
@@ -652,7 +652,7 @@ namespace GARLAVEX.SBA.POSConnect
             // No record exists, so a new one is created and tagged with the surcharge account so
             // the dialog can save it.
             mapToConfigure = BusinessRegistry.Factory.CreateSimpleAccountMap();
-            mapToConfigure.PosAcctId = AccountMap.AcctId.DebitSurcharge;
+            mapToConfigure.PosAcctId = AccountMap.AcctId.AcctIdSurchargeDebit;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, accountMap, mapToConfigure, false);
@@ -662,7 +662,7 @@ namespace GARLAVEX.SBA.POSConnect
 
         // If the map was already complete, it is used as loaded. Otherwise it is re-read, and the
         // line is posted only if the dialog saved a record.
-        if (loaded || mainTaxMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.DebitSurcharge))
+        if (loaded || mainTaxMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdSurchargeDebit))
         {
           Logger.LogNotice(Logger.Logs.Trans, "BatchProcessor.ProcessDebitSurchargeData", String.Format("Batch {0}", batchId.Value), this, 
             string.Format("Calculated debit surcharge of {0}", total)
@@ -680,7 +680,7 @@ namespace GARLAVEX.SBA.POSConnect
         {
           Logger.LogError(Logger.Logs.Trans, "BatchProcessor.ProcessDebitSurchargeData", String.Format("Batch {0}", batchId.Value), this, "Debit surcharge map not found");
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.DebitSurcharge);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdSurchargeDebit);
 
           MessageBox.Show(string.Format("Point of Sale Account {0} used in batch {1} is not currently mapped to a valid Small Business Accounting account.  Please map account and retry.",
               accountMap.PosAcctName.Value, batchId.Value));
@@ -716,14 +716,14 @@ namespace GARLAVEX.SBA.POSConnect
         if (total == 0)
           continue;
 
-        bool loaded = mainTaxMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.CashBackSurcharge);
+        bool loaded = mainTaxMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdSurchargeCashBack);
 
         // If mapping does not exist, query user
         if (!loaded || (loaded && BusinessId.NullId(mainTaxMap.SbaAcctId)))
         {
           Logger.LogWarning(Logger.Logs.Trans, "BatchProcessor.ProcessCashBackSurchargeData", String.Format("Batch {0}", batchId.Value), this, "Cashback surcharge map not found, asking user");
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.CashBackSurcharge);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdSurchargeCashBack);
 
           SimpleAccountMap mapToConfigure = null;
           // The existing record has no ledger account, so it is edited in place and re-read after
@@ -736,7 +736,7 @@ namespace GARLAVEX.SBA.POSConnect
           else
           {
             mapToConfigure = BusinessRegistry.Factory.CreateSimpleAccountMap();
-            mapToConfigure.PosAcctId = AccountMap.AcctId.CashBackSurcharge;
+            mapToConfigure.PosAcctId = AccountMap.AcctId.AcctIdSurchargeCashBack;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, accountMap, mapToConfigure, false);
@@ -745,7 +745,7 @@ namespace GARLAVEX.SBA.POSConnect
         }
 
         // A failed reload means the user cancelled, or nothing was saved, so the step fails.
-        if (loaded || mainTaxMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.CashBackSurcharge))
+        if (loaded || mainTaxMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdSurchargeCashBack))
         {
           Logger.LogNotice(Logger.Logs.Trans, "BatchProcessor.ProcessCashBackSurchargeData", String.Format("Batch {0}", batchId.Value), this, 
             string.Format("Calculated cashback surcharge of {0}", total)
@@ -762,7 +762,7 @@ namespace GARLAVEX.SBA.POSConnect
         {
           Logger.LogError(Logger.Logs.Trans, "BatchProcessor.ProcessCashBackSurchargeData", String.Format("Batch {0}", batchId.Value), this, "Cashback surcharge map not found");
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.CashBackSurcharge);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdSurchargeCashBack);
           MessageBox.Show(string.Format("Point of Sale Account {0} used in batch {1} is not currently mapped to a valid Small Business Accounting account.  Please map account and retry.",
               accountMap.PosAcctName.Value, batchId.Value));
           result = false;
@@ -782,7 +782,7 @@ namespace GARLAVEX.SBA.POSConnect
       string[] columns = null;
       DataSet ds;
       BusinessId tenderId = null;
-      AccountMap tenderReceivedMap = MapUtils.GetAccountMap(AccountMap.AcctId.TenderReceived);
+      AccountMap tenderReceivedMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdTenderReceived);
       // Tender supports level 0, which gives one line, or level 1, which splits by tender id.
       int level = tenderReceivedMap.Level;
 
@@ -806,7 +806,7 @@ namespace GARLAVEX.SBA.POSConnect
           tenderId = new BusinessId(Convert.ToInt32(dataRow["TenderId"]));
 
         TenderAccountMap tenderAccountMap =
-            MapUtils.GetTenderAccountMap(AccountMap.AcctId.TenderReceived, tenderId);
+            MapUtils.GetTenderAccountMap(AccountMap.AcctId.AcctIdTenderReceived, tenderId);
 
         // If mapping not found, query user
         if (tenderAccountMap == null)
@@ -819,12 +819,12 @@ namespace GARLAVEX.SBA.POSConnect
           // The dialog edits the top-level tender received map. Choosing OK covers all unmapped
           // tenders.
           TenderAccountMap mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.TenderReceived), null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdTenderReceived), null);
 
           if (mainTenderMap == null)
           {
             mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap();
-            mainTenderMap.PosAcctId = AccountMap.AcctId.TenderReceived;
+            mainTenderMap.PosAcctId = AccountMap.AcctId.AcctIdTenderReceived;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, tenderReceivedMap, mainTenderMap, false);
@@ -874,7 +874,7 @@ namespace GARLAVEX.SBA.POSConnect
       string[] columns = null;
       DataSet ds;
       BusinessId tenderId = null;
-      AccountMap roundingErrorMap = MapUtils.GetAccountMap(AccountMap.AcctId.RoundingError);
+      AccountMap roundingErrorMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdTenderRoundingError);
       int level = roundingErrorMap.Level;
 
       //Get the tender rounding data for the batch
@@ -898,7 +898,7 @@ namespace GARLAVEX.SBA.POSConnect
           tenderId = new BusinessId(Convert.ToInt32(dataRow["TenderId"]));
 
         TenderAccountMap tenderAccountMap =
-            MapUtils.GetTenderAccountMap(AccountMap.AcctId.RoundingError, tenderId);
+            MapUtils.GetTenderAccountMap(AccountMap.AcctId.AcctIdTenderRoundingError, tenderId);
 
         // If mapping not found, query user
         if (tenderAccountMap == null)
@@ -909,12 +909,12 @@ namespace GARLAVEX.SBA.POSConnect
           );
 
           TenderAccountMap mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.RoundingError), null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdTenderRoundingError), null);
 
           if (mainTenderMap == null)
           {
             mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap();
-            mainTenderMap.PosAcctId = AccountMap.AcctId.RoundingError;
+            mainTenderMap.PosAcctId = AccountMap.AcctId.AcctIdTenderRoundingError;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, roundingErrorMap, mainTenderMap, false);
@@ -966,7 +966,7 @@ namespace GARLAVEX.SBA.POSConnect
       BusinessId departmentId = null;
       BusinessId categoryId = null;
       BusinessId itemId = null;
-      AccountMap costOfGoodsSoldMap = MapUtils.GetAccountMap(AccountMap.AcctId.COGS);
+      AccountMap costOfGoodsSoldMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdCOGS);
       // COGS supports levels 0 to 2, with one extra grouping column per level.
       int level = costOfGoodsSoldMap.Level;
 
@@ -993,7 +993,7 @@ namespace GARLAVEX.SBA.POSConnect
           categoryId = new BusinessId(Convert.ToInt32(dataRow["CategoryId"]));
 
         ItemAccountMap itemAccountMap =
-            MapUtils.GetItemAccountMap(AccountMap.AcctId.COGS, departmentId, categoryId, itemId);
+            MapUtils.GetItemAccountMap(AccountMap.AcctId.AcctIdCOGS, departmentId, categoryId, itemId);
 
         // If mapping not found, query user
         if (itemAccountMap == null)
@@ -1005,12 +1005,12 @@ namespace GARLAVEX.SBA.POSConnect
           );
 
           ItemAccountMap mainItemMap = BusinessRegistry.Factory.CreateItemAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.COGS), null, null, null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdCOGS), null, null, null);
 
           if (mainItemMap == null)
           {
             mainItemMap = BusinessRegistry.Factory.CreateItemAccountMap();
-            mainItemMap.PosAcctId = AccountMap.AcctId.COGS;
+            mainItemMap.PosAcctId = AccountMap.AcctId.AcctIdCOGS;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, costOfGoodsSoldMap, mainItemMap, false);
@@ -1064,7 +1064,7 @@ namespace GARLAVEX.SBA.POSConnect
       BusinessId departmentId = null;
       BusinessId categoryId = null;
       BusinessId itemId = null;
-      AccountMap inventoryMap = MapUtils.GetAccountMap(AccountMap.AcctId.Inventory);
+      AccountMap inventoryMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdInventory);
       // The inventory map has its own level. It can split cost differently from COGS, and the
       // totals still match because both read the same rows.
       int level = inventoryMap.Level;
@@ -1093,7 +1093,7 @@ namespace GARLAVEX.SBA.POSConnect
           categoryId = new BusinessId(Convert.ToInt32(dataRow["CategoryId"]));
 
         ItemAccountMap itemAccountMap =
-            MapUtils.GetItemAccountMap(AccountMap.AcctId.Inventory, departmentId, categoryId, itemId);
+            MapUtils.GetItemAccountMap(AccountMap.AcctId.AcctIdInventory, departmentId, categoryId, itemId);
 
         // If mapping not found, query user
         if (itemAccountMap == null)
@@ -1105,12 +1105,12 @@ namespace GARLAVEX.SBA.POSConnect
           );
 
           ItemAccountMap mainItemMap = BusinessRegistry.Factory.CreateItemAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.Inventory), null, null, null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdInventory), null, null, null);
 
           if (mainItemMap == null)
           {
             mainItemMap = BusinessRegistry.Factory.CreateItemAccountMap();
-            mainItemMap.PosAcctId = AccountMap.AcctId.Inventory;
+            mainItemMap.PosAcctId = AccountMap.AcctId.AcctIdInventory;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, inventoryMap, mainItemMap, false);
@@ -1163,7 +1163,7 @@ namespace GARLAVEX.SBA.POSConnect
       string[] columns = null;
       DataSet ds;
       BusinessId tenderId = null;
-      AccountMap tenderPaidOutMap = MapUtils.GetAccountMap(AccountMap.AcctId.TenderPaidOut);
+      AccountMap tenderPaidOutMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdTenderPaidOut);
       int level = tenderPaidOutMap.Level;
 
       //Get the tender paid out for the batch
@@ -1185,7 +1185,7 @@ namespace GARLAVEX.SBA.POSConnect
           tenderId = new BusinessId(Convert.ToInt32(dataRow["TenderId"]));
 
         TenderAccountMap tenderAccountMap =
-            MapUtils.GetTenderAccountMap(AccountMap.AcctId.TenderPaidOut, tenderId);
+            MapUtils.GetTenderAccountMap(AccountMap.AcctId.AcctIdTenderPaidOut, tenderId);
 
         // If mapping not found, query user
         if (tenderAccountMap == null)
@@ -1196,12 +1196,12 @@ namespace GARLAVEX.SBA.POSConnect
           );
 
           TenderAccountMap mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.TenderPaidOut), null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdTenderPaidOut), null);
 
           if (mainTenderMap == null)
           {
             mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap();
-            mainTenderMap.PosAcctId = AccountMap.AcctId.TenderPaidOut;
+            mainTenderMap.PosAcctId = AccountMap.AcctId.AcctIdTenderPaidOut;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, tenderPaidOutMap, mainTenderMap, false);
@@ -1247,7 +1247,7 @@ namespace GARLAVEX.SBA.POSConnect
 
       // The second pass uses the tender received map's own level. The split can differ from the
       // paid-out split, and the totals still agree.
-      AccountMap tenderReceivedMap = MapUtils.GetAccountMap(AccountMap.AcctId.TenderReceived);
+      AccountMap tenderReceivedMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdTenderReceived);
       level = tenderReceivedMap.Level;
 
       //Get tender received for tender paid out
@@ -1270,7 +1270,7 @@ namespace GARLAVEX.SBA.POSConnect
           tenderId = new BusinessId(Convert.ToInt32(dataRow["TenderId"]));
 
         TenderAccountMap tenderAccountMap =
-            MapUtils.GetTenderAccountMap(AccountMap.AcctId.TenderReceived, tenderId);
+            MapUtils.GetTenderAccountMap(AccountMap.AcctId.AcctIdTenderReceived, tenderId);
 
         // If mapping not found, query user
         if (tenderAccountMap == null)
@@ -1281,12 +1281,12 @@ namespace GARLAVEX.SBA.POSConnect
           );
 
           TenderAccountMap mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.TenderReceived), null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdTenderReceived), null);
 
           if (mainTenderMap == null)
           {
             mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap();
-            mainTenderMap.PosAcctId = AccountMap.AcctId.TenderReceived;
+            mainTenderMap.PosAcctId = AccountMap.AcctId.AcctIdTenderReceived;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, tenderReceivedMap, mainTenderMap, false);
@@ -1337,7 +1337,7 @@ namespace GARLAVEX.SBA.POSConnect
       string[] columns = null;
       DataSet ds;
       BusinessId tenderId = null;
-      AccountMap overShortMap = MapUtils.GetAccountMap(AccountMap.AcctId.OverShort);
+      AccountMap overShortMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdTenderOverShort);
       int level = overShortMap.Level;
 
       //Get the over/short data for the batch
@@ -1359,7 +1359,7 @@ namespace GARLAVEX.SBA.POSConnect
           tenderId = new BusinessId(Convert.ToInt32(dataRow["TenderId"]));
 
         TenderAccountMap tenderAccountMap =
-            MapUtils.GetTenderAccountMap(AccountMap.AcctId.OverShort, tenderId);
+            MapUtils.GetTenderAccountMap(AccountMap.AcctId.AcctIdTenderOverShort, tenderId);
 
         // If mapping not found, query user
         if (tenderAccountMap == null)
@@ -1370,12 +1370,12 @@ namespace GARLAVEX.SBA.POSConnect
           );
 
           TenderAccountMap mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.OverShort), null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdTenderOverShort), null);
 
           if (mainTenderMap == null)
           {
             mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap();
-            mainTenderMap.PosAcctId = AccountMap.AcctId.OverShort;
+            mainTenderMap.PosAcctId = AccountMap.AcctId.AcctIdTenderOverShort;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, overShortMap, mainTenderMap, false);
@@ -1417,7 +1417,7 @@ namespace GARLAVEX.SBA.POSConnect
       if (!result)
         return false;
 
-      AccountMap tenderReceivedMap = MapUtils.GetAccountMap(AccountMap.AcctId.TenderReceived);
+      AccountMap tenderReceivedMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdTenderReceived);
       level = tenderReceivedMap.Level;
 
       //Get tender received for over/short
@@ -1440,7 +1440,7 @@ namespace GARLAVEX.SBA.POSConnect
           tenderId = new BusinessId(Convert.ToInt32(dataRow["TenderId"]));
 
         TenderAccountMap tenderAccountMap =
-            MapUtils.GetTenderAccountMap(AccountMap.AcctId.TenderReceived, tenderId);
+            MapUtils.GetTenderAccountMap(AccountMap.AcctId.AcctIdTenderReceived, tenderId);
 
         // If mapping not found, query user
         if (tenderAccountMap == null)
@@ -1451,12 +1451,12 @@ namespace GARLAVEX.SBA.POSConnect
           );
 
           TenderAccountMap mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap().Query.GetAccountMap(
-              new BusinessId((int)AccountMap.AcctId.TenderReceived), null);
+              new BusinessId((int)AccountMap.AcctId.AcctIdTenderReceived), null);
 
           if (mainTenderMap == null)
           {
             mainTenderMap = BusinessRegistry.Factory.CreateTenderAccountMap();
-            mainTenderMap.PosAcctId = AccountMap.AcctId.TenderReceived;
+            mainTenderMap.PosAcctId = AccountMap.AcctId.AcctIdTenderReceived;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, tenderReceivedMap, mainTenderMap, false);
@@ -1522,7 +1522,7 @@ namespace GARLAVEX.SBA.POSConnect
         if (total == 0)
           continue;
 
-        bool loaded = shippingIncomeMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.ShippingIncome);
+        bool loaded = shippingIncomeMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdShippingIncome);
 
         // If mapping does not exist, query user
         if (!loaded || (loaded && BusinessId.NullId(shippingIncomeMap.SbaAcctId)))
@@ -1531,7 +1531,7 @@ namespace GARLAVEX.SBA.POSConnect
             "Shipping income map not found, asking user"
           );
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.ShippingIncome);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdShippingIncome);
 
           SimpleAccountMap mapToConfigure = null;
           // The record exists but has no account. It is edited in place and re-read after the
@@ -1544,7 +1544,7 @@ namespace GARLAVEX.SBA.POSConnect
           else
           {
             mapToConfigure = BusinessRegistry.Factory.CreateSimpleAccountMap();
-            mapToConfigure.PosAcctId = AccountMap.AcctId.ShippingIncome;
+            mapToConfigure.PosAcctId = AccountMap.AcctId.AcctIdShippingIncome;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, accountMap, mapToConfigure, false);
@@ -1553,7 +1553,7 @@ namespace GARLAVEX.SBA.POSConnect
         }
 
         // Without a valid reload, the step fails and no later step runs.
-        if (loaded || shippingIncomeMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.ShippingIncome))
+        if (loaded || shippingIncomeMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdShippingIncome))
         {
           Logger.LogNotice(Logger.Logs.Trans, "BatchProcessor.ProcessShippingIncomeData", String.Format("Batch {0}", batchId.Value), this, 
             string.Format("Calculated shipping income of {0}", total)
@@ -1571,7 +1571,7 @@ namespace GARLAVEX.SBA.POSConnect
           Logger.LogError(Logger.Logs.Trans, "BatchProcessor.ProcessShippingIncomeData", String.Format("Batch {0}", batchId.Value), this, 
             "Shipping income map not found");
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.ShippingIncome);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdShippingIncome);
 
           MessageBox.Show(string.Format("Point of Sale Account {0} used in batch {1} is not currently mapped to a valid Small Business Accounting account.  Please map account and retry.",
               accountMap.PosAcctName.Value, batchId.Value));
@@ -1607,7 +1607,7 @@ namespace GARLAVEX.SBA.POSConnect
         if (total == 0)
           continue;
 
-        bool loaded = layawayMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.Layaway);
+        bool loaded = layawayMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdLayaway);
 
         // If mapping does not exist, query user
         if (!loaded || (loaded && BusinessId.NullId(layawayMap.SbaAcctId)))
@@ -1616,7 +1616,7 @@ namespace GARLAVEX.SBA.POSConnect
             "Layaway map not found, asking user"
           );
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.Layaway);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdLayaway);
 
           SimpleAccountMap mapToConfigure = null;
           // The record exists but has no account. It is edited in place and re-read after the
@@ -1629,7 +1629,7 @@ namespace GARLAVEX.SBA.POSConnect
           else
           {
             mapToConfigure = BusinessRegistry.Factory.CreateSimpleAccountMap();
-            mapToConfigure.PosAcctId = AccountMap.AcctId.Layaway;
+            mapToConfigure.PosAcctId = AccountMap.AcctId.AcctIdLayaway;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, accountMap, mapToConfigure, false);
@@ -1637,7 +1637,7 @@ namespace GARLAVEX.SBA.POSConnect
             layawayMap = mapToConfigure;
         }
 
-        if (loaded || layawayMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.Layaway))
+        if (loaded || layawayMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdLayaway))
         {
           Logger.LogNotice(Logger.Logs.Trans, "BatchProcessor.ProcessLayawayData", String.Format("Batch {0}", batchId.Value), this, 
             string.Format("Calculated layaway of {0}", total)
@@ -1655,7 +1655,7 @@ namespace GARLAVEX.SBA.POSConnect
         {
           Logger.LogError(Logger.Logs.Trans, "BatchProcessor.ProcessLayawayData", String.Format("Batch {0}", batchId.Value), this, "Layaway map not found");
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.Layaway);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdLayaway);
 
           MessageBox.Show(string.Format("Point of Sale Account {0} used in batch {1} is not currently mapped to a valid Small Business Accounting account.  Please map account and retry.",
               accountMap.PosAcctName.Value, batchId.Value));
@@ -1690,7 +1690,7 @@ namespace GARLAVEX.SBA.POSConnect
         if (total == 0)
           continue;
 
-        bool loaded = customerDepositMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.CustomerDeposit);
+        bool loaded = customerDepositMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdCustomerDeposit);
 
         // If mapping does not exist, query user
         if (!loaded || (loaded && BusinessId.NullId(customerDepositMap.SbaAcctId)))
@@ -1699,7 +1699,7 @@ namespace GARLAVEX.SBA.POSConnect
             "CustomerDeposit map not found, asking user"
           );
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.CustomerDeposit);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdCustomerDeposit);
 
           SimpleAccountMap mapToConfigure = null;
           // The record exists but has no account. It is edited in place and re-read after the
@@ -1712,7 +1712,7 @@ namespace GARLAVEX.SBA.POSConnect
           else
           {
             mapToConfigure = BusinessRegistry.Factory.CreateSimpleAccountMap();
-            mapToConfigure.PosAcctId = AccountMap.AcctId.CustomerDeposit;
+            mapToConfigure.PosAcctId = AccountMap.AcctId.AcctIdCustomerDeposit;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, accountMap, mapToConfigure, false);
@@ -1720,7 +1720,7 @@ namespace GARLAVEX.SBA.POSConnect
             customerDepositMap = mapToConfigure;
         }
 
-        if (loaded || customerDepositMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.CustomerDeposit))
+        if (loaded || customerDepositMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdCustomerDeposit))
         {
           Logger.LogNotice(Logger.Logs.Trans, "BatchProcessor.ProcessCustomerDepositData", String.Format("Batch {0}", batchId.Value), this, 
             string.Format("Calculated customer deposit of {0}", total)
@@ -1738,7 +1738,7 @@ namespace GARLAVEX.SBA.POSConnect
         {
           Logger.LogError(Logger.Logs.Trans, "BatchProcessor.ProcessCustomerDepositData", String.Format("Batch {0}", batchId.Value), this, "CustomerDeposit map not found");
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.CustomerDeposit);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdCustomerDeposit);
 
           MessageBox.Show(string.Format("Point of Sale Account {0} used in batch {1} is not currently mapped to a valid Small Business Accounting account.  Please map account and retry.",
               accountMap.PosAcctName.Value, batchId.Value));
@@ -1773,7 +1773,7 @@ namespace GARLAVEX.SBA.POSConnect
         if (total == 0)
           continue;
 
-        bool loaded = customerAccountMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.CustomerAccount);
+        bool loaded = customerAccountMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdCustomerAccount);
 
         // If mapping does not exist, query user
         if (!loaded || (loaded && BusinessId.NullId(customerAccountMap.SbaAcctId)))
@@ -1782,7 +1782,7 @@ namespace GARLAVEX.SBA.POSConnect
             "CustomerAccount map not found, asking user"
           );
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.CustomerAccount);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdCustomerAccount);
 
           SimpleAccountMap mapToConfigure = null;
           if (loaded)
@@ -1793,7 +1793,7 @@ namespace GARLAVEX.SBA.POSConnect
           else
           {
             mapToConfigure = BusinessRegistry.Factory.CreateSimpleAccountMap();
-            mapToConfigure.PosAcctId = AccountMap.AcctId.CustomerAccount;
+            mapToConfigure.PosAcctId = AccountMap.AcctId.AcctIdCustomerAccount;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, accountMap, mapToConfigure, false);
@@ -1801,7 +1801,7 @@ namespace GARLAVEX.SBA.POSConnect
             customerAccountMap = mapToConfigure;
         }
 
-        if (loaded || customerAccountMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.CustomerAccount))
+        if (loaded || customerAccountMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdCustomerAccount))
         {
           Logger.LogNotice(Logger.Logs.Trans, "BatchProcessor.ProcessCustomerAccountData", String.Format("Batch {0}", batchId.Value), this, 
             string.Format("Calculated customer account of {0}", total)
@@ -1820,7 +1820,7 @@ namespace GARLAVEX.SBA.POSConnect
         {
           Logger.LogError(Logger.Logs.Trans, "BatchProcessor.ProcessCustomerAccountData", String.Format("Batch {0}", batchId.Value), this, "CustomerAccount map not found");
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.CustomerAccount);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdCustomerAccount);
 
           MessageBox.Show(string.Format("Point of Sale Account {0} used in batch {1} is not currently mapped to a valid Small Business Accounting account.  Please map account and retry.",
               accountMap.PosAcctName.Value, batchId.Value));
@@ -1857,7 +1857,7 @@ namespace GARLAVEX.SBA.POSConnect
         if (total == 0)
           continue;
 
-        bool loaded = commissionMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.Commission);
+        bool loaded = commissionMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdCommissionAccount);
 
         // If mapping does not exist, query user
         if (!loaded || (loaded && BusinessId.NullId(commissionMap.SbaAcctId)))
@@ -1866,7 +1866,7 @@ namespace GARLAVEX.SBA.POSConnect
             "CommissionAccount map not found, asking user"
           );
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.Commission);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdCommissionAccount);
 
           SimpleAccountMap mapToConfigure = null;
           if (loaded)
@@ -1877,7 +1877,7 @@ namespace GARLAVEX.SBA.POSConnect
           else
           {
             mapToConfigure = BusinessRegistry.Factory.CreateSimpleAccountMap();
-            mapToConfigure.PosAcctId = AccountMap.AcctId.Commission;
+            mapToConfigure.PosAcctId = AccountMap.AcctId.AcctIdCommissionAccount;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, accountMap, mapToConfigure, false);
@@ -1885,7 +1885,7 @@ namespace GARLAVEX.SBA.POSConnect
             commissionMap = mapToConfigure;
         }
 
-        if (loaded || commissionMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.Commission))
+        if (loaded || commissionMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdCommissionAccount))
         {
           Logger.LogNotice(Logger.Logs.Trans, "BatchProcessor.ProcessCommissionData", String.Format("Batch {0}", batchId.Value), this, 
             string.Format("Calculated commission of {0}", total)
@@ -1904,7 +1904,7 @@ namespace GARLAVEX.SBA.POSConnect
         {
           Logger.LogError(Logger.Logs.Trans, "BatchProcessor.ProcessCommissionData", String.Format("Batch {0}", batchId.Value), this, "CommissionAccount map not found");
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.Commission);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdCommissionAccount);
 
           MessageBox.Show(string.Format("Point of Sale Account {0} used in batch {1} is not currently mapped to a valid Small Business Accounting account.  Please map account and retry.",
               accountMap.PosAcctName.Value, batchId.Value));
@@ -1919,7 +1919,7 @@ namespace GARLAVEX.SBA.POSConnect
 
         // Reloading overwrites the commission map with the expense map. The commission line above
         // already holds its account, so it is unaffected.
-        loaded = commissionMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.CommissionExpense);
+        loaded = commissionMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdCommissionExpense);
 
         // If mapping does not exist, query user
         if (!loaded || (loaded && BusinessId.NullId(commissionMap.SbaAcctId)))
@@ -1928,7 +1928,7 @@ namespace GARLAVEX.SBA.POSConnect
             "CommissionExpense map not found, asking user"
           );
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.CommissionExpense);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdCommissionExpense);
 
           SimpleAccountMap mapToConfigure = null;
           // The record exists but has no account. It is edited in place and re-read after the
@@ -1941,7 +1941,7 @@ namespace GARLAVEX.SBA.POSConnect
           else
           {
             mapToConfigure = BusinessRegistry.Factory.CreateSimpleAccountMap();
-            mapToConfigure.PosAcctId = AccountMap.AcctId.CommissionExpense;
+            mapToConfigure.PosAcctId = AccountMap.AcctId.AcctIdCommissionExpense;
           }
 
           Form configureAccountForm = new ConfigureAccountForm(_iSbi, accountMap, mapToConfigure, false);
@@ -1949,7 +1949,7 @@ namespace GARLAVEX.SBA.POSConnect
             commissionMap = mapToConfigure;
         }
 
-        if (loaded || commissionMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.CommissionExpense))
+        if (loaded || commissionMap.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdCommissionExpense))
         {
           Logger.LogNotice(Logger.Logs.Trans, "BatchProcessor.ProcessCommissionData", String.Format("Batch {0}", batchId.Value), this, 
             string.Format("Calculated commission expense of {0}", total)
@@ -1968,7 +1968,7 @@ namespace GARLAVEX.SBA.POSConnect
         {
           Logger.LogError(Logger.Logs.Trans, "BatchProcessor.ProcessCommissionData", String.Format("Batch {0}", batchId.Value), this, "CommissionExpense map not found");
 
-          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.CommissionExpense);
+          AccountMap accountMap = MapUtils.GetAccountMap(AccountMap.AcctId.AcctIdCommissionExpense);
 
           MessageBox.Show(string.Format("Point of Sale Account {0} used in batch {1} is not currently mapped to a valid Small Business Accounting account.  Please map account and retry.",
               accountMap.PosAcctName.Value, batchId.Value));

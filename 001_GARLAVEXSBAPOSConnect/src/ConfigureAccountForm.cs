@@ -54,7 +54,7 @@ namespace GARLAVEX.SBA.POSConnect
 			this.posAccountText.Text = _acctMap.PosAcctName;
 			// Tax POS accounts list tax codes; every other type lists financial accounts. The
 			// loader also sets _columnWidth to the column count its rows are drawn with.
-			if (_acctMap.PosAcctType != AccountMap.AcctType.Tax)
+			if (_acctMap.PosAcctType != AccountMap.AcctType.AcctTypeTax)
 			{
 				LoadFinancialAccountCombo();
 			}

@@ -13,7 +13,7 @@ using GARLAVEX.Platform.BusinessTypes;
 using GARLAVEX.SBA;
 using Microsoft.BusinessSolutions.SmallBusinessAccounting;
 using AMS = GARLAVEX.Entities.AccountMap;
-using ATS = GARLAVEX.Entities.AccountTypeSpecificMap;
+using ATS = GARLAVEX.Entities.TypeSpecificMap;
 
 namespace GARLAVEX.SBA.POSConnect
 {
@@ -460,34 +460,34 @@ namespace GARLAVEX.SBA.POSConnect
 			acctListBox.Items.Add(new AcctListData("Point of Sale Account", "Small Business Accounting Account", (AcctListData.RowStatus) AcctListData.RowStatus.Title));
 			
 			// item accounts
-			AddItemAccount(AMS.AcctId.GrossSales);
-			AddItemAccount(AMS.AcctId.Discounts);
-			AddItemAccount(AMS.AcctId.Voids);
+			AddItemAccount(AMS.AcctId.AcctIdSales);
+			AddItemAccount(AMS.AcctId.AcctIdDiscounts);
+			AddItemAccount(AMS.AcctId.AcctIdVoids);
 			
 			// tax account
-			AddTaxAccount(AMS.AcctId.TaxCollected);
+			AddTaxAccount(AMS.AcctId.AcctIdTaxCollected);
 
 			// tender accounts
-			AddTenderAccount(AMS.AcctId.CashOverShort);
-			AddTenderAccount(AMS.AcctId.Tender);
-			AddTenderAccount(AMS.AcctId.MyTender1);
-			AddTenderAccount(AMS.AcctId.MyTender2);
+			AddTenderAccount(AMS.AcctId.AcctIdTenderOverShort);
+			AddTenderAccount(AMS.AcctId.AcctIdTenderReceived);
+			AddTenderAccount(AMS.AcctId.AcctIdMyTender1);
+			AddTenderAccount(AMS.AcctId.AcctIdMyTender2);
 			
 			// simple accounts
-			AddSimpleAccount(AMS.AcctId.Tips);
-			AddSimpleAccount(AMS.AcctId.RefNumDiscrepancy);
-			AddSimpleAccount(AMS.AcctId.Payout);
-			AddSimpleAccount(AMS.AcctId.PayrollCredit);
-			AddSimpleAccount(AMS.AcctId.MyPayment1);
+			AddSimpleAccount(AMS.AcctId.AcctIdTips);
+			AddSimpleAccount(AMS.AcctId.AcctIdRefNumDiscrepancy);
+			AddSimpleAccount(AMS.AcctId.AcctIdPayout);
+			AddSimpleAccount(AMS.AcctId.AcctIdPayrollCredit);
+			AddSimpleAccount(AMS.AcctId.AcctIdMyPayment1);
 			
 			// RMS 12 accounts
 			if (Utils.PointOfSaleTarget() == "MSRMS12")
 			{
-				AddSimpleAccount(AMS.AcctId.StockPurchases);
-				AddSimpleAccount(AMS.AcctId.StockSales);
-				AddSimpleAccount(AMS.AcctId.StockAdjustments);
-				AddSimpleAccount(AMS.AcctId.StockTransfersDifference);
-				AddSimpleAccount(AMS.AcctId.StockInventoryShrink);
+				AddSimpleAccount(AMS.AcctId.AcctIdStockPurchases);
+				AddSimpleAccount(AMS.AcctId.AcctIdStockSales);
+				AddSimpleAccount(AMS.AcctId.AcctIdStockAdjustments);
+				AddSimpleAccount(AMS.AcctId.AcctIdStockTransfersDifference);
+				AddSimpleAccount(AMS.AcctId.AcctIdStockInventoryShrink);
 			}
 
 			// select the first item if we have one...
@@ -531,7 +531,7 @@ namespace GARLAVEX.SBA.POSConnect
 						// see if the template account we want to use exists and is not in use...
 						IFinancialAccount finAcct = GetSbaAccountByName(accountMap.DefaultAcctName);
 						// if there is no template account and this is the discounts account we have to create one on the fly...
-						if (finAcct == null && accountMap.PosAcctId == AMS.AcctId.Discounts)
+						if (finAcct == null && accountMap.PosAcctId == AMS.AcctId.AcctIdDiscounts)
 							finAcct = CreateSbaAccount(accountMap, FinancialAccountType.Income);
 
 						if (finAcct != null && MapUtils.IsSBAAccountUseable(finAcct))
@@ -676,13 +676,13 @@ namespace GARLAVEX.SBA.POSConnect
 						// if there is no template account and this is one of the rms12 stock accounts we have to create it on the fly...
 						if (finAcct == null)
 						{
-							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.StockPurchases)
+							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.AcctIdStockPurchases)
 								finAcct = CreateSbaAccount(accountMap, FinancialAccountType.CostOfGoodsSold);
-							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.StockSales)
+							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.AcctIdStockSales)
 								finAcct = CreateSbaAccount(accountMap, FinancialAccountType.Income);
-							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.StockTransfersDifference)
+							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.AcctIdStockTransfersDifference)
 								finAcct = CreateSbaAccount(accountMap, FinancialAccountType.CostOfGoodsSold);
-							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.StockInventoryShrink)
+							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.AcctIdStockInventoryShrink)
 								finAcct = CreateSbaAccount(accountMap, FinancialAccountType.Bank);
 						}
 
@@ -743,13 +743,13 @@ namespace GARLAVEX.SBA.POSConnect
 				// glyph.
 				switch (listData.Map.PosAcctType)
 				{
-					case AMS.AcctType.Tender:
+					case AMS.AcctType.AcctTypeTender:
 						ExpandTenderItem(listData, index);
 						break;
-					case AMS.AcctType.Department:
+					case AMS.AcctType.AcctTypeItem:
 						ExpandItemItem(listData, index);
 						break;
-					case AMS.AcctType.Tax:
+					case AMS.AcctType.AcctTypeTax:
 						ExpandTaxItem(listData, index);
 						break;
 				}
@@ -977,7 +977,7 @@ namespace GARLAVEX.SBA.POSConnect
 			for (int displayNumber = Convert.ToInt32(map.DefaultAcctCode.Value) + 1000, i = Convert.ToInt32(map.DefaultAcctCode.Value); i < displayNumber; i++)
 			{
 				finAccount.DisplayNumber = i.ToString();
-				if (map.PosAcctId == AMS.AcctId.StockTransfersDifference)
+				if (map.PosAcctId == AMS.AcctId.AcctIdStockTransfersDifference)
 					finAccount.ParentFinancialAccount = GetSbaAccountByName("Payroll Liabilities");
 				if (SaveNewSbaAccount(finAccount) == true)
 					return(finAccount);

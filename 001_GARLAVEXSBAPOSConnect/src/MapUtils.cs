@@ -171,7 +171,7 @@ namespace GARLAVEX.SBA.POSConnect
 		internal static AccountMap GetAccountMap(AccountMap.AcctId acctId)
 		{
 			AccountMap retVal = BusinessRegistry.Factory.CreateAccountMap();
-			retVal.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)acctId);
+			retVal.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)acctId);
 			return retVal;
 		}
 
@@ -241,16 +241,16 @@ namespace GARLAVEX.SBA.POSConnect
 				// these four gets no map.
 				switch (one.PosAcctType)
 				{
-					case AccountMap.AcctType.Item:
+					case AccountMap.AcctType.AcctTypeItem:
 						CreateItemAccountMap(new BusinessId((int)one.PosAcctId), null, null);
 						break;
-					case AccountMap.AcctType.Tender:
+					case AccountMap.AcctType.AcctTypeTender:
 						CreateTenderAccountMap(new BusinessId((int)one.PosAcctId), null);
 						break;
-					case AccountMap.AcctType.Tax:
+					case AccountMap.AcctType.AcctTypeTax:
 						CreateTaxAccountMap(new BusinessId((int)one.PosAcctId), null);
 						break;
-					case AccountMap.AcctType.Other:
+					case AccountMap.AcctType.AcctTypeSimple:
 						CreateSimpleAccountMap(new BusinessId((int)one.PosAcctId));
 						break;
 				}
@@ -268,12 +268,12 @@ namespace GARLAVEX.SBA.POSConnect
 			// LoadByExternalId returns false on a miss, and the object is then replaced with a
 			// fresh one before the fields are set. A failed load therefore never leaves stale
 			// fields in the row that gets saved.
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.COGS))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCOGS))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.COGS;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdCOGS;
 				dbmap.PosAcctName = new BusinessString("COGS");
-				dbmap.PosAcctType = AccountMap.AcctType.Item;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeItem;
 				dbmap.Level = 0;
 				// DefaultAcctCode and DefaultAcctName give the suggested ledger account for this
 				// point-of-sale account. The user's actual choice is stored in the separate map
@@ -282,23 +282,23 @@ namespace GARLAVEX.SBA.POSConnect
 				dbmap.DefaultAcctName = new BusinessString("Purchases");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Inventory))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdInventory))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.Inventory;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdInventory;
 				dbmap.PosAcctName = new BusinessString("Inventory");
-				dbmap.PosAcctType = AccountMap.AcctType.Item;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeItem;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("1251");
 				dbmap.DefaultAcctName = new BusinessString("Inventory - POS");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.TaxCollected))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTaxCollected))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.TaxCollected;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdTaxCollected;
 				dbmap.PosAcctName = new BusinessString("Tax Collected");
-				dbmap.PosAcctType = AccountMap.AcctType.Tax;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeTax;
 				dbmap.Level = 0;
 				// Tax Collected has no suggested ledger account, so its default code and name are
 				// left empty.
@@ -306,112 +306,112 @@ namespace GARLAVEX.SBA.POSConnect
 				dbmap.DefaultAcctName = new BusinessString("");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.TenderEscrow))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTenderPaidOut))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.TenderEscrow;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdTenderPaidOut;
 				dbmap.PosAcctName = new BusinessString("Tender Paid Out");
-				dbmap.PosAcctType = AccountMap.AcctType.Tender;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeTender;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("8190");
 				dbmap.DefaultAcctName = new BusinessString("Miscellaneous Expense");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Sales))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdSales))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.Sales;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdSales;
 				dbmap.PosAcctName = new BusinessString("Sales");
-				dbmap.PosAcctType = AccountMap.AcctType.Item;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeItem;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("4020");
 				dbmap.DefaultAcctName = new BusinessString("Sales");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.TenderCollected))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTenderReceived))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.TenderCollected;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdTenderReceived;
 				dbmap.PosAcctName = new BusinessString("Tender Received");
-				dbmap.PosAcctType = AccountMap.AcctType.Tender;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeTender;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("1005");
 				dbmap.DefaultAcctName = new BusinessString("Undeposited Funds");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CashOverShort))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTenderOverShort))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.CashOverShort;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdTenderOverShort;
 				dbmap.PosAcctName = new BusinessString("Tender Over/Short");
-				dbmap.PosAcctType = AccountMap.AcctType.Tender;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeTender;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("4030");
 				dbmap.DefaultAcctName = new BusinessString("Cash Over/Short");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CashRounding))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTenderRoundingError))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.CashRounding;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdTenderRoundingError;
 				dbmap.PosAcctName = new BusinessString("Tender Rounding");
-				dbmap.PosAcctType = AccountMap.AcctType.Tender;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeTender;
 				dbmap.Level = 0;
 				// Rounding shares the Over/Short default account, 4030.
 				dbmap.DefaultAcctCode = new BusinessString("4030");
 				dbmap.DefaultAcctName = new BusinessString("Cash Over/Short");
 				dbmap.Save();
 			}
-            if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.DebitSurcharge))
+            if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdSurchargeDebit))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.DebitSurcharge;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdSurchargeDebit;
 				dbmap.PosAcctName = new BusinessString("Debit Surcharge");
-				dbmap.PosAcctType = AccountMap.AcctType.Other;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("8050");
 				dbmap.DefaultAcctName = new BusinessString("Miscellaneous Income");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CashBackFee))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdSurchargeCashBack))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.CashBackFee;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdSurchargeCashBack;
 				dbmap.PosAcctName = new BusinessString("Cash Back Surcharge");
-				dbmap.PosAcctType = AccountMap.AcctType.Other;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("8050");
 				dbmap.DefaultAcctName = new BusinessString("Miscellaneous Income");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Shipping))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdShipping))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.Shipping;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdShipping;
 				dbmap.PosAcctName = new BusinessString("Shipping Costs");
-				dbmap.PosAcctType = AccountMap.AcctType.Other;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("5015");
 				dbmap.DefaultAcctName = new BusinessString("Purchases");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.SalesTax))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdSalesTaxPaid))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.SalesTax;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdSalesTaxPaid;
 				dbmap.PosAcctName = new BusinessString("Sales Tax Paid");
-				dbmap.PosAcctType = AccountMap.AcctType.Other;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("5015");
 				dbmap.DefaultAcctName = new BusinessString("Purchases");
 				dbmap.Save();
 			}
-			if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.ShippingIncome))
+			if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdShippingIncome))
 			{
 				dbmap = BusinessRegistry.Factory.CreateAccountMap();
-				dbmap.PosAcctId = AccountMap.AcctId.ShippingIncome;
+				dbmap.PosAcctId = AccountMap.AcctId.AcctIdShippingIncome;
 				dbmap.PosAcctName = new BusinessString("Shipping Income");
-				dbmap.PosAcctType = AccountMap.AcctType.Other;
+				dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 				dbmap.Level = 0;
 				dbmap.DefaultAcctCode = new BusinessString("4020");
 				dbmap.DefaultAcctName = new BusinessString("Sales");
@@ -423,56 +423,56 @@ namespace GARLAVEX.SBA.POSConnect
             // definition and its map exist together.
             if (Utils.PointOfSaleTarget() == "MSRMS12")
 			{
-				if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AccountReceivable))
+				if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCustomerAccount))
 				{
 					dbmap = BusinessRegistry.Factory.CreateAccountMap();
-					dbmap.PosAcctId = AccountMap.AcctId.AccountReceivable;
+					dbmap.PosAcctId = AccountMap.AcctId.AcctIdCustomerAccount;
 					dbmap.PosAcctName = new BusinessString("Customer Accounts");
-					dbmap.PosAcctType = AccountMap.AcctType.Other;
+					dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 					dbmap.Level = 0;
 					dbmap.DefaultAcctCode = new BusinessString("1260");
 					dbmap.DefaultAcctName = new BusinessString("Customer Accounts - POS");
 					dbmap.Save();
 				}
-				if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Deposit))
+				if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCustomerDeposit))
 				{
 					dbmap = BusinessRegistry.Factory.CreateAccountMap();
-					dbmap.PosAcctId = AccountMap.AcctId.Deposit;
+					dbmap.PosAcctId = AccountMap.AcctId.AcctIdCustomerDeposit;
 					dbmap.PosAcctName = new BusinessString("Customer Deposits");
-					dbmap.PosAcctType = AccountMap.AcctType.Other;
+					dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 					dbmap.Level = 0;
 					dbmap.DefaultAcctCode = new BusinessString("2320");
 					dbmap.DefaultAcctName = new BusinessString("Customer Deposits");
 					dbmap.Save();
 				}
-				if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Layaway))
+				if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdLayaway))
 				{
 					dbmap = BusinessRegistry.Factory.CreateAccountMap();
-					dbmap.PosAcctId = AccountMap.AcctId.Layaway;
+					dbmap.PosAcctId = AccountMap.AcctId.AcctIdLayaway;
 					dbmap.PosAcctName = new BusinessString("Layaway");
-					dbmap.PosAcctType = AccountMap.AcctType.Other;
+					dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 					dbmap.Level = 0;
 					dbmap.DefaultAcctCode = new BusinessString("2340");
 					dbmap.DefaultAcctName = new BusinessString("Layaways");
 					dbmap.Save();
 				}
-				if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CommissionLiability))
+				if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCommissionAccount))
 				{
 					dbmap = BusinessRegistry.Factory.CreateAccountMap();
-					dbmap.PosAcctId = AccountMap.AcctId.CommissionLiability;
+					dbmap.PosAcctId = AccountMap.AcctId.AcctIdCommissionAccount;
 					dbmap.PosAcctName = new BusinessString("Commission Liability Account");
-					dbmap.PosAcctType = AccountMap.AcctType.Other;
+					dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 					dbmap.Level = 0;
 					dbmap.DefaultAcctCode = new BusinessString("2260");
 					dbmap.DefaultAcctName = new BusinessString("Commissions");
 					dbmap.Save();
 				}
-				if (!dbmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CommissionExpense))
+				if (!dbmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCommissionExpense))
 				{
 					dbmap = BusinessRegistry.Factory.CreateAccountMap();
-					dbmap.PosAcctId = AccountMap.AcctId.CommissionExpense;
+					dbmap.PosAcctId = AccountMap.AcctId.AcctIdCommissionExpense;
 					dbmap.PosAcctName = new BusinessString("Commission Expense");
-					dbmap.PosAcctType = AccountMap.AcctType.Other;
+					dbmap.PosAcctType = AccountMap.AcctType.AcctTypeSimple;
 					dbmap.Level = 0;
 					dbmap.DefaultAcctCode = new BusinessString("7115");
 					dbmap.DefaultAcctName = new BusinessString("P/R Expenses - Commissions");
@@ -484,124 +484,124 @@ namespace GARLAVEX.SBA.POSConnect
 			// tender filter, that the lookup fallbacks end at. Each map kind must match the
 			// definition's PosAcctType so it agrees with what ResetAllAccountMaps rebuilds.
 			ItemAccountMap itemap = BusinessRegistry.Factory.CreateItemAccountMap();
-			if (!itemap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.COGS))
+			if (!itemap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCOGS))
 			{
 				itemap = BusinessRegistry.Factory.CreateItemAccountMap();
-				itemap.PosAcctId = AccountMap.AcctId.COGS;
+				itemap.PosAcctId = AccountMap.AcctId.AcctIdCOGS;
 				// Only PosAcctId is set here, unlike in CreateItemAccountMap, so SbaAcctId keeps
 				// whatever the factory sets by default.
 				itemap.Save();
 			}
-			if (!itemap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Inventory))
+			if (!itemap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdInventory))
 			{
 				itemap = BusinessRegistry.Factory.CreateItemAccountMap();
-				itemap.PosAcctId = AccountMap.AcctId.Inventory;
+				itemap.PosAcctId = AccountMap.AcctId.AcctIdInventory;
 				itemap.Save();
 			}
-			if (!itemap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Sales))
+			if (!itemap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdSales))
 			{
 				itemap = BusinessRegistry.Factory.CreateItemAccountMap();
-				itemap.PosAcctId = AccountMap.AcctId.Sales;
+				itemap.PosAcctId = AccountMap.AcctId.AcctIdSales;
 				itemap.Save();
 			}
 
 			TenderAccountMap tenmap = BusinessRegistry.Factory.CreateTenderAccountMap();
-			if (!tenmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.TenderEscrow))
+			if (!tenmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTenderPaidOut))
 			{
 				tenmap = BusinessRegistry.Factory.CreateTenderAccountMap();
-				tenmap.PosAcctId = AccountMap.AcctId.TenderEscrow;
+				tenmap.PosAcctId = AccountMap.AcctId.AcctIdTenderPaidOut;
 				tenmap.Save();
 			}
-			if (!tenmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.TenderCollected))
+			if (!tenmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTenderReceived))
 			{
 				tenmap = BusinessRegistry.Factory.CreateTenderAccountMap();
-				tenmap.PosAcctId = AccountMap.AcctId.TenderCollected;
+				tenmap.PosAcctId = AccountMap.AcctId.AcctIdTenderReceived;
 				tenmap.Save();
 			}
-			if (!tenmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CashOverShort))
+			if (!tenmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTenderOverShort))
 			{
 				tenmap = BusinessRegistry.Factory.CreateTenderAccountMap();
-				tenmap.PosAcctId = AccountMap.AcctId.CashOverShort;
+				tenmap.PosAcctId = AccountMap.AcctId.AcctIdTenderOverShort;
 				tenmap.Save();
 			}
-			if (!tenmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CashRounding))
+			if (!tenmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTenderRoundingError))
 			{
 				tenmap = BusinessRegistry.Factory.CreateTenderAccountMap();
-				tenmap.PosAcctId = AccountMap.AcctId.CashRounding;
+				tenmap.PosAcctId = AccountMap.AcctId.AcctIdTenderRoundingError;
 				tenmap.Save();
 			}
 
 			TaxAccountMap taxmap = BusinessRegistry.Factory.CreateTaxAccountMap();
-			if (!taxmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.TaxCollected))
+			if (!taxmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdTaxCollected))
 			{
 				taxmap = BusinessRegistry.Factory.CreateTaxAccountMap();
-				taxmap.PosAcctId = AccountMap.AcctId.TaxCollected;
+				taxmap.PosAcctId = AccountMap.AcctId.AcctIdTaxCollected;
 				taxmap.Save();
 			}
 
             SimpleAccountMap simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-            if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.DebitSurcharge))
+            if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdSurchargeDebit))
             {
                 simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-                simmap.PosAcctId = AccountMap.AcctId.DebitSurcharge;
+                simmap.PosAcctId = AccountMap.AcctId.AcctIdSurchargeDebit;
                 simmap.Save();
             }
-            if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CashBackFee))
+            if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdSurchargeCashBack))
             {
                 simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-                simmap.PosAcctId = AccountMap.AcctId.CashBackFee;
+                simmap.PosAcctId = AccountMap.AcctId.AcctIdSurchargeCashBack;
                 simmap.Save();
             }
-            if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Shipping))
+            if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdShipping))
             {
                 simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-                simmap.PosAcctId = AccountMap.AcctId.Shipping;
+                simmap.PosAcctId = AccountMap.AcctId.AcctIdShipping;
                 simmap.Save();
             }
-            if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.SalesTax))
+            if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdSalesTaxPaid))
             {
                 simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-                simmap.PosAcctId = AccountMap.AcctId.SalesTax;
+                simmap.PosAcctId = AccountMap.AcctId.AcctIdSalesTaxPaid;
                 simmap.Save();
             }
-            if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.ShippingIncome))
+            if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdShippingIncome))
             {
                 simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-                simmap.PosAcctId = AccountMap.AcctId.ShippingIncome;
+                simmap.PosAcctId = AccountMap.AcctId.AcctIdShippingIncome;
                 simmap.Save();
             }
             // This list must match the conditional definitions above. Otherwise one of these
             // accounts would end up with a definition but no map, or a map but no definition.
             if (Utils.PointOfSaleTarget() == "MSRMS12")
             {
-                if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Layaway))
+                if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdLayaway))
 				{
 					simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-					simmap.PosAcctId = AccountMap.AcctId.Layaway;
+					simmap.PosAcctId = AccountMap.AcctId.AcctIdLayaway;
 					simmap.Save();
 				}
-				if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.Deposit))
+				if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCustomerDeposit))
 				{
 					simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-					simmap.PosAcctId = AccountMap.AcctId.Deposit;
+					simmap.PosAcctId = AccountMap.AcctId.AcctIdCustomerDeposit;
 					simmap.Save();
 				}
-				if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AccountReceivable))
+				if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCustomerAccount))
 				{
 					simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-					simmap.PosAcctId = AccountMap.AcctId.AccountReceivable;
+					simmap.PosAcctId = AccountMap.AcctId.AcctIdCustomerAccount;
 					simmap.Save();
 				}
-				if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CommissionLiability))
+				if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCommissionAccount))
 				{
 					simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-					simmap.PosAcctId = AccountMap.AcctId.CommissionLiability;
+					simmap.PosAcctId = AccountMap.AcctId.AcctIdCommissionAccount;
 					simmap.Save();
 				}
-				if (!simmap.LoadByExternalId(AccountMap.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.CommissionExpense))
+				if (!simmap.LoadByExternalId(GARLAVEX.Entities.Properties.PosAcctId.ToString(), (int)AccountMap.AcctId.AcctIdCommissionExpense))
 				{
 					simmap = BusinessRegistry.Factory.CreateSimpleAccountMap();
-					simmap.PosAcctId = AccountMap.AcctId.CommissionExpense;
+					simmap.PosAcctId = AccountMap.AcctId.AcctIdCommissionExpense;
 					simmap.Save();
 				}
 			}

@@ -284,7 +284,7 @@ namespace GARLAVEX.SBA.POSConnect
 
             if (showAll)
             {
-                dsBatch = BusinessRegistry.Factory.CreatePurchaseOrder().Search(returnProperties[4], (int)VSF.BusinessTypes.PurchaseOrderStatus.BackOrder, returnProperties, returnProperties[5]);
+                dsBatch = BusinessRegistry.Factory.CreatePurchaseOrder().Search(returnProperties[4], (int)GARLAVEX.Entities.PurchaseOrder.Status.Partial, returnProperties, returnProperties[5]);
             }
             else
             {
@@ -309,7 +309,7 @@ namespace GARLAVEX.SBA.POSConnect
                 {
                     // Only rows with a null type or the Order type are listed; any other type is
                     // skipped.
-                    if ((r[7] is System.DBNull) || (Convert.ToInt32(r[7]) == (int)VSF.BusinessTypes.PurchaseOrderType.Order))
+                    if ((r[7] is System.DBNull) || (Convert.ToInt32(r[7]) == (int)GARLAVEX.Entities.PurchaseOrderType.Order))
                     {
                         // Unless every order is shown, only orders whose Processed value is null
                         // or 0 are listed.

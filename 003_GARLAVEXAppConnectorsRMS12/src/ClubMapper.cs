@@ -1,7 +1,6 @@
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.DB;
 using GARLAVEX.Entities;
-using GARLAVEX.Entities.Validation;
 
 namespace GARLAVEX.AppConnectors.RMS12
 {

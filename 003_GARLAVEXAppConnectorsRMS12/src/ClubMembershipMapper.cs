@@ -4,7 +4,6 @@ using System.Collections;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.DB;
 using GARLAVEX.Entities;
-using GARLAVEX.Entities.Validation;
 
 namespace GARLAVEX.AppConnectors.RMS12
 {

@@ -7,7 +7,6 @@ using System.Collections;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.DB;
 using GARLAVEX.Entities;
-using GARLAVEX.Entities.Validation;
 using GARLAVEX.Platform.BusinessTypes;
 using GARLAVEX.Admin.BusinessTypes;
 

@@ -47,7 +47,7 @@ namespace GARLAVEX.AppConnectors.RMS12
                 {
                     // ChannelFilter is a flag set, so a rule for several channels passes as long
                     // as POS is among them.
-                    if ((dr.ChannelFilter & BusinessChannel.POS ) == BusinessChannel.POS )
+                    if ((dr.ChannelFilter & ChannelType.POS ) == ChannelType.POS )
                     {
                         ents.Add(dr);
                     }

@@ -230,20 +230,20 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 		public void PriceLevelMap(ref PriceLevel levelProp, ref short levelField) {
 			if (IsLoad) {
                 // Reset first so an unknown field value leaves the property at 0 instead of a
-                // stale level; on save, an unknown level likewise becomes 0, the LevelA code.
+                // stale level; on save, an unknown level likewise becomes 0, the Base code.
                 levelProp = (PriceLevel)0;
 				switch (levelField) {
 					case 0:
-                        levelProp = PriceLevel.LevelA;
+                        levelProp = PriceLevel.Base;
 						break;
 					case 1:
-						levelProp = PriceLevel.LevelB;
+						levelProp = PriceLevel.Level1;
 						break;
 					case 2:
-						levelProp = PriceLevel.LevelC;
+						levelProp = PriceLevel.Level2;
 						break;
 					case 3:
-						levelProp = PriceLevel.LevelD;
+						levelProp = PriceLevel.Level3;
 						break;
 					default:
 						break;
@@ -251,16 +251,16 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 			} else {
 				levelField = 0;
 				switch (levelProp) {
-                    case PriceLevel.LevelA:
+                    case PriceLevel.Base:
 						levelField = 0;
 						break;
-                    case PriceLevel.LevelB:
+                    case PriceLevel.Level1:
 						levelField = 1;
 						break;
-                    case PriceLevel.LevelC:
+                    case PriceLevel.Level2:
 						levelField = 2;
 						break;
-                    case PriceLevel.LevelD:
+                    case PriceLevel.Level3:
 						levelField = 3;
 						break;
 					default:
@@ -271,8 +271,8 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 
 
 		/// <summary>
-		/// The database keeps only a closed flag. On load, a closed order marked Confirmed is split
-		/// by whether a transaction recalls this work order: Archived if one exists, NotProcessed
+		/// The database keeps only a closed flag. On load, a closed order marked Open is split
+		/// by whether a transaction recalls this work order: Closed if one exists, NotProcessed
 		/// if none does.
 		/// </summary>
 		public void OrderStatusMap(int idWorkOrder,
@@ -282,7 +282,7 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 								   ref bool closedField) {
 
 			if (IsLoad) {
-				if (closedField && orderStatus == OrderStatus.Confirmed) {
+				if (closedField && orderStatus == OrderStatus.Open) {
 					// If the order is closed and status is paid but there isn't a Paid tender line for the 
 					// given work order, then this is a new POS work order not yet picked up/shipped/delivered.
 					const string transactionTable = "Transaction";
@@ -293,16 +293,16 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 					using (DBRowCountQuery query = new DBRowCountQuery()) {
 						int rows = query.GetRowCount(transactionTable, transactionsQuery);
 						if (rows > 0) {
-							orderStatus = OrderStatus.Archived;
+							orderStatus = OrderStatus.Closed;
 						} else {
 							orderStatus = OrderStatus.NotProcessed;
 						}
 					}
 				}
 			} else {
-                // Only Confirmed saves as open; every other status, including NotProcessed, saves
+                // Only Open saves as open; every other status, including NotProcessed, saves
                 // as closed.
-                if (orderStatus == OrderStatus.Confirmed) {
+                if (orderStatus == OrderStatus.Open) {
                     closedField = false;
                 }
                 else {
@@ -313,7 +313,7 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 
 
 		/// <summary>
-		/// Type 2 is the only order type handled. SalesOrder and WebOrder both save as 2 and always
+		/// Type 2 is the only order type handled. SalesOrder and WorkOrder both save as 2 and always
 		/// load back as SalesOrder; any other value is logged and then thrown.
 		/// </summary>
 		public void OrderTypeMap(ref OrderType orderType, ref int typeField) {
@@ -330,7 +330,7 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 			} else {
 				switch (orderType) {
 					case OrderType.SalesOrder:
-					case OrderType.WebOrder:
+					case OrderType.WorkOrder:
 						typeField = 2;
 						break;
 					default:

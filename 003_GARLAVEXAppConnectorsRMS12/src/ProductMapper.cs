@@ -30,14 +30,14 @@ namespace GARLAVEX.AppConnectors.RMS12
 		public DataSet QueryProductByLookupCode(string lookupCode, string[] properties)
 		{
 			// The lookup code is used both as the filter value and as the sort column name.
-			return this.GetDataSet(properties, Properties.itemLookupCode.ToString(), lookupCode, Properties.itemLookupCode.ToString());
+			return this.GetDataSet(properties, Properties.LookupCode.ToString(), lookupCode, Properties.LookupCode.ToString());
 		}
 	
 		public GARLAVEX.Platform.Entity QueryProductByLookupCode(string lookupCode)
 		{
 			GARLAVEX.Platform.Entity entity = null;
 			// The "as" cast yields null instead of throwing when the row is not an Entity.
-			ArrayList list = this.Search(Properties.itemLookupCode.ToString(), lookupCode);
+			ArrayList list = this.Search(Properties.LookupCode.ToString(), lookupCode);
 			if ( list.Count > 0 )
 				entity = list[0] as GARLAVEX.Platform.Entity;
 			return entity;

@@ -71,7 +71,7 @@ namespace GARLAVEX.AppConnectors.RMS12 {
             string sql =
                 string.Format("select Id from [Order] a join [garlavex_SalesOrder] b on a.ID = b.RMSId " +
                               "Where a.Type = {0} And a.Closed = 0 and b.SalesChannel <> '{1}' and b.PaymentStatus = {2}",
-                              (int) OrderType.WebOrder, (int) SalesChannel.WebStore, (int) PaymentStatus.Paid);
+                              (int) OrderType.WorkOrder, (int) SalesChannel.WebStore, (int) PaymentStatus.Approved);
 
             Recordset rs = (Recordset) session.Database.OpenRecordset(sql, true);
             while (!rs.EOF) {
@@ -138,10 +138,10 @@ namespace GARLAVEX.AppConnectors.RMS12 {
             ArrayList results = new ArrayList();
             if (orders != null) {
                 foreach (SalesOrder order in orders) {
-                    // NotProcessed and Archived orders are left out, so only orders still in
+                    // NotProcessed and Closed orders are left out, so only orders still in
                     // progress reach the caller.
                     if (order != null
-                        && order.Status != OrderStatus.Archived && order.Status != OrderStatus.NotProcessed)
+                        && order.Status != OrderStatus.Closed && order.Status != OrderStatus.NotProcessed)
                         results.Add(order);
                 }
             }

@@ -5,7 +5,6 @@ using System.Data;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.DB;
 using GARLAVEX.Entities;
-using GARLAVEX.Entities.Validation;
 using GARLAVEX.Platform.BusinessTypes;
 using GARLAVEX.Admin.BusinessTypes;
 

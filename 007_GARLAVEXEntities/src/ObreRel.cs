@@ -12,7 +12,7 @@ namespace GARLAVEX.Entities
     /// </summary>
     public enum Properties
     {
-        Id, GarlavexId, Updated, Name, FirstName, LastName, EMail, LookupCode, Base, Quantity, Description, PosAcctId }
+        Id, GarlavexId, Updated, Name, FirstName, LastName, EMail, LookupCode, Base, Quantity, Description, PosAcctId, BatchId, TransactionIdPerStore }
     public enum ReasonCodeType
     {
         /// <summary>
@@ -39,10 +39,13 @@ namespace GARLAVEX.Entities
         /// The values are explicit and not contiguous, so a new status needs its own unused number.
         /// Renumbering would change what existing stored numbers mean.
         /// </summary>
-        Open=2, Closed=5, Canceled=6}
+        Open=2, Closed=5, Canceled=6, NotProcessed=7}
     public enum OrderType
     {
         SalesOrder, PurchaseOrder, WorkOrder, Other}
+    public enum PurchaseOrderType
+    {
+        Order}
     public enum OrderChannel
     {
         /// <summary>

@@ -18,7 +18,8 @@ namespace GARLAVEX.Entities
 			Cash,
 			Check,
 			Credit,
-			Account
+			Account,
+			NonTender
 		}
 
 		private BusinessString	_name;

@@ -151,12 +151,12 @@ namespace GARLAVEX.Processes
 						if( ordertemplate != null )
 						{
 							ClubMembership.ShippingPreference shippingPreference = clubMembership.ShipPreference;
-							// Any preference other than Club ships to the member.
-							bool shipToMember = shippingPreference == ClubMembership.ShippingPreference.Club ? false : true;
+							// Any preference other than Pickup ships to the member.
+							bool shipToMember = shippingPreference == ClubMembership.ShippingPreference.Pickup ? false : true;
 							// Missing ship service or ship-to ids are passed as 0.
 							int iShipService = clubMembership.ShipServiceId == null ? 0 : clubMembership.ShipServiceId.Value;
 							int iShipTo = clubMembership.ShipToId == null ? 0 : clubMembership.ShipToId.Value;
-							order = orderGroup.CreateSalesOrder( ordertemplate, clubMembership.Member, club.PriceLevel, SalesChannel.Club,
+							order = orderGroup.CreateSalesOrder( ordertemplate, (Customer) clubMembership.Member, club.PriceLevel, SalesChannel.Club,
 								shipToMember, iShipService, iShipTo );
 						}
 

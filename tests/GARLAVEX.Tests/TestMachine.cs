@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using GARLAVEX.Platform;
 
+// The tests share one machine's settings (registry, folder, GlobalRegistry), so they run in turn.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace GARLAVEX.Tests
 {
 	/// <summary>
