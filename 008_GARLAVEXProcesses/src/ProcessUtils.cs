@@ -1,7 +1,6 @@
 using System;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Platform.Exceptions;
 using GARLAVEX.Platform.DB;
 using GARLAVEX.Platform.Framework;
 

@@ -5,6 +5,8 @@ namespace GARLAVEX.Processes.CentralWebService {
     using System.Web.Services.Protocols;
     using System;
     using System.Xml.Serialization;
+    // The proxy of the other shape (EFind order ids, Guid site key); ScCentral.cs holds the one the processes call.
+#if CENTRAL_EFIND_PROXY
     using GARLAVEX.Base;
     
     
@@ -145,6 +147,7 @@ namespace GARLAVEX.Processes.CentralWebService {
             }
         }
     }
+#endif
     
     /// <remarks/>
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://central.example/CentralV6")]
