@@ -14,6 +14,15 @@ dotnet build GARLAVEX.sln -nologo -v q || { echo "0 passed, 1 failed"; echo "bui
 export MONO_REGISTRY_PATH="$run/registry" GARLAVEX_TEST_ROOT="$run" MONO_IOMAP=all
 export MONO_EVENTLOG_TYPE="local:$run/eventlog"
 
+# The SQL Server stand-in (stubs/SqlServer) on this machine, one SQLite file per database.
+export GARLAVEX_SQL_SERVER="127.0.0.1,14330" GARLAVEX_SQL_USER=sa
+export GARLAVEX_SQL_PASSWORD="test-$(date +%s%N | tail -c 9)"
+dotnet stubs/SqlServer/bin/SqlServerStandIn.dll --port 14330 --data "$run/data" \
+  --user "$GARLAVEX_SQL_USER" --password "$GARLAVEX_SQL_PASSWORD" > "$run/sqlserver.log" 2>&1 &
+sql_pid=$!
+trap 'kill $sql_pid 2>/dev/null' EXIT
+for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null && break; sleep 0.2; done
+
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 mono "$runner" tests/GARLAVEX.Tests/bin/GARLAVEX.Tests.dll -noshadow -nologo -xml "$run/results.xml" | tee "$run/xunit.log"
 rc=${PIPESTATUS[0]}

@@ -1,6 +1,5 @@
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.DB;
-using GARLAVEX.Platform.Queries;
 using GARLAVEX.Entities;
 using GARLAVEX.Platform.BusinessTypes;
 

@@ -8,7 +8,6 @@ using GARLAVEX.Platform;
 using GARLAVEX.Platform.DB;
 using GARLAVEX.Entities;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Admin.BusinessTypes;
 
 namespace GARLAVEX.AppConnectors.RMS12
 {
@@ -51,10 +50,10 @@ namespace GARLAVEX.AppConnectors.RMS12
             DBEntityMapCriteria dbemc;
             string query;
 
-            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.External, out dbemc, out query);
+            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.ExternalOuterJoin, out dbemc, out query);
 
             AppendTransactionQuery("SupplierID", idSupplier, ref query);
-            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.External, ref query);
+            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.ExternalOuterJoin, ref query);
 
             return PerformQuery(query, properties);
         }
@@ -88,10 +87,10 @@ namespace GARLAVEX.AppConnectors.RMS12
             DBEntityMapCriteria dbemc;
             string query;
 
-            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.External, out dbemc, out query);
+            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.ExternalOuterJoin, out dbemc, out query);
 
             AppendTransactionQuery("DepartmentID", idDepartment, ref query);
-            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.External, ref query);
+            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.ExternalOuterJoin, ref query);
 
             return PerformQuery(query, properties);
         }
@@ -101,10 +100,10 @@ namespace GARLAVEX.AppConnectors.RMS12
             DBEntityMapCriteria dbemc;
             string query;
 
-            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.External, out dbemc, out query);
+            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.ExternalOuterJoin, out dbemc, out query);
 
             AppendTransactionQuery("CategoryID", idCategory, ref query);
-            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.External, ref query);
+            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.ExternalOuterJoin, ref query);
 
             return PerformQuery(query, properties);
         }
@@ -114,10 +113,10 @@ namespace GARLAVEX.AppConnectors.RMS12
             DBEntityMapCriteria dbemc;
             string query;
 
-            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.External, out dbemc, out query);
+            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.ExternalOuterJoin, out dbemc, out query);
 
             AppendItemQuery(idItem, ref query);
-            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.External, ref query);
+            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.ExternalOuterJoin, ref query);
 
             return PerformQuery(query, properties);
         }
@@ -131,10 +130,10 @@ namespace GARLAVEX.AppConnectors.RMS12
             DBEntityMapCriteria dbemc;
             string query;
 
-            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.Join, out dbemc, out query);
+            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.InternalOuterJoin, out dbemc, out query);
 
             AppendSubscriberGroupQuery(idSubscriberGroup, ref query);
-            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.Join, ref query);
+            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.InternalOuterJoin, ref query);
 
             return PerformQuery(query, properties);
         }
@@ -144,10 +143,10 @@ namespace GARLAVEX.AppConnectors.RMS12
             DBEntityMapCriteria dbemc;
             string query;
 
-            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.Join, out dbemc, out query);
+            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.InternalOuterJoin, out dbemc, out query);
 
             AppendEventQuery(idEvent, ref query);
-            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.Join, ref query);
+            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.InternalOuterJoin, ref query);
 
             return PerformQuery(query, properties);
         }
@@ -157,10 +156,10 @@ namespace GARLAVEX.AppConnectors.RMS12
             DBEntityMapCriteria dbemc;
             string query;
 
-            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.Join, out dbemc, out query);
+            InitQueryHeader(properties, DBEntityMapCriteria.QueryType.InternalOuterJoin, out dbemc, out query);
 
             AppendClubQuery(idClub, ref query);
-            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.Join, ref query);
+            AppendJoinSuffix(dbemc, DBEntityMapCriteria.QueryType.InternalOuterJoin, ref query);
 
             return PerformQuery(query, properties);
         }
@@ -283,11 +282,11 @@ namespace GARLAVEX.AppConnectors.RMS12
             string connector = null;
             switch (qt)
             {
-                case DBEntityMapCriteria.QueryType.Base:
+                case DBEntityMapCriteria.QueryType.InnerJoin:
                     connector = " WHERE ";
                     break;
 
-                case DBEntityMapCriteria.QueryType.Join:
+                case DBEntityMapCriteria.QueryType.InternalOuterJoin:
                     {
                         string externalTableAlias = emc.GetInternalTableAlias(this.TablesToMap, true);
                         string baseTableAlias = emc.GetInternalTableAlias(this.TablesToMap);
@@ -301,7 +300,7 @@ namespace GARLAVEX.AppConnectors.RMS12
                     break;
 
                 // for supported queries
-                case DBEntityMapCriteria.QueryType.External:
+                case DBEntityMapCriteria.QueryType.ExternalOuterJoin:
                     {
                         string externalTableAlias = emc.GetExternalTableAlias(this.TablesToMap, true);
                         string baseTableAlias = emc.GetExternalTableAlias(this.TablesToMap);

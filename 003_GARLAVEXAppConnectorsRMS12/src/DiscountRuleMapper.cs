@@ -7,7 +7,6 @@ using GARLAVEX.Platform;
 using GARLAVEX.Platform.DB;
 using GARLAVEX.Entities;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Admin.BusinessTypes;
 
 namespace GARLAVEX.AppConnectors.RMS12
 {

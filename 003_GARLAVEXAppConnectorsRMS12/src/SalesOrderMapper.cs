@@ -43,7 +43,7 @@ namespace GARLAVEX.AppConnectors.RMS12 {
         public void ProcessWebOrders() {
             // Get the registry
             RegistryKey regKey =
-                Registry.LocalMachine.OpenSubKey(
+                Microsoft.Win32.Registry.LocalMachine.OpenSubKey(
                     @"Software\Microsoft\Retail Management System\Store Operations\POSUser\Register");
             if (regKey == null)
                 throw new VSFApplicationException("Missing RMS 'Register' key in registry.  Please verify that RMS is correctly on this machine.");

@@ -128,6 +128,9 @@ public sealed class SqlType
     };
 }
 
+/// <summary>A result column as described in COLMETADATA.</summary>
+public sealed record Col(string Name, SqlType Type, bool Nullable = true, bool Identity = false, string Table = "");
+
 /// <summary>Builds the token stream of one response and sends it as TDS packets.</summary>
 public sealed class TdsWriter
 {
@@ -192,33 +195,47 @@ public sealed class TdsWriter
         BVarChar(prog); U8(11); U8(0); U8(0x08); U8(0x34); // 11.0.2100
     }
 
-    public void ColMetadata(IList<(string name, SqlType type)> cols)
+    public void ColMetadata(IList<Col> cols)
     {
         U8(0x81); U16(cols.Count);
-        foreach (var (name, t) in cols)
+        foreach (var c in cols)
         {
-            U32(t.Name == "timestamp" ? 80u : 0u); U16(t.Name == "timestamp" ? 0x0000 : 0x0009); // nullable, updateable unknown
-            TypeInfo(t); BVarChar(name);
+            bool ts = c.Type.Name == "timestamp";
+            U32(ts ? 80u : 0u);
+            U16((c.Nullable && !ts ? 0x01 : 0) | (c.Identity ? 0x10 : 0) | (ts ? 0x20 : 0x08)); // nullable, identity, computed / updateable unknown
+            TypeInfo(c.Type, !c.Nullable);
+            if (IsLong(c.Type)) { U8(1); UsVarChar(c.Table ?? ""); }                         // table name of text/ntext/image columns
+            BVarChar(c.Name);
         }
     }
 
-    public void Row(IList<(string name, SqlType type)> cols, object[] values)
+    public void Row(IList<Col> cols, object[] values)
     {
         U8(0xD1);
-        for (int i = 0; i < cols.Count; i++) Value(cols[i].type, values[i]);
+        for (int i = 0; i < cols.Count; i++) Value(cols[i].Type, values[i], !cols[i].Nullable);
     }
 
     public void ReturnStatus(int v) { U8(0x79); I32(v); }
 
     public void ReturnValue(int ordinal, string name, SqlType t, object v)
     {
+        if (IsLong(t)) t = new SqlType(t.Name == "image" ? "varbinary" : "nvarchar", -1);
         U8(0xAC); U16(ordinal); BVarChar(name); U8(0x01); U32(0); U16(0x0009); TypeInfo(t); Value(t, t.Coerce(SqlType.ToSqlite(v)));
     }
 
+    static bool IsLong(SqlType t) => t.Name is "ntext" or "text" or "image" or "xml";
     static bool IsMax(SqlType t) => t.Size < 0 || (t.IsString && t.Size > 4000) || (t.IsBinary && t.Size > 8000);
 
-    public void TypeInfo(SqlType t)
+    /// <summary>Fixed-length token used for NOT NULL columns (the client then reads values without a length byte).</summary>
+    static int FixedToken(SqlType t) => t.Name switch
     {
+        "int" => 0x38, "bigint" => 0x7F, "smallint" => 0x34, "tinyint" => 0x30, "bit" => 0x32, "money" => 0x3C, "smallmoney" => 0x7A,
+        "float" => 0x3E, "real" => 0x3B, "datetime" or "smalldatetime" or "date" => 0x3D, _ => 0
+    };
+
+    public void TypeInfo(SqlType t, bool notNull = false)
+    {
+        if (notNull && FixedToken(t) != 0) { U8(FixedToken(t)); return; }
         switch (t.Name)
         {
             case "int": U8(0x26); U8(4); break;
@@ -234,13 +251,22 @@ public sealed class TdsWriter
             case "datetime": case "smalldatetime": case "date": U8(0x6F); U8(8); break;
             case "uniqueidentifier": U8(0x24); U8(16); break;
             case "timestamp": U8(0xAD); U16(8); break;
-            case "varbinary": case "binary": case "image": U8(0xA5); U16(IsMax(t) ? 0xFFFF : Math.Max(1, t.Size)); break;
+            case "ntext": case "text": case "xml": U8(0x63); U32(0x7FFFFFFE); Bytes(Collation); break;
+            case "image": U8(0x22); U32(0x7FFFFFFF); break;
+            case "varbinary": case "binary": U8(0xA5); U16(IsMax(t) ? 0xFFFF : Math.Max(1, t.Size)); break;
             default: U8(0xE7); U16(IsMax(t) ? 0xFFFF : Math.Max(1, t.Size) * 2); Bytes(Collation); break;
         }
     }
 
-    public void Value(SqlType t, object v)
+    public void Value(SqlType t, object v, bool notNull = false)
     {
+        if (notNull && FixedToken(t) != 0)
+        {
+            // same bytes as the nullable form, minus the leading length byte
+            var saved = _ms.Position; Value(t, v ?? throw new InvalidOperationException("NULL in a NOT NULL column"));
+            var buf = _ms.ToArray(); int len = buf[saved];
+            _ms.SetLength(saved); _ms.Write(buf, (int)saved + 1, len); return;
+        }
         switch (t.Name)
         {
             case "int": if (v == null) U8(0); else { U8(4); I32((int)v); } break;
@@ -272,7 +298,14 @@ public sealed class TdsWriter
                 break;
             case "uniqueidentifier": if (v == null) U8(0); else { U8(16); Bytes(((Guid)v).ToByteArray()); } break;
             case "timestamp": if (v == null) U16(0xFFFF); else { var b = (byte[])v; var b8 = new byte[8]; Array.Copy(b, b8, Math.Min(8, b.Length)); U16(8); Bytes(b8); } break;
-            case "varbinary": case "binary": case "image": VarBytes(IsMax(t), (byte[])v); break;
+            case "ntext": case "text": case "xml": case "image":
+                if (v == null) { U8(0); break; }
+                {
+                    var b = v as byte[] ?? Encoding.Unicode.GetBytes((string)v);
+                    U8(16); Bytes(new byte[16]); Bytes(new byte[8]); I32(b.Length); Bytes(b);   // text pointer, timestamp, data
+                }
+                break;
+            case "varbinary": case "binary": VarBytes(IsMax(t), (byte[])v); break;
             default: VarBytes(IsMax(t), v == null ? null : Encoding.Unicode.GetBytes((string)v)); break;
         }
     }
@@ -295,6 +328,7 @@ public sealed class TdsReader
     readonly byte[] _b; public int Pos;
     public TdsReader(byte[] b, int pos = 0) { _b = b; Pos = pos; }
     public bool More => Pos < _b.Length;
+    public int Peek => _b[Pos];
     public int U8() => _b[Pos++];
     public int U16() { int v = _b[Pos] | _b[Pos + 1] << 8; Pos += 2; return v; }
     public uint U32() { uint v = BitConverter.ToUInt32(_b, Pos); Pos += 4; return v; }
@@ -502,7 +536,7 @@ public sealed class TdsConnection
         _w.EnvChangeBytes(7, TdsWriter.Collation, null);
         _w.EnvChange(2, "us_english", "");
         _w.EnvChange(4, _w.PacketSize.ToString(), _w.PacketSize.ToString());
-        uint ver = tdsVersion >= 0x74000004 ? 0x74000004 : tdsVersion >= 0x730B0003 ? 0x730B0003 : 0x72090002;
+        uint ver = tdsVersion >= 0x74000004u ? 0x74000004u : tdsVersion >= 0x730B0003u ? 0x730B0003u : 0x72090002u;
         _w.LoginAck(ver);
         _w.Done(0xFD, 0, 0, 0); _w.Flush();
         return true;

@@ -9,7 +9,8 @@ namespace GARLAVEX.Tests
 {
 	/// <summary>
 	/// Points the project's machine settings at a folder of the test run: the registry root the
-	/// product's setup would create, and the Folder setting written through CMachineConfig.
+	/// product's setup would create, the Folder setting and the database settings (the SQL Server
+	/// stand-in that test.sh starts), written through CMachineConfig and CDatabaseConfig.
 	/// </summary>
 	public static class TestMachine
 	{
@@ -29,10 +30,21 @@ namespace GARLAVEX.Tests
 					Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\BeldaVex").Close();
 					CMachineConfig config = GlobalRegistry.MachineConfig;
 					config.GARLAVEXFolderPath = _folder;
+					config.DatabaseConfig.Server = Setting("GARLAVEX_SQL_SERVER", "127.0.0.1,14330");
+					config.DatabaseConfig.Database = Setting("GARLAVEX_SQL_DATABASE", "Store");
+					config.DatabaseConfig.IntegratedSecurity = false;
+					config.DatabaseConfig.Username = Setting("GARLAVEX_SQL_USER", "sa");
+					config.DatabaseConfig.Password = Setting("GARLAVEX_SQL_PASSWORD", "");
 					config.InstallSettings();
 				}
 				return _folder;
 			}
+		}
+
+		private static string Setting(string name, string defaultValue)
+		{
+			string value = Environment.GetEnvironmentVariable(name);
+			return (value == null || value.Length == 0) ? defaultValue : value;
 		}
 	}
 }
