@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Platform.Navigation;
 using GARLAVEX.Entities;
 using Microsoft.BusinessSolutions.SmallBusinessAccounting;
 

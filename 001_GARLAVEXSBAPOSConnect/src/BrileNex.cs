@@ -11,7 +11,6 @@ using Microsoft.BusinessSolutions.SmallBusinessAccounting;
 using Microsoft.BusinessSolutions.SmallBusinessAccounting.ActionSupport;
 
 using GARLAVEX.Platform;
-using GARLAVEX.Platform.ControlSupport;
 using GARLAVEX.Platform.Entities;
 using GARLAVEX.SBA;
 

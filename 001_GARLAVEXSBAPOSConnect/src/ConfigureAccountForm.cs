@@ -51,7 +51,7 @@ namespace GARLAVEX.SBA.POSConnect
 			//
 			// Load combo boxes
 			//
-			this.posAccountText.Text = _acctMap.PosAcctName;
+			this.posAccountText.Text = (string)_acctMap.PosAcctName;
 			// Tax POS accounts list tax codes; every other type lists financial accounts. The
 			// loader also sets _columnWidth to the column count its rows are drawn with.
 			if (_acctMap.PosAcctType != AccountMap.AcctType.AcctTypeTax)

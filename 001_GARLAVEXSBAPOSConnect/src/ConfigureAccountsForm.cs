@@ -529,7 +529,7 @@ namespace GARLAVEX.SBA.POSConnect
 					{
 						// either the itemmap does not have an sba account or it's not useable, 
 						// see if the template account we want to use exists and is not in use...
-						IFinancialAccount finAcct = GetSbaAccountByName(accountMap.DefaultAcctName);
+						IFinancialAccount finAcct = GetSbaAccountByName((string)accountMap.DefaultAcctName);
 						// if there is no template account and this is the discounts account we have to create one on the fly...
 						if (finAcct == null && accountMap.PosAcctId == AMS.AcctId.AcctIdDiscounts)
 							finAcct = CreateSbaAccount(accountMap, FinancialAccountType.Income);
@@ -546,7 +546,7 @@ namespace GARLAVEX.SBA.POSConnect
 					}
 				}
 				// add the item...
-				AcctListData item = new AcctListData(accountMap, itemMap, accountMap.PosAcctName, sbaAcctName, 0, true, (sbaAcctName != null ?
+				AcctListData item = new AcctListData(accountMap, itemMap, (string)accountMap.PosAcctName, sbaAcctName, 0, true, (sbaAcctName != null ?
 					AcctListData.RowStatus.Normal : AcctListData.RowStatus.NeedValue));
 				acctListBox.Items.Add(item);
 			}
@@ -577,7 +577,7 @@ namespace GARLAVEX.SBA.POSConnect
 					{
 						// either the itemmap does not have an sba account or it's not useable, 
 						// see if the template account we want to use exists and is not in use...
-						IFinancialAccount finAcct = GetSbaAccountByName(accountMap.DefaultAcctName);
+						IFinancialAccount finAcct = GetSbaAccountByName((string)accountMap.DefaultAcctName);
 						if (finAcct != null)
 						{
 							// the template exists and is good to use, make the connection...
@@ -590,7 +590,7 @@ namespace GARLAVEX.SBA.POSConnect
 					}
 				}
 			    // add the item...
-				AcctListData item = new AcctListData(accountMap, tenderMap, accountMap.PosAcctName, sbaAcctName, 0, true, (sbaAcctName != null ?
+				AcctListData item = new AcctListData(accountMap, tenderMap, (string)accountMap.PosAcctName, sbaAcctName, 0, true, (sbaAcctName != null ?
 					AcctListData.RowStatus.Normal : AcctListData.RowStatus.NeedValue));
 				acctListBox.Items.Add(item);
 			}
@@ -641,7 +641,7 @@ namespace GARLAVEX.SBA.POSConnect
 						}
 					}
 					// add the item...
-					AcctListData item = new AcctListData(accountMap, taxMap, accountMap.PosAcctName, sbaAcctName, 0, true, (sbaAcctName != null ?
+					AcctListData item = new AcctListData(accountMap, taxMap, (string)accountMap.PosAcctName, sbaAcctName, 0, true, (sbaAcctName != null ?
 						AcctListData.RowStatus.Normal : AcctListData.RowStatus.NeedValue));
 					acctListBox.Items.Add(item);
 				}
@@ -672,7 +672,7 @@ namespace GARLAVEX.SBA.POSConnect
 					{
 						// either the itemmap does not have an sba account or it's not useable, 
 						// see if the template account we want to use exists and is not in use...
-						IFinancialAccount finAcct = GetSbaAccountByName(accountMap.DefaultAcctName);
+						IFinancialAccount finAcct = GetSbaAccountByName((string)accountMap.DefaultAcctName);
 						// if there is no template account and this is one of the rms12 stock accounts we have to create it on the fly...
 						if (finAcct == null)
 						{
@@ -698,7 +698,7 @@ namespace GARLAVEX.SBA.POSConnect
 					}
 				}
 				// add the item...
-				AcctListData item = new AcctListData(accountMap, simpleMap, accountMap.PosAcctName, sbaAcctName, 0, false, (sbaAcctName != null ?
+				AcctListData item = new AcctListData(accountMap, simpleMap, (string)accountMap.PosAcctName, sbaAcctName, 0, false, (sbaAcctName != null ?
 					AcctListData.RowStatus.Normal : AcctListData.RowStatus.NeedValue));
 				acctListBox.Items.Add(item);
 			}
@@ -970,7 +970,7 @@ namespace GARLAVEX.SBA.POSConnect
 		private IFinancialAccount CreateSbaAccount(GARLAVEX.Entities.AccountMap map, FinancialAccountType acctType)
 		{
 			IFinancialAccount finAccount = _iSbi.CreateFinancialAccount(acctType);
-			finAccount.Name = map.DefaultAcctName;
+			finAccount.Name = (string)map.DefaultAcctName;
 			// Tries display numbers from the default code upward, up to 1000 of them. Example:
 			// code 4100 tries 4100 to 5099 and returns null if every save fails. Convert.ToInt32
 			// throws on a code that is not numeric.

@@ -117,7 +117,7 @@ namespace GARLAVEX.SBA.POSConnect
             _supplier = supplier;
 			_noMapOption = noMapOption;
 
-            posSupplierText.Text = supplier.Name;
+            posSupplierText.Text = (string)supplier.Name;
 
 			LoadVendorCombo();
         }

@@ -484,7 +484,7 @@ namespace GARLAVEX.SBA.POSConnect {
                         vendorName = vendor.Name;
                     }
                 }
-                VendorListData dataRow = new VendorListData(s, s.Name, vendorName, 
+                VendorListData dataRow = new VendorListData(s, (string)s.Name, vendorName, 
                     vendorName == null ? VendorListData.RowStatus.NeedValue : VendorListData.RowStatus.Normal);
                 vendorListBox.Items.Add(dataRow);
             }

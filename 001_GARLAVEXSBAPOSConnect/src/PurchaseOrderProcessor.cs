@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.SBA.API;
 using GARLAVEX.Entities;
 using System.Windows.Forms;
 using System.Data;

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using Microsoft.Win32;
 
-using GARLAVEX.SBA.API;
-using GARLAVEX.SBA.APIBase;
 
 using GARLAVEX.Platform.BusinessTypes;
 

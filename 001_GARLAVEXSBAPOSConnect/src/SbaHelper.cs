@@ -6,7 +6,6 @@ using GARLAVEX.Platform;
 using GARLAVEX.Entities;
 using GARLAVEX.Platform.BusinessTypes;
 
-using Microsoft.BusinessSolutions.VSFramework;
 using Microsoft.BusinessSolutions.SmallBusinessAccounting;
 
 namespace GARLAVEX.SBA.POSConnect

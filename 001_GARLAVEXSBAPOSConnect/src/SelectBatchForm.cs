@@ -10,7 +10,6 @@ using GARLAVEX.Entities;
 using GARLAVEX.Platform.BusinessTypes;
 
 using Microsoft.BusinessSolutions.SmallBusinessAccounting;
-using Microsoft.BusinessSolutions.SmallBusinessAccounting.Common;
 
 namespace GARLAVEX.SBA.POSConnect
 {
@@ -91,7 +90,7 @@ namespace GARLAVEX.SBA.POSConnect
 		}
 
 		/// <summary>
-		/// Returns rows whose Style is None and whose State is Checked. The header row also sits in
+		/// Returns rows whose Style is Normal and whose State is Checked. The header row also sits in
 		/// Items and has its State flipped by the select-all toggle, so the Style test is what
 		/// decides whether it counts.
 		/// </summary>
@@ -101,7 +100,7 @@ namespace GARLAVEX.SBA.POSConnect
 
 			foreach (BatchRowData brd in batchListBox.Items)
 			{
-				if (brd.Style == System.Windows.Forms.BorderStyle.None && brd.State == System.Windows.Forms.ButtonState.Checked)
+				if (brd.Style == BatchRowData.BatchRowStyle.Normal && brd.State == System.Windows.Forms.ButtonState.Checked)
 				{
 					a.Add(brd);
 				}

@@ -14,10 +14,7 @@ using Microsoft.BusinessSolutions.SmallBusinessAccounting;
 using GARLAVEX.Entities;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
-using GARLAVEX.Platform.Utility;
 
-using VSF.Admin;
-using VSF.Admin.BusinessTypes;
 
 namespace GARLAVEX.SBA.POSConnect
 {
@@ -93,7 +90,7 @@ namespace GARLAVEX.SBA.POSConnect
             foreach (PurchaseOrderRowData pord in purchaseOrderListBox.Items)
             {
                 // The title row is never returned, even when it shows as checked.
-                if (pord.Style == PurchaseOrderRowData.POStyle.PurchaseOrder && 
+                if (pord.Style == PurchaseOrderRowData.PurchaseOrderRowStyle.Normal && 
                     pord.State == ButtonState.Checked)
                 {
                     items.Add(pord);

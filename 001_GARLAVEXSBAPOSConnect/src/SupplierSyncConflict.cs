@@ -238,13 +238,13 @@ namespace GARLAVEX.SBA.POSConnect
 			// gives 150 pixels to each.
 			rect.Width /= 2;
 			// Highlight text colour keeps the name readable on the selected background.
-			e.Graphics.DrawString(supplier.Name, supplierListBox.Font, new SolidBrush(selected?SystemColors.HighlightText:supplierListBox.ForeColor), rect);
+			e.Graphics.DrawString((string)supplier.Name, supplierListBox.Font, new SolidBrush(selected?SystemColors.HighlightText:supplierListBox.ForeColor), rect);
 
 			// Address on right
 			rect.X = e.Bounds.Width - rect.Width;
 			StringFormat format = new StringFormat();
 			format.Alignment = StringAlignment.Far;
-			e.Graphics.DrawString(supplier.Address1, supplierListBox.Font, new SolidBrush(selected?SystemColors.HighlightText:supplierListBox.ForeColor), rect, format);
+			e.Graphics.DrawString((string)supplier.Address1, supplierListBox.Font, new SolidBrush(selected?SystemColors.HighlightText:supplierListBox.ForeColor), rect, format);
 		}
 
 		private void helpButton_Click(object sender, System.EventArgs e)

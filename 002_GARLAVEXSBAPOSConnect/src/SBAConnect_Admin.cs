@@ -200,7 +200,7 @@ namespace GARLAVEX.SBA.POSConnect
 			// Checked before the registry or any file is touched.
 			if(targetDir==null) throw new Exception("There was no Target Directory path specified by the setup application.");
 
-			RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft Small Business");
+			RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft Small Business");
 			if (key != null) 
 			{
 				installPath = key.GetValue("InstallPath").ToString();
@@ -245,7 +245,7 @@ namespace GARLAVEX.SBA.POSConnect
 		public override void UnInstallModule()
 		{
 			string installPath=null;
-			RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft Small Business");
+			RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft Small Business");
 
 			if (key != null) 
 			{
