@@ -4,7 +4,8 @@
 set -uo pipefail
 cd "$(dirname "$0")"
 root=$(pwd)
-run="$root/test-run"
+run="${GARLAVEX_TEST_RUN:-$root/test-run}"  # another folder and port let two runs share a checkout
+port="${GARLAVEX_SQL_PORT:-14330}"
 rm -rf "$run" && mkdir -p "$run"
 
 dotnet build GARLAVEX.sln -nologo -v q || { echo "0 passed, 1 failed"; echo "build failed"; exit 1; }
@@ -15,16 +16,17 @@ export MONO_REGISTRY_PATH="$run/registry" GARLAVEX_TEST_ROOT="$run" MONO_IOMAP=a
 export MONO_EVENTLOG_TYPE="local:$run/eventlog"
 
 # The SQL Server stand-in (stubs/SqlServer) on this machine, one SQLite file per database.
-export GARLAVEX_SQL_SERVER="127.0.0.1,14330" GARLAVEX_SQL_USER=sa
+export GARLAVEX_SQL_SERVER="127.0.0.1,$port" GARLAVEX_SQL_USER=sa
 export GARLAVEX_SQL_PASSWORD="test-$(date +%s%N | tail -c 9)"
-dotnet stubs/SqlServer/bin/SqlServerStandIn.dll --port 14330 --data "$run/data" \
+dotnet stubs/SqlServer/bin/SqlServerStandIn.dll --port "$port" --data "$run/data" \
   --user "$GARLAVEX_SQL_USER" --password "$GARLAVEX_SQL_PASSWORD" > "$run/sqlserver.log" 2>&1 &
 sql_pid=$!
 trap 'kill $sql_pid 2>/dev/null' EXIT
-for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null && break; sleep 0.2; done
+for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
 
+# Under Xvfb: the connector's installer shows the database settings dialog (a test answers it).
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
-mono "$runner" tests/GARLAVEX.Tests/bin/GARLAVEX.Tests.dll -noshadow -nologo -xml "$run/results.xml" | tee "$run/xunit.log"
+xvfb-run -a mono "$runner" tests/GARLAVEX.Tests/bin/GARLAVEX.Tests.dll -noshadow -nologo -xml "$run/results.xml" | tee "$run/xunit.log"
 rc=${PIPESTATUS[0]}
 total=$(grep -o 'Total: [0-9]*' "$run/xunit.log" | tail -1 | grep -o '[0-9]*')
 failed=$(grep -o 'Failed: [0-9]*' "$run/xunit.log" | tail -1 | grep -o '[0-9]*')

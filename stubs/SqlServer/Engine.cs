@@ -739,7 +739,8 @@ CREATE TEMP VIEW syscolumns AS
         var pathNode = d >= 0 ? n.Skip(d).FirstOrDefault(x => x.Kind == K.Str) : null;
         if (pathNode == null) throw new SqlError(102, "Incorrect syntax: BACKUP DATABASE needs TO DISK = 'file'.");
         if (_tranCount > 0) throw new SqlError(3021, "Cannot perform a backup or restore operation within a transaction.");
-        string path = pathNode.Text;
+        // The DISK path is a Windows server's path: "\" separates its folders here too.
+        string path = pathNode.Text.Replace('\\', Path.DirectorySeparatorChar);
         var dir = Path.GetDirectoryName(Path.GetFullPath(path));
         if (!Directory.Exists(dir)) throw new SqlError(3201, $"Cannot open backup device '{path}'. Operating system error 3(The system cannot find the path specified.).");
         if (File.Exists(path)) File.Delete(path);

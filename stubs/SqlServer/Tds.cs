@@ -202,7 +202,7 @@ public sealed class TdsWriter
         {
             bool ts = c.Type.Name == "timestamp";
             U32(ts ? 80u : 0u);
-            U16((c.Nullable && !ts ? 0x01 : 0) | (c.Identity ? 0x10 : 0) | (ts ? 0x20 : 0x08)); // nullable, identity, computed / updateable unknown
+            U16((c.Nullable ? 0x01 : 0) | (c.Identity ? 0x10 : 0) | (ts ? 0x20 : 0x08)); // nullable, identity, computed / updateable unknown
             TypeInfo(c.Type, !c.Nullable);
             if (IsLong(c.Type)) { U8(1); UsVarChar(c.Table ?? ""); }                         // table name of text/ntext/image columns
             BVarChar(c.Name);
