@@ -30,8 +30,8 @@ sql_pid=$!
 # this machine; setup-hosts.sh (root) resolves the proxies' hosts here and makes Mono trust its CA.
 bash stubs/WebServices/setup-hosts.sh > "$run/setup-hosts.log"
 cp stubs/WebServices/orders.json "$run/orders.json"
-export GARLAVEX_WEB_LOG="$run/webservices-calls.log"
-dotnet stubs/WebServices/bin/WebServicesStandIn.dll --version 1.0.0.0 --log "$GARLAVEX_WEB_LOG" \
+export GARLAVEX_WEB_LOG="$run/webservices-calls.log" GARLAVEX_WEB_VERSION_FILE="$run/connector-version.txt"
+dotnet stubs/WebServices/bin/WebServicesStandIn.dll --version 1.0.0.0 --version-file "$GARLAVEX_WEB_VERSION_FILE" --log "$GARLAVEX_WEB_LOG" \
   --orders "$run/orders.json" --cert stubs/WebServices/certs/server.crt \
   --key stubs/WebServices/certs/server.key > "$run/webservices.log" 2>&1 &
 web_pid=$!

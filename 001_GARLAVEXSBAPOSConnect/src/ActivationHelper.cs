@@ -41,6 +41,9 @@ namespace GARLAVEX.SBA.POSConnect
                 posLicense = new POSLib.License(strCompanyLogin);
 
                 posReturnVal = posLicense.CheckLicense();
+                // A first run has no license yet: create it, which starts the evaluation.
+                if (posReturnVal == POSLib.License.Status.NotFound && posLicense.CreateLicense())
+                    posReturnVal = posLicense.CheckLicense();
                 if (posReturnVal == POSLib.License.Status.Activated)
                 {
                     _activationStatus = true;

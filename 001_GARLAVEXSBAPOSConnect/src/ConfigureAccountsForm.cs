@@ -738,7 +738,7 @@ namespace GARLAVEX.SBA.POSConnect
 			}
 			else
 			{
-				// Only tender, department and tax types have child rows; for any other type the
+				// Only tender, item and tax types have child rows; for any other type the
 				// switch adds nothing, yet the row is still marked expanded and draws the opened
 				// glyph.
 				switch (listData.Map.PosAcctType)

@@ -1132,7 +1132,7 @@ namespace GARLAVEX.SBA.POSConnect
                 reg.ContactInfo = "";
                 AddContactInfo(ref reg.ContactInfo, this.microsoftAddressCheck, "Microsoft.Address,");
                 AddContactInfo(ref reg.ContactInfo, this.microsoftPhoneCheck, "Microsoft.Phone,");
-                AddContactInfo(ref reg.ContactInfo, this.microsoftEmailCheck, "Microsoft.Email");
+                AddContactInfo(ref reg.ContactInfo, this.microsoftEmailCheck, "Microsoft.Email,");
                 AddContactInfo(ref reg.ContactInfo, this.partnerAddressCheck, "Partners.Address,");
                 AddContactInfo(ref reg.ContactInfo, this.partnerPhoneCheck, "Partners.Phone,");
                 AddContactInfo(ref reg.ContactInfo, this.partnerEmailCheck, "Partners.Email");

@@ -11,8 +11,10 @@ using Microsoft.BusinessSolutions.SmallBusinessAccounting;
 namespace GARLAVEX.SBA.POSConnect
 {
 	/// <summary>
-	/// Copies accounting vendors that no supplier is mapped to into Point of Sale suppliers. A
-	/// vendor whose name matches unmapped suppliers is resolved through SupplierSyncConflict.
+	/// Copies accounting vendors that no supplier is mapped to into Point of Sale suppliers, and
+	/// suppliers mapped to no vendor into accounting vendors. A vendor whose name matches unmapped
+	/// suppliers is resolved through SupplierSyncConflict; a supplier whose name a vendor already
+	/// has is left alone.
 	/// </summary>
 	public class SyncVendors : System.Windows.Forms.Form
 	{
@@ -79,7 +81,6 @@ namespace GARLAVEX.SBA.POSConnect
 				if (vendor != null && BusinessRegistry.Factory.CreateSupplier().Search("SbaVendorId", vendor.AccountID).Count == 0)
 					vendorListBox.Items.Add(new VendorItem(vendor));
 			}
-			syncButton.Enabled = vendorListBox.Items.Count > 0;
 		}
 
 		private void syncButton_Click(object sender, System.EventArgs e)
@@ -121,7 +122,21 @@ namespace GARLAVEX.SBA.POSConnect
 				}
 			}
 
-			MessageBox.Show(this, String.Format("Suppliers created: {0}\nSuppliers mapped: {1}\nVendors skipped: {2}", created, mapped, skipped),
+			int vendorsCreated = 0;
+			foreach (Supplier supplier in BusinessRegistry.Factory.CreateSupplier().GetAll())
+			{
+				if (supplier.SbaVendorId.Value != 0 || SbaHelper.GetVendorListByName(_iSbi, (string)supplier.Name).Count > 0)
+					continue;
+				IVendorAccount vendor = _iSbi.CreateVendorAccount();
+				if (SbaHelper.CreateSbaVendorFromSupplier(vendor, supplier))
+				{
+					supplier.SbaVendorId = new BusinessId(vendor.AccountID);
+					supplier.Save();
+					vendorsCreated++;
+				}
+			}
+
+			MessageBox.Show(this, String.Format("Suppliers created: {0}\nSuppliers mapped: {1}\nVendors skipped: {2}\nVendors created: {3}", created, mapped, skipped, vendorsCreated),
 				"Synchronize Vendors", MessageBoxButtons.OK, MessageBoxIcon.Information);
 			FillVendorList();
 		}

@@ -161,7 +161,7 @@ namespace GARLAVEX.SBA.POSConnect
 			return inst;
 		}
 
-		public SBAConnect_Admin() : base("SBA_Connector", VSFLayer.Connector)
+		public SBAConnect_Admin() : base("SBA_Connector", VSFLayer.Business)
 		{
 		}
 

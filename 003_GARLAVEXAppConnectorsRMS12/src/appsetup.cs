@@ -401,5 +401,8 @@ namespace GARLAVEX.AppConnectors.RMS12
         /// <summary> Constructor</summary>
         /// <remarks> Hard code the connector name for use during setup</remarks>
         public RMS12Admin(string RMSClientModuleName) : base(RMSClientModuleName,VSFLayer.Connector) {}
+
+        /// <summary> Constructor for the update engine: the RMS12 connector, as Rollback and Uninstall default to</summary>
+        public RMS12Admin() : this(RMS12AppConnector.RMS12ConnectorName) {}
 	}
 }

@@ -87,7 +87,7 @@ namespace GARLAVEX.VSF.Admin
 			// _fileSystemWatcher
 			// 
 			GARLAVEX.Platform.IO.FileHandler.CreateDirectory(GARLAVEX.Platform.GlobalRegistry.MachineConfig.CentralPath);
-			this._fileSystemWatcher.Path = GARLAVEX.Platform.GlobalRegistry.MachineConfig.CentralPath;
+			this._fileSystemWatcher.Path = GARLAVEX.Platform.GlobalRegistry.MachineConfig.CentralPath.Replace('\\', System.IO.Path.DirectorySeparatorChar);
 			this._fileSystemWatcher.Filter = GARLAVEX.Platform.GlobalRegistry.ServiceWakeFile;
 			this._fileSystemWatcher.NotifyFilter = ((System.IO.NotifyFilters)((System.IO.NotifyFilters.CreationTime | System.IO.NotifyFilters.LastWrite | System.IO.NotifyFilters.FileName)));
 			this._fileSystemWatcher.Changed += new System.IO.FileSystemEventHandler(this.OnHitFile);

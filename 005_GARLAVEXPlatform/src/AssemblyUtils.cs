@@ -55,7 +55,8 @@ namespace GARLAVEX.Platform
 
 			try 
 			{
-				assembly = System.Reflection.Assembly.LoadFrom(filePath);
+				// The full path is the machine's own (Mono, MONO_IOMAP): there Mono finds the assembly's references.
+				assembly = System.Reflection.Assembly.LoadFrom(Path.GetFullPath(filePath));
 			}
 			catch (Exception e) 
 			{

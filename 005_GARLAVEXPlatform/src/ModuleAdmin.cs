@@ -22,15 +22,16 @@ namespace GARLAVEX.Platform
 		#region Enum Definitions
 		/// <summary>
 		/// Result of IsDBUpgradeNeeded: OK means nothing to do, Fail means the status record could
-		/// not be read, and Upgrade means the schema is behind.
+		/// not be read, and Upgrade means the schema is behind. NoDataSettings and NoAccess are the
+		/// add-in's names for Fail and Upgrade.
 		/// </summary>
 		public enum UpgradeStatus
 		{
 			OK,
 			Fail,
 			Upgrade,
-			NoAccess,
-			NoDataSettings
+			NoAccess = Upgrade,
+			NoDataSettings = Fail
 		}
 		#endregion
 
@@ -91,7 +92,7 @@ namespace GARLAVEX.Platform
     }
 
     /// <summary>
-    /// Re-registers the module against the executing assembly and keeps the stored update filemask,
+    /// Re-registers the module against its admin's assembly and keeps the stored update filemask,
     /// so the manifest's version follows the running code.
     /// </summary>
     public virtual void UpgradeModule(string currSetupFilepath, StringDictionary setupParms)
@@ -104,7 +105,7 @@ namespace GARLAVEX.Platform
       ModuleConfiguration moduleConfig = GlobalRegistry.SolutionManifest.GetModuleConfig(ModuleName, ModuleLayer);
       if (moduleConfig != null)
       {
-        GlobalRegistry.SolutionManifest.AddModule(ModuleName, ModuleLayer, moduleConfig.AdminLocation, Assembly.GetExecutingAssembly(), moduleConfig.UpdateFilemask, currFilemask);        
+        GlobalRegistry.SolutionManifest.AddModule(ModuleName, ModuleLayer, moduleConfig.AdminLocation, GetType().Assembly, moduleConfig.UpdateFilemask, currFilemask);        
       }
       else
       {

@@ -30,8 +30,8 @@ namespace GARLAVEX.Platform
             // Throws if the service returns a string that is not a version.
             newVersion = new Version(strNewVersion);
 
-            // Equal versions return true, so a check on the same version still reports an update.
-            if (version.CompareTo(newVersion) > 0)
+            // Only a newer version than the current one is an update.
+            if (version.CompareTo(newVersion) >= 0)
                 return false;
 
             return true;

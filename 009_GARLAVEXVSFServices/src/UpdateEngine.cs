@@ -270,12 +270,13 @@ namespace GARLAVEX.VSF.Services
 			bool success=false;
 			string updateSetupPath = updateRequest.UpdatePath;
 			string strBackupFile=null;
-			System.Reflection.Assembly newAdminAssembly=null;
+			System.Reflection.AssemblyName newAdminAssembly=null;
 			System.Reflection.Assembly existingAdminAssembly=null;
 			updateRequest.Success = false;
 
 			//**** skip this step and continue unless you can determin that version is current  ***
-			newAdminAssembly = AssemblyUtils.LoadAssemblyFromFile(updateRequest.UpdatePath + manifest.AdminDLL.Name);
+			// Read from the file without loading it: Mono hands back an assembly of the same name already loaded.
+			newAdminAssembly = System.Reflection.AssemblyName.GetAssemblyName(updateRequest.UpdatePath + manifest.AdminDLL.Name);
 			existingAdminAssembly = SolutionManifest.LoadModuleAssembly(updateRequest.Module);
 			if(existingAdminAssembly == null)
 			{
@@ -283,11 +284,11 @@ namespace GARLAVEX.VSF.Services
 				Logger.LogError(Logger.Logs.Exception, "UpdateEngine.UpdateModule()", updateRequest.Module.AdminAssemblyPath, null, ermsg);
 				throw new Exception(ermsg);
 			}
-			if(existingAdminAssembly.GetName().Version >= newAdminAssembly.GetName().Version)
+			if(existingAdminAssembly.GetName().Version >= newAdminAssembly.Version)
 			{
 				updateRequest.Message = String.Format("Current module is more recent than requested update. \n    Current={0}\n    Update={1}"
 					, existingAdminAssembly.GetName().Version
-					, newAdminAssembly.GetName().Version
+					, newAdminAssembly.Version
 					);
 				return success;	//do no update
 			}

@@ -1,7 +1,8 @@
 // Stand-in for the vendor's connector-hub web service (services.asmx), a server that can't be had
 // here; not the real service. It answers the operations of the two connector-hub proxies (005
 // Platform, 001 POS connector), each in the XML namespace its proxy uses:
-//   ConnectorVersion  -> the version given with --version
+//   ConnectorVersion  -> the version in the --version-file when it holds one (read on each call,
+//                        so a run can change it), else the version given with --version
 //   ConnectorAccessed, ConnectorRegister, RegisterProduct -> append one line with the received
 //                        fields to the --log file, answer true
 //   ConnectorActivate -> the licence server: always refuses (ConnectorRegStatus.Failure)
@@ -10,7 +11,7 @@ using System.Xml;
 
 namespace WebServicesStandIn;
 
-sealed class ConnectorHub(string version, string logPath)
+sealed class ConnectorHub(string version, string versionFile, string logPath)
 {
     public const string Path = "/services.asmx";
 
@@ -28,7 +29,8 @@ sealed class ConnectorHub(string version, string logPath)
         switch (request.LocalName)
         {
             case "ConnectorVersion":
-                return version;
+                string offered = versionFile != null && File.Exists(versionFile) ? File.ReadAllText(versionFile).Trim() : "";
+                return offered.Length > 0 ? offered : version;
             case "ConnectorActivate":
                 Console.WriteLine($"  ConnectorActivate refused: {Fields(request)}");
                 return "Failure";

@@ -3,8 +3,8 @@
 // and hands it to the connector-hub stand-in (ConnectorHub.cs) or the Central stand-in (Central.cs).
 // It is not the real services; every answer is computed from the request and the stand-in's state.
 //
-//   dotnet bin/WebServicesStandIn.dll --version 1.0.0.0 --log <calls.log> --orders <orders.json>
-//       [--http-port 80] [--https-port 443 --cert <server.crt> --key <server.key>]
+//   dotnet bin/WebServicesStandIn.dll --version 1.0.0.0 [--version-file <file>] --log <calls.log>
+//       --orders <orders.json> [--http-port 80] [--https-port 443 --cert <server.crt> --key <server.key>]
 //
 // The proxies keep their own URLs: setup-hosts.sh maps their host names to 127.0.0.1 and makes Mono
 // trust the certificate it generates.
@@ -35,7 +35,7 @@ static class Program
             if (!opt.ContainsKey(need)) return Usage($"--{need} is required");
         if (!File.Exists(opt["orders"])) return Usage($"orders file not found: {opt["orders"]}");
 
-        hub = new ConnectorHub(opt["version"], opt["log"]);
+        hub = new ConnectorHub(opt["version"], opt.GetValueOrDefault("version-file"), opt["log"]);
         central = new Central(opt["orders"]);
         int httpPort = int.Parse(opt.GetValueOrDefault("http-port", "80"));
         int httpsPort = int.Parse(opt.GetValueOrDefault("https-port", "443"));
@@ -60,7 +60,7 @@ static class Program
     static int Usage(string why)
     {
         Console.Error.WriteLine(why);
-        Console.Error.WriteLine("usage: WebServicesStandIn --version <v> --log <file> --orders <file.json> " +
+        Console.Error.WriteLine("usage: WebServicesStandIn --version <v> [--version-file <file>] --log <file> --orders <file.json> " +
                                 "[--http-port 80] [--https-port 443 --cert <pem> --key <pem>]");
         return 2;
     }

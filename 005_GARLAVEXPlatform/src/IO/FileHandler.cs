@@ -236,7 +236,7 @@ namespace GARLAVEX.Platform.IO
                 return false;
             }
 
-            dir = "";
+            dir = path.StartsWith(Forwardslash) ? Forwardslash : "";
             int len = splitVals.Length;
             for (int i = 0; i < len - 1; i++)
             {

@@ -35,8 +35,7 @@ namespace GARLAVEX.Platform.UI.Controls
         private Object _objData = null;
 
         /// <summary>
-        /// Visibility goes to the child buttons; the getter reads the image button first and
-        /// returns false before the children exist.
+        /// Visibility is the control's own and goes to the child buttons too.
         /// </summary>
         [CategoryAttribute("Behavior"), 
         DefaultValue(true),
@@ -46,6 +45,7 @@ namespace GARLAVEX.Platform.UI.Controls
         {
             set
             {
+                base.Visible = value;
                 if (idCheckedButton != null)
                     this.idCheckedButton.Visible = value;
                 if (idTextButton != null)
@@ -53,12 +53,8 @@ namespace GARLAVEX.Platform.UI.Controls
             }
             get
             {
-                bool fVisible = false;
-                if (idCheckedButton != null)
-                    fVisible = this.idCheckedButton.Visible;
-                else if (idTextButton != null)
-                    fVisible = this.idTextButton.Visible;
-                return fVisible;
+                // A child's Visible asks this control's, so it is not read here.
+                return base.Visible;
             }
         }
 
@@ -330,8 +326,8 @@ namespace GARLAVEX.Platform.UI.Controls
         /// <param name="e"></param>
         protected override void OnInit(EventArgs e)
         {
-            // Handlers are attached only to buttons that exist at this point; buttons created
-            // later in CreateChildControls get no Click handler here.
+            // The buttons are made first, so their Click handlers are attached.
+            EnsureChildControls();
             InitializeComponent();
             base.OnInit(e);
         }

@@ -1,0 +1,195 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using GARLAVEX.Entities;
+using GARLAVEX.Platform;
+using GARLAVEX.Platform.BusinessTypes;
+using GARLAVEX.SBA.POSConnect;
+using Microsoft.BusinessSolutions.SmallBusinessAccounting;
+using Microsoft.BusinessSolutions.SmallBusinessAccounting.ActionSupport;
+using Microsoft.Win32;
+using Xunit;
+
+namespace GARLAVEX.Tests
+{
+	/// <summary>
+	/// The accounting add-in (001) as its host runs it: DoAction's checks and the account and
+	/// vendor mapping screens against the store database and a copy of the stand-in ledger
+	/// (stubs/SmallBusinessAccounting/SampleCompany.xml); and its setup (002) through InstallHost.
+	/// The screens' dialogs are answered as a user would, under Xvfb.
+	/// </summary>
+	public class AddInTests : IDisposable
+	{
+		private readonly string _ledgerFile;
+		private readonly SmallBusinessInstance _ledger = new SmallBusinessInstance();
+		private readonly Form _owner = new Form();
+
+		public AddInTests()
+		{
+			StoreConnector.Install();
+			string sdk = Path.GetDirectoryName(typeof(SmallBusinessInstance).Assembly.Location);
+			_ledgerFile = Path.Combine(TestMachine.Folder, "Ledger-" + Guid.NewGuid().ToString("N") + ".xml");
+			File.Copy(Path.Combine(sdk, "SampleCompany.xml"), _ledgerFile);
+			_ledger.LogOn(_ledgerFile, "");
+		}
+
+		public void Dispose()
+		{
+			foreach (Form form in new ArrayList(Application.OpenForms))
+				form.Dispose();
+			File.Delete(_ledgerFile);
+		}
+
+		[Fact]
+		public void MapAccountsListsTheStoreAccountsAndSavesAMapToALedgerAccount()
+		{
+			Form screen = Open("POS_MapAccounts", typeof(ConfigureAccountsForm));
+			ListBox list = (ListBox)screen.Controls.Find("acctListBox", true)[0];
+			Assert.Equal("Sales", Row(list, "Sales", "SbaAccountName"));
+			Assert.Equal("Cash Over/Short", Row(list, "Tender Over/Short", "SbaAccountName"));
+			Assert.Equal("State Sales Tax", Row(list, "Tax Collected", "SbaAccountName"));
+			Assert.Null(Row(list, "Tender Received", "SbaAccountName"));
+
+			// The Sales row opens on the store's departments, and a department on its categories.
+			int sales = Index(list, "Sales");
+			screen.GetType().GetMethod("ExpandListItem", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { sales });
+			Assert.Equal(1, Row(list, "Grocery", "Level"));
+			screen.GetType().GetMethod("ExpandListItem", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { Index(list, "Grocery") });
+			Assert.Equal(2, Row(list, "Snacks", "Level"));
+
+			// A map left on "<No Map Selected>" is deleted, a chosen account is saved.
+			list.SelectedIndex = Index(list, "Tender Received");
+			Configure(screen, "sbaAccountBox", "okButton", "Petty Cash");
+			TenderAccountMap map = BusinessRegistry.Factory.CreateTenderAccountMap().Query.GetAccountMap(new BusinessId((int)AccountMap.AcctId.AcctIdTenderReceived), null);
+			Assert.Equal(2, map.SbaAcctId.Value);
+			Assert.Equal("Petty Cash", Row(list, "Tender Received", "SbaAccountName"));
+		}
+
+		[Fact]
+		public void MapVendorsMapsOneSupplierAndCreatesALedgerVendorFromAnother()
+		{
+			Form screen = Open("POS_MapVendors", typeof(ConfigureVendorsForm));
+			ListBox list = (ListBox)screen.Controls.Find("vendorListBox", true)[0];
+			Assert.True(Index(list, "Alder Creek Provisions") > 0);
+
+			list.SelectedIndex = Index(list, "Alder Creek Provisions");
+			Configure(screen, "sbaVendorBox", "okButton", "Northfield Seed Co.");
+			Supplier alder = (Supplier)new Supplier().Search("Name", new BusinessString("Alder Creek Provisions"))[0];
+			Assert.Equal("Northfield Seed Co.", ((IVendorAccount)_ledger.VendorAccounts.GetByPrimaryKey(alder.SbaVendorId.Value)).Name);
+
+			// No row chosen: the form saves nothing.
+			list.SelectedIndex = Index(list, "Cedar Lane Kitchenware");
+			Configure(screen, "sbaVendorBox", "okButton", null);
+			Supplier cedar = (Supplier)new Supplier().Search("Name", new BusinessString("Cedar Lane Kitchenware"))[0];
+			Assert.True(cedar.SbaVendorId == null || cedar.SbaVendorId.Value == 0);
+
+			list.SelectedIndex = Index(list, "Bluefin Snack Company");
+			Configure(screen, "sbaVendorBox", "okButton", "<Create this vendor>");
+			Supplier bluefin = (Supplier)new Supplier().Search("Name", new BusinessString("Bluefin Snack Company"))[0];
+			SmallBusinessInstance saved = new SmallBusinessInstance();
+			saved.LogOn(_ledgerFile, "");
+			IVendorAccount vendor = (IVendorAccount)saved.VendorAccounts.GetByPrimaryKey(bluefin.SbaVendorId.Value);
+			Assert.Equal("Bluefin Snack Company", vendor.Name);
+			Assert.Equal("45 Harbor Street", vendor.CustomerVendorAddresses.GetByType(CustomerVendorAddressType.MainAddress).Address1);
+			Assert.Equal("555-0201", vendor.CustomerVendorPhones.GetByType(CustomerVendorPhoneType.Business).PhoneNumber);
+			Assert.Equal("555-0202", vendor.CustomerVendorFaxes.GetByType(CustomerVendorFaxType.Fax).FaxNumber);
+			Assert.Equal("sales@bluefinsnacks.example", vendor.CustomerVendorEmails.GetByType(CustomerVendorEmailType.General).EmailAddress);
+			Assert.Equal("93-2345678", vendor.FederalTaxId);
+			DataRowView contact = vendor.Contacts.DataView[0];
+			Assert.Equal("Tom Reyes", vendor.Contacts.GetContact(Convert.ToInt32(contact["ContactID"])).Name);
+		}
+
+		[Fact]
+		public void SetupCopiesTheAddInIntoTheAccountingFolderAndUninstallRemovesIt()
+		{
+			// The accounting program's own setup records its folder; here a copy of the SDK's.
+			string sbaFolder = Path.Combine(TestMachine.Folder, "Small Business Accounting") + Path.DirectorySeparatorChar;
+			Directory.CreateDirectory(sbaFolder);
+			RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Microsoft Small Business");
+			key.SetValue("InstallPath", sbaFolder);
+			key.Close();
+			string bin = Path.GetDirectoryName(typeof(SBAConnectInstaller).Assembly.Location) + Path.DirectorySeparatorChar;
+			string setup = typeof(SBAConnectInstaller).Assembly.Location;
+
+			InstallHost.Program.Run("/TARGETDIR=" + bin, setup);
+			Assert.True(File.Exists(sbaFolder + "BrileNex.DLL"));
+			Assert.True(File.Exists(sbaFolder + "ValteDex.DLL"));
+			Assert.NotNull(GlobalRegistry.SolutionManifest.GetModuleConfig("SBA_Connector", VSFLayer.Business));
+			Assert.Equal("MSRMS12", GARLAVEX.SBA.POSConnect.Utils.PointOfSaleTarget());
+
+			InstallHost.Program.Run("/u", setup);
+			Assert.False(File.Exists(sbaFolder + "BrileNex.DLL"));
+			Assert.Null(GlobalRegistry.SolutionManifest.GetModuleConfig("SBA_Connector", VSFLayer.Business));
+		}
+
+		/// <summary>Runs a menu action as the host does and returns the screen it opened.</summary>
+		private Form Open(string action, Type screenType)
+		{
+			IDriverFactory factory = new BrileNexDriverRegistration();
+			IUIAddInDriver driver = null;
+			foreach (IDriverInfo info in new BrileNexDriverRegistration().GetDriverInfos(_ledger))
+				driver = factory.LoadUIAddInDriver(info.DriverGuid);
+			driver.DoAction(action, null, _ledger, null, _owner);
+			foreach (Form form in Application.OpenForms)
+				if (form.GetType() == screenType)
+					return form;
+			throw new Exception(action + " opened no " + screenType.Name);
+		}
+
+		/// <summary>
+		/// Clicks the screen's Configure button and answers the dialog: picks the row shown as
+		/// <paramref name="choice"/> (none when null) and clicks OK.
+		/// </summary>
+		private static void Configure(Form screen, string box, string ok, string choice)
+		{
+			Timer answer = new Timer();
+			answer.Interval = 100;
+			answer.Tick += delegate
+			{
+				Form dialog = Form.ActiveForm;
+				foreach (Form form in Application.OpenForms)
+					if (form.Modal) dialog = form;
+				if (dialog == null || !dialog.Modal) return;
+				answer.Stop();
+				ComboBox combo = (ComboBox)dialog.Controls.Find(box, true)[0];
+				combo.SelectedIndex = -1;
+				foreach (object item in combo.Items)
+					if (choice != null && (string)item.GetType().GetProperty("Name").GetValue(item, null) == choice)
+						combo.SelectedItem = item;
+				((Button)dialog.Controls.Find(ok, true)[0]).PerformClick();
+			};
+			answer.Start();
+			try
+			{
+				((Button)screen.Controls.Find("configureButton", true)[0]).PerformClick();
+			}
+			finally
+			{
+				answer.Dispose();
+			}
+		}
+
+		private static int Index(ListBox list, string name)
+		{
+			for (int i = 1; i < list.Items.Count; i++)
+			{
+				object item = list.Items[i];
+				PropertyInfo p = item.GetType().GetProperty("ItemName") ?? item.GetType().GetProperty("PosSupplierName");
+				if (p != null && (string)p.GetValue(item, null) == name)
+					return i;
+			}
+			return -1;
+		}
+
+		private static object Row(ListBox list, string name, string property)
+		{
+			int index = Index(list, name);
+			Assert.True(index > 0, name + " is not listed");
+			object item = list.Items[index];
+			return item.GetType().GetProperty(property).GetValue(item, null);
+		}
+	}
+}

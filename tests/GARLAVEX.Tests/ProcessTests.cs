@@ -1,0 +1,329 @@
+using System;
+using System.Collections;
+using System.IO;
+using GARLAVEX.DTOs;
+using GARLAVEX.Entities;
+using GARLAVEX.Platform;
+using GARLAVEX.Platform.BusinessTypes;
+using GARLAVEX.Platform.Framework;
+using GARLAVEX.Processes;
+using Xunit;
+
+namespace GARLAVEX.Tests
+{
+	/// <summary>
+	/// The point-of-sale rules (007) and the processes (008) on the seeded store, joined as the host
+	/// examples join them: stubs/PosHost (an EventContext built from a sale, the events raised
+	/// through BusinessRegistry.EventLibrary, the tender processes) and stubs/ProcessHost
+	/// (IsProcessReady, then Execute).
+	/// </summary>
+	public class ProcessTests
+	{
+		public ProcessTests()
+		{
+			StoreConnector.Install();
+			StoreConnector.Execute("DELETE FROM garlavex_DiscountRule");
+			StoreConnector.Execute("DELETE FROM garlavex_ProductDiscountAssoc");
+		}
+
+		[Fact]
+		public void CalculateDiscountsGivesQuantityAmountPercentAndFrequentBuyDiscounts()
+		{
+			Customer customer = NewCustomer("Ada", 0m);
+			DiscountRule quantity = NewRule(DiscountRuleType.SingleOrderDiscount, DiscountAwardType.PurchaseQuantity, 1);
+			quantity.TriggerQty = 2;
+			quantity.AwardQty = 1;
+			quantity.Save();
+			DiscountRule amount = NewRule(DiscountRuleType.SingleOrderDiscount, DiscountAwardType.PurchaseAmount, 3);
+			amount.TriggerQty = 1;
+			amount.AwardAmount = 0.50m;
+			amount.Save();
+			DiscountRule percent = NewRule(DiscountRuleType.SingleOrderDiscount, DiscountAwardType.PurchasePercent, 5);
+			percent.TriggerQty = 1;
+			percent.AwardPercent = 10;
+			percent.Save();
+			// Frequent buy: every 3 of item 2 bought earn 2.50 off; the customer has 2 on record.
+			DiscountRule frequent = NewRule(DiscountRuleType.PurchaseHistoryDiscount, DiscountAwardType.PurchaseAmount, 2);
+			frequent.TriggerType = DiscountTriggerType.Quantity;
+			frequent.TriggerQty = 3;
+			frequent.AwardAmount = 2.50m;
+			frequent.Save();
+			CustomerRuleAssoc history = BusinessRegistry.Factory.CreateCustomerRuleAssoc();
+			history.CustomerId = customer.Id;
+			history.RuleId = frequent.Id;
+			history.ProductId = new BusinessId(2);
+			history.QtyBalance = new BusinessQuantity(2);
+			history.Balance = new BusinessMoney(0m);
+			history.Save();
+
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.AddOrderLine(Line(1, 3, 1.00m));
+			order.AddOrderLine(Line(2, 2, 2.50m));
+			order.AddOrderLine(Line(3, 1, 3.00m));
+			order.AddOrderLine(Line(5, 1, 15.00m));
+			order.AddOrderLine(Line(4, 1, 25.00m));
+			EventContext context = Sale(customer.Id.Value, order);
+			BusinessRegistry.EventLibrary.FireEvent((int)BusinessLayerEvents.CalculateDiscounts, context);
+
+			ArrayList discounts = (ArrayList)context.Dictionary["Discounts"];
+			Assert.Equal(4, discounts.Count);
+			QuantityDiscount free = (QuantityDiscount)((OrderLine)order.OrderLines[0]).DiscountApplied;
+			Assert.Equal(1, free.DiscountQty);
+			Assert.Equal(0.50m, ((AmountDiscount)((OrderLine)order.OrderLines[2]).DiscountApplied).DiscountAmt);
+			Assert.Equal(10f, ((PercentDiscount)((OrderLine)order.OrderLines[3]).DiscountApplied).DiscountPct);
+			Assert.Equal(2.50m, ((AmountDiscount)((OrderLine)order.OrderLines[1]).DiscountApplied).DiscountAmt);
+			Assert.Null(((OrderLine)order.OrderLines[4]).DiscountApplied);
+			UserAlert alert = (UserAlert)context.Dictionary["UserAlert"];
+			Assert.Contains("BEV-001", alert.Message);
+		}
+
+		[Fact]
+		public void PostTransactionAccruesLoyaltyOnTheCustomersBalance()
+		{
+			Customer customer = NewCustomer("Ben", 1.00m);
+			DiscountRule accrual = NewRule(DiscountRuleType.LoyaltyAccrualRule, DiscountAwardType.AmountPerDollar, 0);
+			accrual.TriggerTarget = DiscountTriggerTarget.SingleOrder;
+			accrual.TriggerType = DiscountTriggerType.Amount;
+			accrual.TriggerAmount = 10m;
+			accrual.AwardAmount = 0.05m;
+			accrual.Save();
+
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.AddOrderLine(Line(4, 1, 25.00m));
+			order.AddOrderLine(Line(5, 1, 15.00m));
+			EventContext context = Sale(customer.Id.Value, order);
+			BusinessRegistry.EventLibrary.FireEvent((int)BusinessLayerEvents.PostTransaction, context);
+
+			Customer saved = BusinessRegistry.Factory.CreateCustomer();
+			Assert.True(saved.Load(customer.Id));
+			Assert.Equal(3.00m, saved.LoyaltyBalance);
+			Assert.Equal(1, StoreConnector.Execute("SELECT COUNT(*) FROM garlavex_DiscountRuleTrans WHERE CustomerId = " + customer.Id.Value));
+		}
+
+		[Fact]
+		public void LoyaltyPaymentLowersTheBalanceOrAlertsWhenItIsShort()
+		{
+			Customer customer = NewCustomer("Cleo", 10.00m);
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.AddOrderLine(Line(3, 2, 3.00m));
+			EventContext context = Sale(customer.Id.Value, order);
+
+			context.Dictionary["AmountTendered"] = 6.00m;
+			Assert.True(new ProcessLoyaltyPayment().Execute(context));
+			Customer saved = BusinessRegistry.Factory.CreateCustomer();
+			Assert.True(saved.Load(customer.Id));
+			Assert.Equal(4.00m, saved.LoyaltyBalance);
+
+			context.Dictionary["AmountTendered"] = 6.00m;
+			Assert.False(new ProcessLoyaltyPayment().Execute(context));
+			Assert.Contains("more than the customer's loyalty balance", ((UserAlert)context.Dictionary["UserAlert"]).Message);
+			Assert.True(saved.Load(customer.Id));
+			Assert.Equal(4.00m, saved.LoyaltyBalance);
+		}
+
+		[Fact]
+		public void BackupRunsOnlyInItsHourAndWritesTheBackup()
+		{
+			CMachineConfig config = GlobalRegistry.MachineConfig;
+			File.Delete(config.LogPath + "Backup.log");
+			string backups = config.BackupDatabasesPath;
+			Directory.CreateDirectory(backups);
+			foreach (string file in Directory.GetFiles(backups)) File.Delete(file);
+			int hour = DateTime.Now.Hour;
+			BackupProcess process = new BackupProcess();
+
+			config.BackupHour = (hour + 1) % 24 + 1;
+			Assert.False(process.IsProcessReady());
+			config.BackupHour = hour == 0 ? 24 : hour;
+			Assert.True(process.IsProcessReady());
+			process.Execute();
+			Assert.Single(Directory.GetFiles(backups));
+			Assert.True(new FileInfo(Directory.GetFiles(backups)[0]).Length > 0);
+			// The backup's log entry marks it done for this hour.
+			Assert.False(process.IsProcessReady());
+		}
+
+		[Fact]
+		public void WebStorePaymentFinalizesTheOrderAtCentral()
+		{
+			// Central's order 9101 of site 12, held by the stand-in (test.sh gives it a copy of
+			// stubs/WebServices/orders.json in the test run's folder, read on every request).
+			string orders = Path.Combine(Path.GetDirectoryName(TestMachine.Folder.TrimEnd(Path.DirectorySeparatorChar)), "orders.json");
+			string text = File.ReadAllText(orders);
+			if (text.IndexOf("9101") < 0)
+				File.WriteAllText(orders, text.TrimEnd().TrimEnd(']').TrimEnd() + ",\n  { \"orderId\": 9101, \"siteId\": 12, \"siteKey\": \"site-12-key\", \"amount\": 30.00, \"status\": \"open\" }\n]\n");
+			GlobalRegistry.MachineConfig.SiteId = 12;
+			GlobalRegistry.MachineConfig.SiteKey = "site-12-key";
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.GarlavexId = new BusinessId(9101);
+			order.Total = new BusinessMoney(30.00m);
+			order.Save();
+
+			EventContext context = Sale(0, order);
+			context.Dictionary["OrderId"] = order.Id.Value;
+			context.Dictionary["AmountTendered"] = 30.00m;
+			Assert.True(new ProcessWebStorePayment().Execute(context));
+			Assert.Contains("Order 9101 finalized", ((UserAlert)context.Dictionary["UserAlert"]).Message);
+			Assert.Contains("\"finalized\"", File.ReadAllText(orders));
+			// Central answers Failure for an order already finalized; the cashier sees its reason.
+			Assert.False(new ProcessWebStorePayment().Execute(context));
+			Assert.Contains("Order 9101 is finalized", ((UserAlert)context.Dictionary["UserAlert"]).Message);
+		}
+
+		[Fact]
+		public void CustomerRegistrationAndCentralProductFilesAreImportedFromTheInQueue()
+		{
+			CMachineConfig config = GlobalRegistry.MachineConfig;
+			config.DeleteOnSuccess = false;
+			Directory.CreateDirectory(config.InQueue);
+			Directory.CreateDirectory(config.SuccessPath);
+			Customer registered = new Customer();
+			registered.FirstName = new BusinessString("Rhea");
+			registered.LastName = new BusinessString("Registrant");
+			registered.EMail = new Email("rhea@mail.example");
+			WriteDocument(new CustomerRegistrationDTO(), registered, config.InQueue + "CRP0001.xml");
+			Product product = new Product();
+			product.LookupCode = new BusinessString("NEW-100");
+			product.Name = new BusinessString("Olive Oil 500ml");
+			WriteDocument(new CentralProductsDTO(), product, config.InQueue + "NIP0001.xml");
+
+			// As stubs/ProcessHost runs them: IsProcessReady, then Execute() or, for a process
+			// with no Execute() of its own, Execute(file) for each in-queue file of its prefix.
+			CustomerRegistrationProcess customers = new CustomerRegistrationProcess();
+			Assert.True(customers.IsProcessReady());
+			customers.Execute();
+			NewItemProcess items = new NewItemProcess();
+			Assert.True(items.IsProcessReady());
+			foreach (string file in Directory.GetFiles(config.InQueue, NewItemProcess.FilePrefix + "*.*"))
+				Assert.True(items.Execute(file));
+
+			ArrayList found = new Customer().Search("LastName", new BusinessString("Registrant"));
+			Assert.Single(found);
+			Assert.Equal("rhea@mail.example", (string)((Customer)found[0]).EMail);
+			Assert.Single(new Product().Search("LookupCode", new BusinessString("NEW-100")));
+			Assert.Empty(Directory.GetFiles(config.InQueue));
+			Assert.True(File.Exists(config.SuccessPath + "CRP0001.xml"));
+			Assert.True(File.Exists(config.SuccessPath + "NIP0001.xml"));
+		}
+
+		[Fact]
+		public void FedExAndUpsFilesListTheSelectedOrdersReceivers()
+		{
+			Customer customer = NewCustomer("Flo", 0m);
+			customer.CompanyName = new BusinessString("Flo Imports");
+			customer.EMail = new Email("flo@imports.example");
+			customer.Save();
+			// A work order of the store for the customer, as the point of sale writes it.
+			StoreConnector.Execute("INSERT INTO [Order] (Type, CustomerID, Total) VALUES (2, " + customer.Id.Value + ", 12.00)");
+			int orderId = StoreConnector.Execute("SELECT MAX(ID) FROM [Order]");
+			StoreConnector.Execute("INSERT INTO garlavex_SalesOrder (RMSId, GarlavexId, SalesChannel, PaymentStatus, ShipStatus) VALUES (" + orderId + ", 0, 0, 0, 0)");
+			Hashtable selected = new Hashtable();
+			selected[orderId] = new EntitySelection(orderId, null);
+			string folder = GlobalRegistry.MachineConfig.OutQueue;
+			Directory.CreateDirectory(folder);
+
+			Assert.True(new ExportFedExOrdersProcess().Execute(selected, folder + "fedex.csv"));
+			Assert.True(new ExportUPSOrdersProcess().Execute(selected, folder + "ups.csv"));
+
+			string[] fedex = File.ReadAllLines(folder + "fedex.csv");
+			Assert.Equal(2, fedex.Length);
+			Assert.StartsWith("AddressOne,AddressTwo,City,Company,Contact,", fedex[0]);
+			Assert.Contains("Flo Imports", fedex[1]);
+			Assert.Contains("flo@imports.example", fedex[1]);
+			string[] ups = File.ReadAllLines(folder + "ups.csv");
+			Assert.Equal(2, ups.Length);
+			Assert.StartsWith("Company,Attention,Street,", ups[0]);
+			Assert.Contains("Flo Imports", ups[1]);
+		}
+
+		[Fact]
+		public void CentralOrdersPurchaserBecomesAStoreCustomerOnce()
+		{
+			SalesOrder first = BusinessRegistry.Factory.CreateSalesOrder();
+			first.Purchaser = CentralPurchaser();
+			new OrderProcess().CreateOrderPurchaser(first);
+			Assert.False(BusinessId.NullId(first.Purchaser.Id));
+			Customer created = BusinessRegistry.Factory.CreateCustomer();
+			Assert.True(created.Load(first.Purchaser.Id));
+			Assert.Equal("Centralia", (string)created.LastName);
+
+			SalesOrder second = BusinessRegistry.Factory.CreateSalesOrder();
+			second.Purchaser = CentralPurchaser();
+			new OrderProcess().CreateOrderPurchaser(second);
+			Assert.Equal(first.Purchaser.Id.Value, second.Purchaser.Id.Value);
+			Assert.Single(new Customer().Search("LastName", new BusinessString("Centralia")));
+			// The purchaser takes the delivery when the order names no other receiver.
+			new OrderProcess().CreateOrderReceiver(second);
+			Assert.True(BusinessId.NullId(second.ShipToId));
+		}
+
+		static PartySummary CentralPurchaser()
+		{
+			PartySummary purchaser = new PartySummary();
+			purchaser.GarlavexId = new BusinessId(7001);
+			purchaser.GlobalId = new BusinessString("central-7001");
+			purchaser.FirstName = new BusinessString("Omar");
+			purchaser.LastName = new BusinessString("Centralia");
+			return purchaser;
+		}
+
+		static void WriteDocument(GARLAVEX.Platform.Data.DTO dto, Entity entity, string path)
+		{
+			using (FileStream stream = new FileStream(path, FileMode.Create))
+			{
+				dto.BeginSerialization(stream, null);
+				dto.SerializeObject(entity);
+				dto.EndSerialization();
+			}
+		}
+
+		internal static Customer NewCustomer(string firstName, decimal loyaltyBalance)
+		{
+			Customer customer = BusinessRegistry.Factory.CreateCustomer();
+			customer.FirstName = new BusinessString(firstName);
+			customer.LastName = new BusinessString("Tester");
+			customer.LoyaltyBalance = loyaltyBalance;
+			customer.Save();
+			return customer;
+		}
+
+		static DiscountRule NewRule(DiscountRuleType type, DiscountAwardType award, int itemId)
+		{
+			DiscountRule rule = BusinessRegistry.Factory.CreateDiscountRule();
+			rule.Name = new BusinessString(type + " " + award);
+			rule.DiscountRuleType = type;
+			rule.AwardType = award;
+			rule.Scope = DiscountScope.AllCustomers;
+			rule.Status = DiscountStatus.Active;
+			rule.ChannelFilter = ChannelType.POS;
+			rule.TriggerTarget = DiscountTriggerTarget.AnyProduct;
+			rule.TriggerType = DiscountTriggerType.Quantity;
+			rule.TimeFrame = TimeFrameType.Forever;
+			rule.Save();
+			if (itemId != 0)
+				new ProductDiscountAssoc(rule.Id, new BusinessId(itemId)).Save();
+			return rule;
+		}
+
+		// As stubs/PosHost builds a sale.
+		static OrderLine Line(int itemId, float quantity, decimal price)
+		{
+			OrderLine line = new OrderLine();
+			line.ProductId = new BusinessId(itemId);
+			line.Quantity = new BusinessQuantity(quantity);
+			line.Price = new BusinessMoney(price);
+			return line;
+		}
+
+		static EventContext Sale(int customerId, SalesOrder order)
+		{
+			EventContext context = new EventContext();
+			context.SetEntity(order);
+			context.Dictionary["CustomerId"] = customerId;
+			Customer customer = BusinessRegistry.Factory.CreateCustomer();
+			if (customerId != 0 && customer.Load(new BusinessId(customerId)))
+				context.SetEntity(customer);
+			return context;
+		}
+	}
+}
