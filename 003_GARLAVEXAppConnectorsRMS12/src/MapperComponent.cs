@@ -499,6 +499,19 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 			}
 		}
 
+		/// <summary>
+		/// Sets the item's price as the base price of the product being loaded.
+		/// </summary>
+		public void ProductPriceMap(decimal price) {
+			if (IsLoad) {
+				Product prod = Handler.Entity as Product;
+				if (prod != null) {
+					prod.Price = new Price();
+					prod.Price.Base = new BusinessMoney(price);
+				}
+			}
+		}
+
 		#endregion
 		
     }

@@ -38,25 +38,25 @@ namespace GARLAVEX.Entities
 						AcctIdCustomerAccount					= 17,
 						AcctIdCommissionAccount				= 18,
 						AcctIdCommissionExpense				= 19,
-						AcctIdDiscounts						= 20,
-						AcctIdVoids							= 21,
-						AcctIdTips							= 22,
-						AcctIdRefNumDiscrepancy				= 23,
-						AcctIdPayout						= 24,
-						AcctIdPayrollCredit					= 25,
-						AcctIdMyTender1						= 26,
-						AcctIdMyTender2						= 27,
-						AcctIdMyPayment1					= 28,
-						AcctIdStockPurchases				= 29,
-						AcctIdStockSales					= 30,
-						AcctIdStockAdjustments				= 31,
-						AcctIdStockTransfersDifference		= 32,
-						AcctIdStockInventoryShrink			= 33,
+						AcctIdDiscounts						= AcctIdInventory,
+						AcctIdVoids							= AcctIdCOGS,
+						AcctIdTips							= AcctIdSurchargeDebit,
+						AcctIdRefNumDiscrepancy				= AcctIdSurchargeCashBack,
+						AcctIdPayout						= AcctIdShipping,
+						AcctIdPayrollCredit					= AcctIdSalesTaxPaid,
+						AcctIdMyTender1						= AcctIdTenderPaidOut,
+						AcctIdMyTender2						= AcctIdTenderRoundingError,
+						AcctIdMyPayment1					= AcctIdShippingIncome,
+						AcctIdStockPurchases				= AcctIdCustomerAccount,
+						AcctIdStockSales					= AcctIdCustomerDeposit,
+						AcctIdStockAdjustments				= AcctIdLayaway,
+						AcctIdStockTransfersDifference		= AcctIdCommissionAccount,
+						AcctIdStockInventoryShrink			= AcctIdCommissionExpense,
 						/// <summary>
 						/// Upper bound marker, one past the last real role; keep it last when
 						/// adding roles.
 						/// </summary>
-						AcctIdMax				= 34,
+						AcctIdMax				= 20,
 				}
 
 				/// <summary>

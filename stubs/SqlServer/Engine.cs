@@ -62,7 +62,9 @@ public sealed class Session : IDisposable, INameInfo
 CREATE TABLE IF NOT EXISTS __columns (tbl TEXT COLLATE NOCASE, ord INTEGER, col TEXT COLLATE NOCASE, type TEXT, nonull INTEGER,
   dflt TEXT, dfltname TEXT COLLATE NOCASE, ident INTEGER, seed INTEGER, pk INTEGER, uq INTEGER);
 CREATE TABLE IF NOT EXISTS __constraints (tbl TEXT COLLATE NOCASE, name TEXT COLLATE NOCASE, kind TEXT, cols TEXT);
-CREATE TABLE IF NOT EXISTS __procs (name TEXT COLLATE NOCASE PRIMARY KEY, params TEXT, body TEXT);";
+CREATE TABLE IF NOT EXISTS __procs (name TEXT COLLATE NOCASE PRIMARY KEY, params TEXT, body TEXT);
+CREATE TABLE IF NOT EXISTS __dbts (v INTEGER);
+INSERT INTO __dbts SELECT 2000 WHERE NOT EXISTS (SELECT 1 FROM __dbts);";
         cmd.ExecuteNonQuery();
         return c;
     }
@@ -166,6 +168,15 @@ CREATE TEMP VIEW syscolumns AS
             Exec("INSERT INTO __columns VALUES (@t, @o, @c, @ty, @nn, @d, @dn, @id, @s, @pk, @uq)", ("@t", t.Name), ("@o", ord++), ("@c", c.Name), ("@ty", c.Type.ToString()),
                 ("@nn", c.NotNull ? 1 : 0), ("@d", c.Default), ("@dn", c.DefaultName), ("@id", c.Identity ? 1 : 0), ("@s", c.Seed), ("@pk", c.Pk ? 1 : 0), ("@uq", c.Unique ? 1 : 0));
         foreach (var k in t.Cons) Exec("INSERT INTO __constraints VALUES (@t, @n, @k, @c)", ("@t", t.Name), ("@n", k.Name), ("@k", k.Kind), ("@c", string.Join(",", k.Cols)));
+        // A timestamp (rowversion) column takes the database's next stamp (__dbts, like @@DBTS) on
+        // every INSERT and UPDATE of its row, stored as 8 big-endian bytes so blobs compare in order.
+        Exec($"DROP TRIGGER IF EXISTS {Sql.Quote("__ts_insert_" + t.Name)}; DROP TRIGGER IF EXISTS {Sql.Quote("__ts_update_" + t.Name)}");
+        var ts = t.Cols.FirstOrDefault(c => c.Type.Name == "timestamp");
+        if (ts != null)
+            foreach (var ev in new[] { "INSERT", "UPDATE" })
+                Exec($"CREATE TRIGGER {Sql.Quote("__ts_" + ev.ToLowerInvariant() + "_" + t.Name)} AFTER {ev} ON {Sql.Quote(t.Name)}" +
+                    (ev == "UPDATE" ? $" WHEN NEW.{Sql.Quote(ts.Name)} IS OLD.{Sql.Quote(ts.Name)}" : "") +
+                    $" BEGIN UPDATE __dbts SET v = v + 1; UPDATE {Sql.Quote(t.Name)} SET {Sql.Quote(ts.Name)} = __rowversion((SELECT v FROM __dbts)) WHERE rowid = NEW.rowid; END");
         _catalog = null;
     }
 
@@ -183,7 +194,7 @@ CREATE TEMP VIEW syscolumns AS
                 if (c.Pk && ident == null && pkCols.Count == 1) d += " PRIMARY KEY";
                 if (c.NotNull) d += " NOT NULL";
                 if (c.Default != null) d += " DEFAULT (" + new Translator(this).Translate(Sql.Nest(Sql.Lex(c.Default))) + ")";
-                else if (c.Type.Name == "timestamp") d += " DEFAULT (randomblob(8))";
+                else if (c.Type.Name == "timestamp") d += " DEFAULT (zeroblob(8))";
                 if (c.Type.Affinity == "TEXT") d += " COLLATE NOCASE";
                 if (c.Unique || (c.Pk && ident != null)) d += " UNIQUE";
             }
@@ -969,6 +980,7 @@ public static class Functions
     public static void Register(SqliteConnection c)
     {
         c.CreateFunction("newid", () => Guid.NewGuid().ToString().ToUpperInvariant());
+        c.CreateFunction("__rowversion", (long v) => { var b = BitConverter.GetBytes(v); if (BitConverter.IsLittleEndian) Array.Reverse(b); return b; }, true);
         c.CreateFunction("__objname", (string s) => Sql.ObjName(s), true);
         c.CreateFunction("charindex", (string a, string b) => a == null || b == null ? (long?)null : b.IndexOf(a, StringComparison.OrdinalIgnoreCase) + 1, true);
         c.CreateFunction("charindex", (string a, string b, long s) => a == null || b == null ? (long?)null : b.IndexOf(a, (int)Math.Clamp(s - 1, 0, b.Length), StringComparison.OrdinalIgnoreCase) + 1, true);

@@ -247,6 +247,22 @@ CREATE TABLE [dbo].[Customer] (
     [TaxExempt] bit NOT NULL DEFAULT (0)
 );
 
+CREATE TABLE [dbo].[ShipTo] (
+    [ID] int IDENTITY(1,1) NOT NULL,
+    [CustomerID] int NOT NULL DEFAULT (0),
+    [Name] nvarchar(50) NULL,
+    [Company] nvarchar(50) NULL,
+    [Address] nvarchar(50) NULL,
+    [Address2] nvarchar(50) NULL,
+    [City] nvarchar(50) NULL,
+    [State] nvarchar(20) NULL,
+    [Zip] nvarchar(15) NULL,
+    [Country] nvarchar(20) NULL,
+    [PhoneNumber] nvarchar(30) NULL,
+    [FaxNumber] nvarchar(30) NULL,
+    [EmailAddress] nvarchar(255) NULL
+);
+
 CREATE TABLE [dbo].[Order] (
     [ID] int IDENTITY(1,1) NOT NULL,
     [Type] int NOT NULL DEFAULT (0),

@@ -3,7 +3,8 @@
 # URLs in their code. Run as root; running it again changes nothing more.
 #  1. /etc/hosts: www.connectorhub.example, connector-services.example and www.retail.example
 #     -> 127.0.0.1 (one line each, marked with the comment below).
-#  2. certs/ beside this script (not committed): a test CA and a server certificate for those
+#  2. certs/ beside this script (not committed): a test CA (its name made unique, so Mono's store,
+#     which files CAs by name, takes a new one) and a server certificate for those
 #     names (made with openssl; kept while still valid for a day).
 #  3. Mono's machine trust stores (cert-sync): the system CAs plus the test CA, so Mono's SOAP client
 #     accepts https://www.connectorhub.example.
@@ -33,7 +34,7 @@ if ! { [ -s "$certs/server.crt" ] && [ -s "$certs/server.key" ] && [ -s "$certs/
   (
     cd "$certs" && umask 077
     openssl req -x509 -newkey rsa:2048 -nodes -sha256 -days 3650 -keyout ca.key -out ca.crt \
-      -subj "/CN=Web services stand-in test CA" \
+      -subj "/CN=Web services stand-in test CA $(date +%s%N)" \
       -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
     openssl req -newkey rsa:2048 -nodes -sha256 -keyout server.key -out server.csr \
       -subj "/CN=www.connectorhub.example" 2>/dev/null

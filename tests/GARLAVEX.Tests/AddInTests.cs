@@ -30,6 +30,10 @@ namespace GARLAVEX.Tests
 		public AddInTests()
 		{
 			StoreConnector.Install();
+			// The screens start from unmapped suppliers and accounts, whatever other tests mapped.
+			StoreConnector.Execute("DELETE FROM garlavex_Supplier");
+			foreach (string kind in new string[] { "Simple", "Item", "Tender", "Tax" })
+				StoreConnector.Execute("UPDATE garlavex_" + kind + "AccountMap SET SbaAcctId = 0");
 			string sdk = Path.GetDirectoryName(typeof(SmallBusinessInstance).Assembly.Location);
 			_ledgerFile = Path.Combine(TestMachine.Folder, "Ledger-" + Guid.NewGuid().ToString("N") + ".xml");
 			File.Copy(Path.Combine(sdk, "SampleCompany.xml"), _ledgerFile);
@@ -66,6 +70,26 @@ namespace GARLAVEX.Tests
 			TenderAccountMap map = BusinessRegistry.Factory.CreateTenderAccountMap().Query.GetAccountMap(new BusinessId((int)AccountMap.AcctId.AcctIdTenderReceived), null);
 			Assert.Equal(2, map.SbaAcctId.Value);
 			Assert.Equal("Petty Cash", Row(list, "Tender Received", "SbaAccountName"));
+
+			// A simple account is listed, and its map is saved.
+			list.SelectedIndex = Index(list, "Debit Surcharge");
+			Configure(screen, "sbaAccountBox", "okButton", "Bank Charges");
+			SimpleAccountMap surcharge = new SimpleAccountMap();
+			Assert.True(surcharge.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdSurchargeDebit));
+			Assert.Equal(15, surcharge.SbaAcctId.Value);
+			Assert.Equal("Bank Charges", Row(list, "Debit Surcharge", "SbaAccountName"));
+
+			// The ledger has no account for the store's customer accounts: the screen creates it.
+			Assert.Equal("Customer Accounts - POS", Row(list, "Customer Accounts", "SbaAccountName"));
+			SmallBusinessInstance saved = new SmallBusinessInstance();
+			saved.LogOn(_ledgerFile, "");
+			DataView created = saved.FinancialAccounts.DataView;
+			created.RowFilter = "Name = 'Customer Accounts - POS'";
+			IFinancialAccount account = saved.FinancialAccounts.GetByDataRow(created[0].Row);
+			Assert.Equal("1260", account.DisplayNumber);
+			SimpleAccountMap customers = new SimpleAccountMap();
+			Assert.True(customers.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdCustomerAccount));
+			Assert.Equal(account.AccountID, customers.SbaAcctId.Value);
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Xml;
 using GARLAVEX.DTOs;
 using GARLAVEX.Entities;
 using GARLAVEX.Platform;
@@ -237,6 +238,81 @@ namespace GARLAVEX.Tests
 		}
 
 		[Fact]
+		public void DigitalReceiptsAreWrittenOnceForEachNewTransaction()
+		{
+			StoreConnector.Execute("DELETE FROM garlavex_entitysyncstatus WHERE Name = 'DigitalReceipt'");
+			string folder = GlobalRegistry.MachineConfig.OutQueue;
+			Directory.CreateDirectory(folder);
+			foreach (string file in Directory.GetFiles(folder, DigitalReceiptProcess.FilePrefix + "*"))
+				File.Delete(file);
+			int transactions = StoreConnector.Execute("SELECT COUNT(*) FROM [Transaction]");
+
+			DigitalReceiptProcess process = new DigitalReceiptProcess();
+			Assert.True(process.IsProcessReady());
+			process.Execute();
+			string[] receipts = Directory.GetFiles(folder, DigitalReceiptProcess.FilePrefix + "*.xml");
+			Assert.Equal(transactions, receipts.Length);
+			XmlDocument receipt = new XmlDocument();
+			receipt.Load(folder + DigitalReceiptProcess.FilePrefix + "1.xml");
+			Assert.Equal(2, receipt.SelectNodes("/Receipt/Items/Item").Count);
+			Assert.Equal(28.50m, decimal.Parse(receipt.SelectSingleNode("/Receipt/Tenders/Tender/Amount").InnerText, System.Globalization.CultureInfo.InvariantCulture));
+			foreach (string file in receipts)
+				File.Delete(file);
+
+			// The marker row's timestamp, written after the transactions', leaves none new.
+			process.Execute();
+			Assert.Empty(Directory.GetFiles(folder, DigitalReceiptProcess.FilePrefix + "*"));
+		}
+
+		[Fact]
+		public void ClubOrdersAreValidatedThenCreatedOnePerMember()
+		{
+			// A configured site: the orders take their store from it (BusinessRegistry.StoreId).
+			GlobalRegistry.MachineConfig.SiteId = 12;
+			OrderTemplate template = BusinessRegistry.Factory.CreateOrderTemplate();
+			template.Name = new BusinessString("Monthly knives");
+			Product knife = BusinessRegistry.Factory.CreateProduct();
+			Assert.True(knife.Load(new BusinessId(4)));
+			OrderTemplateLine line = new OrderTemplateLine();
+			line.SetProductInfo(knife);
+			line.Quantity = new BusinessQuantity(2);
+			template.AddOrderLine(line);
+			template.Save();
+			Club club = BusinessRegistry.Factory.CreateClub();
+			club.Name = new BusinessString("Knife Club");
+			club.OrderTemplate = template;
+			club.Save();
+			Hashtable members = new Hashtable();
+			foreach (string name in new string[] { "Kai", "Lea" })
+			{
+				Customer customer = NewCustomer(name, 0m);
+				customer.CreditCard = new BusinessString("4111111111111111");
+				customer.Expiration = new BusinessString("1299");
+				customer.Save();
+				ClubMembership membership = new ClubMembership(club, customer);
+				membership.Save();
+				members[membership.Id.Value] = null;
+			}
+
+			// As stubs/ProcessHost runs the club processes: IsProcessReady, then Execute(out exceptions).
+			ArrayList exceptions;
+			ValidateClubOrders validate = new ValidateClubOrders(club.Id.Value, members);
+			Assert.True(validate.IsProcessReady());
+			Assert.Equal(2, validate.Execute(out exceptions));
+			Assert.Empty(exceptions);
+			CreateClubOrders create = new CreateClubOrders(club.Id.Value, 0, members);
+			Assert.True(create.IsProcessReady());
+			Assert.Equal(2, create.Execute(out exceptions));
+			Assert.Empty(exceptions);
+
+			OrderGroup group = BusinessRegistry.Factory.CreateOrderGroup();
+			Assert.True(group.Load(new BusinessId(create.OrderGroupId)));
+			Assert.StartsWith("Club - Knife Club - ", (string)group.Name);
+			// 2 x 25.00, taxed at 8.5%: 54.25 an order.
+			Assert.Equal(2, StoreConnector.Execute("SELECT COUNT(*) FROM [Order] o JOIN garlavex_SalesOrder so ON so.RMSId = o.ID WHERE so.OrderGroupId = " + group.Id.Value + " AND o.Total = 54.25"));
+		}
+
+		[Fact]
 		public void CentralOrdersPurchaserBecomesAStoreCustomerOnce()
 		{
 			SalesOrder first = BusinessRegistry.Factory.CreateSalesOrder();
@@ -255,6 +331,34 @@ namespace GARLAVEX.Tests
 			// The purchaser takes the delivery when the order names no other receiver.
 			new OrderProcess().CreateOrderReceiver(second);
 			Assert.True(BusinessId.NullId(second.ShipToId));
+
+			// Another receiver gets a ship-to location of the purchaser's, made once and then reused.
+			second.Receiver = CentralReceiver();
+			new OrderProcess().CreateOrderReceiver(second);
+			Assert.False(BusinessId.NullId(second.ShipToId));
+			Location location = BusinessRegistry.Factory.CreateLocation();
+			Assert.True(location.Load(second.ShipToId));
+			Assert.Equal(first.Purchaser.Id.Value, location.PartyId.Value);
+			Assert.Equal("Rosa", location.FirstName);
+			Assert.Equal("1 Harbour Road", location.Address1);
+			SalesOrder third = BusinessRegistry.Factory.CreateSalesOrder();
+			third.Purchaser = CentralPurchaser();
+			new OrderProcess().CreateOrderPurchaser(third);
+			third.Receiver = CentralReceiver();
+			new OrderProcess().CreateOrderReceiver(third);
+			Assert.Equal(second.ShipToId.Value, third.ShipToId.Value);
+		}
+
+		static DeliveryReceiver CentralReceiver()
+		{
+			DeliveryReceiver receiver = new DeliveryReceiver();
+			receiver.FirstName = new BusinessString("Rosa");
+			receiver.LastName = new BusinessString("Receiver");
+			receiver.Address = new GARLAVEX.Platform.Entities.Address();
+			receiver.Address.Address1 = "1 Harbour Road";
+			receiver.Address.City = "Portview";
+			receiver.Address.Zip = "12345";
+			return receiver;
 		}
 
 		static PartySummary CentralPurchaser()
