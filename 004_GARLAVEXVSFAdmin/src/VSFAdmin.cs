@@ -21,7 +21,7 @@ namespace GARLAVEX.VSF.Admin
 		private System.Windows.Forms.TextBox userText;
 		private System.Windows.Forms.Label passwordLabel;
 		private System.Windows.Forms.TextBox passwordText;
-		private System.Windows.Forms.Button okButton;
+		protected System.Windows.Forms.Button okButton;
 		private System.Windows.Forms.Button cancelButton;
 
 		public VSFAdmin()
@@ -35,17 +35,28 @@ namespace GARLAVEX.VSF.Admin
 		/// </summary>
 		public DialogResult ShowDBConfigUI(Form owner, bool runningAsRoute)
 		{
-			CDatabaseConfig dbConfig = GlobalRegistry.MachineConfig.DatabaseConfig;
-			serverText.Text = dbConfig.Server;
-			databaseText.Text = dbConfig.Database;
+			LoadFields();
 			databaseText.ReadOnly = !runningAsRoute;
-			integratedCheck.Checked = dbConfig.IntegratedSecurity;
-			userText.Text = dbConfig.Username;
-			passwordText.Text = dbConfig.Password;
 			return this.ShowDialog(owner);
 		}
 
-		private void okButton_Click(object sender, System.EventArgs e)
+		/// <summary>
+		/// Fills the fields from the machine's database settings.
+		/// </summary>
+		protected void LoadFields()
+		{
+			CDatabaseConfig dbConfig = GlobalRegistry.MachineConfig.DatabaseConfig;
+			serverText.Text = dbConfig.Server;
+			databaseText.Text = dbConfig.Database;
+			integratedCheck.Checked = dbConfig.IntegratedSecurity;
+			userText.Text = dbConfig.Username;
+			passwordText.Text = dbConfig.Password;
+		}
+
+		/// <summary>
+		/// Puts the fields into the machine's database settings, in memory only.
+		/// </summary>
+		protected void SaveFields()
 		{
 			CDatabaseConfig dbConfig = GlobalRegistry.MachineConfig.DatabaseConfig;
 			dbConfig.Server = serverText.Text;
@@ -53,8 +64,21 @@ namespace GARLAVEX.VSF.Admin
 			dbConfig.IntegratedSecurity = integratedCheck.Checked;
 			dbConfig.Username = userText.Text;
 			dbConfig.Password = passwordText.Text;
+		}
+
+		/// <summary>
+		/// OK: the fields become the machine's saved database settings.
+		/// </summary>
+		protected virtual void Apply()
+		{
+			SaveFields();
 			GlobalRegistry.MachineConfig.InstallSettings();
 			this.DialogResult = DialogResult.OK;
+		}
+
+		private void okButton_Click(object sender, System.EventArgs e)
+		{
+			Apply();
 		}
 
 		private void integratedCheck_CheckedChanged(object sender, System.EventArgs e)

@@ -226,6 +226,7 @@ namespace GARLAVEX.Tests
 			SmallBusinessInstance ledger = new SmallBusinessInstance();
 			ledger.LogOn(_ledgerFile, "");
 			Assert.Equal(21, (int)ledger.VendorBills[0]["VendorID"]);
+			Assert.Equal(new DateTime(2006, 2, 20, 10, 0, 0), (DateTime)ledger.VendorBills[0]["FinancialDateTime"]);
 			// PO-1001 received 81.00; shipping 9.50; tax 5% of 81.00 = 4.05.
 			Assert.Equal(81.00m, balances[InventoryAsset]);
 			Assert.Equal(9.50m, balances[FreightIn]);
