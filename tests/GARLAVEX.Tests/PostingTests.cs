@@ -26,6 +26,8 @@ namespace GARLAVEX.Tests
 		SmallBusinessInstance _ledger;
 		ArrayList _dialogs = new ArrayList();
 		Timer _answer = new Timer();
+		// The ledger account the account mapping dialog picks with OK (0: the dialog is closed).
+		int _pick;
 
 		public PostingTests()
 		{
@@ -38,8 +40,8 @@ namespace GARLAVEX.Tests
 			_ledger = new SmallBusinessInstance();
 			_ledger.LogOn(_ledgerFile, "");
 
-			// Answers the dialogs the jobs open: a conflict is mapped to the supplier offered,
-			// anything else (message boxes, mapping dialogs) is closed and recorded.
+			// Answers the dialogs the jobs open: a conflict is mapped to the supplier offered, a
+			// mapping dialog picks _pick when set, anything else (message boxes) is closed; all are recorded.
 			_answer.Interval = 200;
 			_answer.Tick += delegate
 			{
@@ -50,6 +52,14 @@ namespace GARLAVEX.Tests
 					_dialogs.Add(form.GetType().Name + ": " + (text != null ? text.GetValue(form) : form.Text));
 					if (form is SupplierSyncConflict)
 						((Button)form.AcceptButton).PerformClick();
+					else if (form.GetType().Name == "ConfigureAccountForm" && _pick != 0)
+					{
+						ComboBox accounts = (ComboBox)form.Controls.Find("sbaAccountBox", true)[0];
+						foreach (object row in accounts.Items)
+							if ((int)row.GetType().GetProperty("Id").GetValue(row, null) == _pick)
+								accounts.SelectedItem = row;
+						((Button)form.AcceptButton).PerformClick();
+					}
 					else
 						form.Close();
 					return;
@@ -187,6 +197,26 @@ namespace GARLAVEX.Tests
 
 			Assert.Equal(1, Processed("garlavex_TransactionBatch", "BatchNumber", 1));
 			Assert.Equal(new int[] { 2 }, (int[])RunWizard(0, 0, false).ToArray(typeof(int)));
+		}
+
+		[Fact]
+		public void AnUnmappedAccountOpensTheMappingDialogAndPostsToThePickedAccount()
+		{
+			MapAccounts();
+			MapItem(AccountMap.AcctId.AcctIdSales, 0);
+			_pick = SalesAccount;
+			RunWizard(1, 0, false);
+			Assert.Equal(new string[] { "ConfigureAccountForm: Configure Account Map" }, (string[])_dialogs.ToArray(typeof(string)));
+
+			int journalEntries, vendorBills;
+			Hashtable balances = Balances(out journalEntries, out vendorBills);
+			Assert.Equal(1, journalEntries);
+			Assert.Equal(-44.00m, balances[SalesAccount]);
+			Assert.Equal(5, balances.Count);
+			ItemAccountMap sales = new ItemAccountMap();
+			Assert.True(sales.LoadByExternalId("PosAcctId", (int)AccountMap.AcctId.AcctIdSales));
+			Assert.Equal(SalesAccount, sales.SbaAcctId.Value);
+			Assert.Equal(1, Processed("garlavex_TransactionBatch", "BatchNumber", 1));
 		}
 
 		[Fact]
