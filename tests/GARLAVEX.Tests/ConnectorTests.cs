@@ -133,8 +133,8 @@ namespace GARLAVEX.Tests
 	}
 
 	/// <summary>
-	/// Loads the store database seed and installs the connector through its installer, as
-	/// installutil does (/POSAPP=RMS12 /TargetPath=the dll's folder, which holds the maps). The
+	/// Loads the store database seed and installs the connector through its installer with
+	/// InstallHost, as the README does (/POSAPP=RMS12 /TargetPath=the dll's folder, which holds the maps). The
 	/// installer shows the database settings dialog; it is answered with OK, keeping the settings
 	/// TestMachine saved. Needs a display (test.sh runs the tests under Xvfb).
 	/// </summary>
@@ -152,14 +152,7 @@ namespace GARLAVEX.Tests
 		public static void RunInstaller(string step)
 		{
 			string dll = typeof(RMS12Installer).Assembly.Location;
-			RMS12Installer installer = new RMS12Installer();
-			// The parameters of "installutil /POSAPP=RMS12 /TargetPath=<dll folder> <dll>", parsed
-			// (Mono's installutil rejects such parameters and its InstallContext does not split
-			// name=value).
-			installer.Context = new InstallContext();
-			installer.Context.Parameters["POSAPP"] = "RMS12";
-			installer.Context.Parameters["TargetPath"] = Path.GetDirectoryName(dll);
-			Hashtable state = new Hashtable();
+			string[] parameters = { "/POSAPP=RMS12", "/TargetPath=" + Path.GetDirectoryName(dll) };
 			Timer answer = new Timer();
 			answer.Interval = 100;
 			answer.Tick += delegate
@@ -177,26 +170,22 @@ namespace GARLAVEX.Tests
 			answer.Start();
 			try
 			{
-				if (step == "Uninstall")
+				if (step == "Rollback")
 				{
-					installer.Uninstall(state);
+					// InstallHost runs Rollback only when Install fails, so it is called here.
+					RMS12Installer installer = new RMS12Installer();
+					installer.Context = new InstallContext();
+					installer.Context.Parameters["POSAPP"] = "RMS12";
+					installer.Context.Parameters["TargetPath"] = Path.GetDirectoryName(dll);
+					installer.Rollback(new Hashtable());
 				}
-				else if (step == "Rollback")
+				else if (step == "Uninstall")
 				{
-					installer.Rollback(state);
+					InstallHost.Program.Run("/u", parameters[0], parameters[1], dll);
 				}
 				else
 				{
-					try
-					{
-						installer.Install(state);
-					}
-					catch
-					{
-						installer.Rollback(state);
-						throw;
-					}
-					installer.Commit(state);
+					InstallHost.Program.Run(parameters[0], parameters[1], dll);
 				}
 			}
 			finally
