@@ -11,7 +11,7 @@ out="$1/Central/Common_Bin"
 mkdir -p "$out"
 echo "[assembly: System.Reflection.AssemblyVersion(\"$2\")]" > "$out/version.cs"
 mcs -t:library -nowarn:108,114,162,168,169,219,414,612,618,649,67 -out:"$out/GARLAVEXAppConnectorsRMS12.dll" \
-  -r:bin/VSFBase.dll -r:bin/VSFEntities.dll -r:bin/VSFAdmin.exe -r:bin/PosSession.dll -r:System.Data -r:System.Xml \
+  -r:bin/VSFBase.dll -r:bin/VSFEntities.dll -r:bin/VSFAdmin.dll -r:bin/PosSession.dll -r:System.Data -r:System.Xml \
   -r:System.Drawing -r:System.Windows.Forms -r:System.Configuration.Install -r:System.EnterpriseServices \
   003_GARLAVEXAppConnectorsRMS12/src/*.cs "$out/version.cs"
 rm "$out/version.cs"

@@ -1,6 +1,6 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -8,7 +8,6 @@ using GARLAVEX.AppConnectors.RMS12;
 using GARLAVEX.Platform;
 using GARLAVEX.VSF.Admin;
 using GARLAVEX.VSF.Services;
-using Microsoft.CSharp;
 using Xunit;
 
 namespace GARLAVEX.Tests
@@ -37,17 +36,11 @@ namespace GARLAVEX.Tests
 			module.ApplicationPath = machine.MachineBinPath;
 			GlobalRegistry.SolutionManifest.Save();
 
-			// The update: the connector built with a higher version, and its setup file named to
-			// match the module's UpdateFilemask (RMSAppConnector_update*).
+			// The update as stubs/connector-update.sh makes it: the connector built with a higher
+			// version, and its setup file named to match the module's UpdateFilemask (RMSAppConnector_update*).
 			string central = machine.CentralCommonBinPath;
-			Directory.CreateDirectory(central);
-			BuildConnector(central + ConnectorDll, "1.0.1.0");
-			ModuleUpgradeManifest setup = new ModuleUpgradeManifest();
-			setup.ModuleName = RMS12AppConnector.RMS12ConnectorName;
-			setup.Layer = VSFLayer.Connector;
-			setup.AdminDLL = new ModuleFileDefinition(ConnectorDll, ModuleFileType.DLL, ModuleLocation.ApplicationPath);
 			string setupFile = central + "RMSAppConnector_update2.xml";
-			setup.Save(setupFile);
+			ConnectorUpdate(TestMachine.Folder, "1.0.1.0", "RMSAppConnector_update2.xml");
 			Directory.CreateDirectory(machine.BackupDatabasesPath);
 			foreach (string file in Directory.GetFiles(machine.BackupDatabasesPath)) File.Delete(file);
 
@@ -114,23 +107,22 @@ namespace GARLAVEX.Tests
 			}
 		}
 
-		/// <summary>Builds the connector from its source with the given assembly version.</summary>
-		private static void BuildConnector(string output, string version)
+		/// <summary>Runs stubs/connector-update.sh from the checkout.</summary>
+		private static void ConnectorUpdate(string folder, string version, string setupFile)
 		{
 			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "003_GARLAVEXAppConnectorsRMS12")))
+			while (!File.Exists(Path.Combine(dir, "stubs/connector-update.sh")))
 				dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-			ArrayList sources = new ArrayList();
-			foreach (string file in Directory.GetFiles(Path.Combine(dir, "003_GARLAVEXAppConnectorsRMS12/src"), "*.cs"))
-				sources.Add(File.ReadAllText(file));
-			sources.Add("[assembly: System.Reflection.AssemblyVersion(\"" + version + "\")]");
-			CompilerParameters parameters = new CompilerParameters(new string[] {
-				"System.dll", "System.Data.dll", "System.Xml.dll", "System.Drawing.dll", "System.Windows.Forms.dll",
-				"System.Configuration.Install.dll", "System.EnterpriseServices.dll",
-				typeof(ModuleAdmin).Assembly.Location, typeof(GARLAVEX.Entities.Supplier).Assembly.Location,
-				typeof(VSFAdmin).Assembly.Location, typeof(EVTRMSWrapper.SessionClassClass).Assembly.Location }, output);
-			CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, (string[])sources.ToArray(typeof(string)));
-			Assert.False(results.Errors.HasErrors, results.Errors.Count > 0 ? results.Errors[0].ToString() : "");
+			ProcessStartInfo start = new ProcessStartInfo("bash", "stubs/connector-update.sh \"" + folder + "\" " + version + " " + setupFile);
+			start.WorkingDirectory = dir;
+			start.UseShellExecute = false;
+			start.RedirectStandardError = true;
+			using (Process script = Process.Start(start))
+			{
+				string errors = script.StandardError.ReadToEnd();
+				script.WaitForExit();
+				Assert.True(script.ExitCode == 0, errors);
+			}
 		}
 
 		private static int Count(string log, string text)

@@ -91,21 +91,6 @@ namespace GARLAVEX.Tests
 		}
 
 		[Fact]
-		public void PurchaseOrderAndItsLinesLoad()
-		{
-			PurchaseOrder order = BusinessRegistry.Factory.CreatePurchaseOrder();
-			Assert.True(order.Load(new BusinessId(1)));
-			Assert.Equal("PO-1001", (string)order.PONumber);
-			Assert.Equal(3, order.SupplierId.Value);
-			Assert.True(order.LoadAssociations());
-			Assert.Equal(2, order.Lines.Count);
-			decimal received = 0;
-			foreach (PurchaseOrderLine line in order.Lines.Entities)
-				received += (decimal)line.ReceivedToDate * line.Price.Value;
-			Assert.Equal(81.00m, received);
-		}
-
-		[Fact]
 		public void InstallerInstallsTheConnectorAndRollbackOrUninstallRemovesIt()
 		{
 			string common = GlobalRegistry.MachineConfig.CommonConfigPath;

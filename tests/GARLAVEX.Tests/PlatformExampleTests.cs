@@ -16,7 +16,8 @@ namespace GARLAVEX.Tests
 {
 	/// <summary>
 	/// Part 005's calls whose callers are other programs, run as stubs/Examples does: data sync
-	/// bookkeeping on the store database, CPostForm and CheckedTextBox on pages served by xsp4.
+	/// bookkeeping on the store database, CPostForm and CheckedTextBox on pages served by
+	/// stubs/WebHost.
 	/// </summary>
 	public class PlatformExampleTests : IClassFixture<ExampleWebSite>
 	{
