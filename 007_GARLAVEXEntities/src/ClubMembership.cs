@@ -210,9 +210,8 @@ namespace GARLAVEX.Entities
 			// The month is not range-checked here, so "1326" makes the DateTime constructor throw.
 			DateTime expirationDate = new DateTime(year, month, 1);
 
-			// The card counts as expired from the second day of its expiration month, because the
-			// comparison uses the first of that month.
-			if (DateTime.Today > expirationDate)
+			// The card is valid through the last day of its expiration month.
+			if (DateTime.Today >= expirationDate.AddMonths(1))
 			{
 				errorMessage = String.Format("Credit card expiration of {0} has expired for customer {1}!",
 					expiration, customerString);

@@ -766,9 +766,11 @@ namespace GARLAVEX.Entities
 
                             if (assoc.Category != null)
                             {
-                                // A category link matches on department or on department category,
-                                // and a zero or null id on either side never matches.
+                                // A category link matches on department only when it has no
+                                // department category of its own, else on department category;
+                                // a zero or null id on either side never matches.
                                 if (!BusinessId.NullId(product.DepartmentId) && assoc.Category.DepartmentId != 0 &&
+                                        BusinessId.NullId(assoc.Category.DeptCategoryId) &&
                                         product.DepartmentId == assoc.Category.DepartmentId)
                                 {
                                     return true;
@@ -934,6 +936,10 @@ namespace GARLAVEX.Entities
             {
                 foreach (OrderLine orderline in nonRuleOrderLines)
                 {
+                    // A product's balance awards only on lines of that product.
+                    if (orderline.ProductId.Value != assoc.ProductId.Value)
+                        continue;
+
                     // Reset for every line, so each line starts from the same balance for this
                     // product and not from what an earlier line used up.
                     quantity = assoc.QtyBalance.Value;
@@ -1239,11 +1245,9 @@ namespace GARLAVEX.Entities
                     qty += orderline.Quantity.Value;
                 }
 
-                if (orderline.Price != null)
+                if (orderline.Price != null && orderline.Quantity != null)
                 {
-                    // Adds unit price without multiplying by quantity, so total is the sum of line
-                    // prices, not the order value.
-                    total += orderline.Price.Value;
+                    total += orderline.Price.Value * (decimal)orderline.Quantity.Value;
                 }
             }
 
@@ -1294,8 +1298,9 @@ namespace GARLAVEX.Entities
             // get the total of all items ...
             foreach (OrderLine orderline in order.OrderLines)
             {
-                // A non-exclusive rule counts every line; an exclusive one skips discounted lines.
-                if (!this.Exclusive || orderline.DiscountApplied == null)
+                // A non-exclusive rule counts every line of its products; an exclusive one skips
+                // discounted lines.
+                if ((!this.Exclusive || orderline.DiscountApplied == null) && IsRuleApplyToProduct(orderline.ProductId))
                 {
                     // check the order against the discount rule requirements
                     switch (this.triggerType)
@@ -1303,11 +1308,11 @@ namespace GARLAVEX.Entities
                         // RULE TYPES
                         case DiscountTriggerType.Amount:
                             // Each line is tested against the trigger alone, and only lines that
-                            // pass add their price to the award base.
+                            // pass add their value to the award base.
                             if (orderline.Price.Value >= this.TriggerAmount)
                             {
                                 updated = true;
-                                total += orderline.Price.Value;
+                                total += orderline.Price.Value * (decimal)orderline.Quantity.Value;
                             }
 
                             break;
@@ -1316,7 +1321,7 @@ namespace GARLAVEX.Entities
                             if (orderline.Quantity.Value >= this.TriggerQty)
                             {
                                 updated = true;
-                                total += orderline.Price.Value;
+                                total += orderline.Price.Value * (decimal)orderline.Quantity.Value;
                             }
 
                             break;

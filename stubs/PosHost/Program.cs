@@ -1,8 +1,8 @@
 // Host example for the point-of-sale rules and processes, doing the point of sale's part (the point
 // of sale can't run here): builds an EventContext from a sale (customer, lines, tender) and raises
 // the business events through BusinessRegistry.EventLibrary (the rules run in GlobalRegistry's
-// RulesEngine): CalculateDiscounts while the sale is rung up, the tender's process
-// (ProcessLoyaltyPayment or ProcessWebStorePayment), then PostTransaction.
+// RulesEngine): CalculateDiscounts while the sale is rung up, whose discounts it applies to their
+// lines, the tender's process (ProcessLoyaltyPayment or ProcessWebStorePayment), then PostTransaction.
 // Usage: mono PosHost.exe <customer id, 0 for none> <item id>x<quantity>@<price> ...
 //            [loyalty <amount> | weborder <order id> <amount>]
 using System;
@@ -34,6 +34,7 @@ namespace PosHost
 			EventContext context = Sale(int.Parse(args[0]), order);
 
 			CalculateDiscounts(context);
+			ApplyDiscounts(context);
 			foreach (Discount discount in (ArrayList)context.Dictionary["Discounts"] ?? new ArrayList())
 				Console.WriteLine("discount {0} on item {1} (rule {2})", discount.DiscountType, discount.OrderLine.ProductId.Value, discount.DiscountRule.Id.Value);
 			Alert(context);
@@ -81,6 +82,33 @@ namespace PosHost
 		public static void CalculateDiscounts(EventContext context)
 		{
 			BusinessRegistry.EventLibrary.FireEvent((int)BusinessLayerEvents.CalculateDiscounts, context);
+		}
+
+		/// <summary>
+		/// Applies each discount to its line as a point of sale does: the line takes the rule's id
+		/// and the discounted price; free units go on a line of their own at price 0.
+		/// </summary>
+		public static void ApplyDiscounts(EventContext context)
+		{
+			SalesOrder order = (SalesOrder)context.GetEntity(typeof(SalesOrder));
+			foreach (Discount discount in (ArrayList)context.Dictionary["Discounts"] ?? new ArrayList())
+			{
+				OrderLine line = discount.OrderLine;
+				if (discount is QuantityDiscount && ((QuantityDiscount)discount).DiscountQty < line.Quantity.Value)
+				{
+					float free = ((QuantityDiscount)discount).DiscountQty;
+					line.Quantity = new BusinessQuantity(line.Quantity.Value - free);
+					line = Line(line.ProductId.Value, free, 0m);
+					order.AddOrderLine(line);
+				}
+				else if (discount is QuantityDiscount)
+					line.Price = new BusinessMoney(0m);
+				else if (discount is AmountDiscount)
+					line.Price = new BusinessMoney(line.Price.Value - ((AmountDiscount)discount).DiscountAmt);
+				else
+					line.Price = new BusinessMoney(line.Price.Value * (100 - (decimal)((PercentDiscount)discount).DiscountPct) / 100);
+				line.DiscountRuleId = discount.DiscountRule.Id;
+			}
 		}
 
 		public static void PostTransaction(EventContext context)

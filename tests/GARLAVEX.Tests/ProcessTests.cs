@@ -9,6 +9,7 @@ using GARLAVEX.Platform.BusinessTypes;
 using GARLAVEX.Platform.Framework;
 using GARLAVEX.Processes;
 using Xunit;
+using static PosHost.Program;
 
 namespace GARLAVEX.Tests
 {
@@ -25,6 +26,7 @@ namespace GARLAVEX.Tests
 			StoreConnector.Install();
 			StoreConnector.Execute("DELETE FROM garlavex_DiscountRule");
 			StoreConnector.Execute("DELETE FROM garlavex_ProductDiscountAssoc");
+			StoreConnector.Execute("DELETE FROM garlavex_CategoryDiscountAssoc");
 		}
 
 		[Fact]
@@ -79,6 +81,71 @@ namespace GARLAVEX.Tests
 		}
 
 		[Fact]
+		public void FrequentBuyHistoryAwardsOnlyOnItsOwnProductsLines()
+		{
+			// Every 3 of items 1 and 2 bought earn 1 free; the customer has 4 of item 2 on record.
+			Customer customer = NewCustomer("Dora", 0m);
+			DiscountRule frequent = FrequentBuyRule(customer, 4);
+			new ProductDiscountAssoc(frequent.Id, new BusinessId(1)).Save();
+
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.AddOrderLine(Line(1, 1, 1.00m));
+			order.AddOrderLine(Line(2, 1, 2.50m));
+			EventContext context = Sale(customer.Id.Value, order);
+			CalculateDiscounts(context);
+
+			// Item 2: 4 + 1 is past 3, one free; item 1 has no history: 1 is not.
+			Assert.Single((ArrayList)context.Dictionary["Discounts"]);
+			Assert.Null(((OrderLine)order.OrderLines[0]).DiscountApplied);
+			Assert.Equal(1, ((QuantityDiscount)((OrderLine)order.OrderLines[1]).DiscountApplied).DiscountQty);
+		}
+
+		[Fact]
+		public void CategoryRuleCoversOnlyItsCategoryNotTheDepartment()
+		{
+			// 10% off the Snacks category (2) of the Grocery department, whose Beverages hold items 1 and 2.
+			DiscountRule percent = NewRule(DiscountRuleType.SingleOrderDiscount, DiscountAwardType.PurchasePercent, 0);
+			percent.TriggerQty = 1;
+			percent.AwardPercent = 10;
+			percent.Save();
+			new CategoryDiscountAssoc(percent.Id, new BusinessId(2)).Save();
+
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.AddOrderLine(Line(1, 1, 1.00m));
+			order.AddOrderLine(Line(2, 1, 2.50m));
+			order.AddOrderLine(Line(3, 1, 3.00m));
+			EventContext context = Sale(0, order);
+			CalculateDiscounts(context);
+
+			Assert.Single((ArrayList)context.Dictionary["Discounts"]);
+			Assert.Equal(10f, ((PercentDiscount)((OrderLine)order.OrderLines[2]).DiscountApplied).DiscountPct);
+		}
+
+		[Fact]
+		public void RedeemedFreeItemIsDeductedFromTheFrequentBuyHistory()
+		{
+			Customer customer = NewCustomer("Eli", 0m);
+			DiscountRule frequent = FrequentBuyRule(customer, 4);
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.AddOrderLine(Line(2, 2, 2.50m));
+
+			// As stubs/PosHost rings up and posts the sale.
+			EventContext context = Sale(customer.Id.Value, order);
+			CalculateDiscounts(context);
+			ApplyDiscounts(context);
+			PostTransaction(Sale(customer.Id.Value, order));
+
+			// One juice paid, one free on a line of the rule's: 4 + 1 - 3.
+			Assert.Equal(2, order.OrderLines.Count);
+			OrderLine free = (OrderLine)order.OrderLines[1];
+			Assert.Equal(0m, free.Price.Value);
+			Assert.Equal(frequent.Id.Value, free.DiscountRuleId.Value);
+			Customer saved = BusinessRegistry.Factory.CreateCustomer();
+			Assert.True(saved.Load(customer.Id));
+			Assert.Equal(2f, ((CustomerRuleAssoc)saved.LoyaltyBalances[new BusinessId(2)]).QtyBalance.Value);
+		}
+
+		[Fact]
 		public void PostTransactionAccruesLoyaltyOnTheCustomersBalance()
 		{
 			Customer customer = NewCustomer("Ben", 1.00m);
@@ -88,17 +155,25 @@ namespace GARLAVEX.Tests
 			accrual.TriggerAmount = 10m;
 			accrual.AwardAmount = 0.05m;
 			accrual.Save();
+			// Per product: 2 points a dollar on each line of 2 or more of item 2; other items count for nothing.
+			DiscountRule points = NewRule(DiscountRuleType.LoyaltyAccrualRule, DiscountAwardType.PointsPerDollar, 2);
+			points.TriggerQty = 2;
+			points.AwardPoints = 2;
+			points.Save();
 
 			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
-			order.AddOrderLine(Line(4, 1, 25.00m));
+			order.AddOrderLine(Line(1, 3, 1.00m));
+			order.AddOrderLine(Line(2, 4, 2.50m));
+			order.AddOrderLine(Line(3, 4, 3.00m));
 			order.AddOrderLine(Line(5, 1, 15.00m));
-			EventContext context = Sale(customer.Id.Value, order);
-			BusinessRegistry.EventLibrary.FireEvent((int)BusinessLayerEvents.PostTransaction, context);
+			PostTransaction(Sale(customer.Id.Value, order));
 
+			// The sale is worth 40.00: 1.00 + 40.00 x 0.05; the item 2 line 10.00: 10.00 x 2 points.
 			Customer saved = BusinessRegistry.Factory.CreateCustomer();
 			Assert.True(saved.Load(customer.Id));
 			Assert.Equal(3.00m, saved.LoyaltyBalance);
-			Assert.Equal(1, StoreConnector.Execute("SELECT COUNT(*) FROM garlavex_DiscountRuleTrans WHERE CustomerId = " + customer.Id.Value));
+			Assert.Equal(20m, saved.LoyaltyPoints);
+			Assert.Equal(2, StoreConnector.Execute("SELECT COUNT(*) FROM garlavex_DiscountRuleTrans WHERE CustomerId = " + customer.Id.Value));
 		}
 
 		[Fact]
@@ -287,7 +362,8 @@ namespace GARLAVEX.Tests
 			{
 				Customer customer = NewCustomer(name, 0m);
 				customer.CreditCard = new BusinessString("4111111111111111");
-				customer.Expiration = new BusinessString("1299");
+				// A card is valid through its expiry month.
+				customer.Expiration = new BusinessString(DateTime.Today.ToString("MMyy"));
 				customer.Save();
 				ClubMembership membership = new ClubMembership(club, customer);
 				membership.Save();
@@ -391,6 +467,23 @@ namespace GARLAVEX.Tests
 			return customer;
 		}
 
+		// Every 3 of item 2 bought earn 1 free; the customer has the given number on record.
+		static DiscountRule FrequentBuyRule(Customer customer, float history)
+		{
+			DiscountRule frequent = NewRule(DiscountRuleType.PurchaseHistoryDiscount, DiscountAwardType.PurchaseQuantity, 2);
+			frequent.TriggerQty = 3;
+			frequent.AwardQty = 1;
+			frequent.Save();
+			CustomerRuleAssoc assoc = BusinessRegistry.Factory.CreateCustomerRuleAssoc();
+			assoc.CustomerId = customer.Id;
+			assoc.RuleId = frequent.Id;
+			assoc.ProductId = new BusinessId(2);
+			assoc.QtyBalance = new BusinessQuantity(history);
+			assoc.Balance = new BusinessMoney(0m);
+			assoc.Save();
+			return frequent;
+		}
+
 		static DiscountRule NewRule(DiscountRuleType type, DiscountAwardType award, int itemId)
 		{
 			DiscountRule rule = BusinessRegistry.Factory.CreateDiscountRule();
@@ -407,27 +500,6 @@ namespace GARLAVEX.Tests
 			if (itemId != 0)
 				new ProductDiscountAssoc(rule.Id, new BusinessId(itemId)).Save();
 			return rule;
-		}
-
-		// As stubs/PosHost builds a sale.
-		static OrderLine Line(int itemId, float quantity, decimal price)
-		{
-			OrderLine line = new OrderLine();
-			line.ProductId = new BusinessId(itemId);
-			line.Quantity = new BusinessQuantity(quantity);
-			line.Price = new BusinessMoney(price);
-			return line;
-		}
-
-		static EventContext Sale(int customerId, SalesOrder order)
-		{
-			EventContext context = new EventContext();
-			context.SetEntity(order);
-			context.Dictionary["CustomerId"] = customerId;
-			Customer customer = BusinessRegistry.Factory.CreateCustomer();
-			if (customerId != 0 && customer.Load(new BusinessId(customerId)))
-				context.SetEntity(customer);
-			return context;
 		}
 	}
 }
