@@ -34,6 +34,11 @@ namespace GARLAVEX.SBA.POSConnect
 		public void DoAction( string strID, IBaseMasterEntity iBme, ISmallBusinessInstance iSbi, 
 									 object formsFactory, IWin32Window owner )
 		{
+			// Every menu action first offers registration and checks the licence.
+			RegistrationHelper.CheckRegistrationStatus();
+			if( ! ActivationHelper.CheckAndActivate() )
+				return;
+
 			switch( strID )
 			{
 				case "POS_MapAccounts":

@@ -11,8 +11,8 @@ namespace GARLAVEX.SBA.POSConnect
 {
 	/// <summary>
 	/// Three-page registration wizard. All three panels are docked to fill the same area and only
-	/// one is visible at a time; _panelIndex (0 to 2) tracks the visible one. Next carries
-	/// DialogResult.Yes, so on the last page a successful registration closes the dialog with Yes.
+	/// one is visible at a time; _panelIndex (0 to 2) tracks the visible one. On the last page Next
+	/// closes the dialog with Yes when the registration has been sent.
 	/// </summary>
 	public class RegistrationCollectData : System.Windows.Forms.Form
 	{
@@ -465,7 +465,6 @@ namespace GARLAVEX.SBA.POSConnect
             // nextButton
             // 
             this.nextButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.nextButton.DialogResult = System.Windows.Forms.DialogResult.Yes;
             this.nextButton.Enabled = false;
             this.nextButton.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.nextButton.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
@@ -1058,9 +1057,8 @@ namespace GARLAVEX.SBA.POSConnect
         }
 
         /// <summary>
-        /// On pages 0 and 1 this advances a page and resets DialogResult to None, because the
-        /// button's own DialogResult.Yes would otherwise close the modal dialog. On page 2 it sends
-        /// the registration; failure closes the dialog with Cancel.
+        /// On pages 0 and 1 this advances a page. On page 2 it sends the registration; success
+        /// closes the dialog with Yes, failure with Cancel.
         /// </summary>
         private void nextButton_Click(object sender, System.EventArgs e)
         {
@@ -1079,9 +1077,6 @@ namespace GARLAVEX.SBA.POSConnect
 
                 // Resume the layout.
                 ResumeLayout();
-
-                // Don't close the form.
-                this.DialogResult = DialogResult.None;
             }
             else
             {
@@ -1109,9 +1104,9 @@ namespace GARLAVEX.SBA.POSConnect
                     }
                 }
                 reg.City = companyCityText.Text;
-                // Reads whichever state control is visible. The free-text box replaces the combo
-                // for countries other than the United States and Canada.
-                reg.State = companyStateText.Visible ? companyStateText.Text : companyStateCombo.Text;
+                // The state list serves the United States and Canada; other countries type their
+                // state in the free-text box.
+                reg.State = (companyCountryCombo.Text == "United States" || companyCountryCombo.Text == "Canada") ? companyStateCombo.Text : companyStateText.Text;
                 reg.Zip = companyZipText.Text;
                 reg.Country = companyCountryCombo.Text;
                 reg.Phone1 = companyPhoneText.Text;
@@ -1160,6 +1155,7 @@ namespace GARLAVEX.SBA.POSConnect
 					status &= RegistrationHelper.RegistrationStatus.flagMask;
 					status |= RegistrationHelper.RegistrationStatus.statusRegistered;
 					GlobalRegistry.MachineConfig.RegistrationStatus = (int)status;
+					this.DialogResult = DialogResult.Yes;
                 }
                 else
                 {

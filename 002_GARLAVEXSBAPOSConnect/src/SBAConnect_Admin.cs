@@ -219,6 +219,10 @@ namespace GARLAVEX.SBA.POSConnect
 				// end with a backslash. Existing copies are overwritten.
 				System.IO.File.Copy( targetDir + "BrileNex.DLL", installPath + "BrileNex.DLL", true );
 				System.IO.File.Copy( targetDir + "ValteDex.DLL", installPath + "ValteDex.DLL", true );
+				// The registration pages read their text from the product folder.
+				string docsPath = GlobalRegistry.MachineConfig.GARLAVEXFolderPath + "\\SBA Connector\\Docs\\";
+				Directory.CreateDirectory( docsPath );
+				System.IO.File.Copy( targetDir + "Docs\\Registration Benefits.rtf", docsPath + "Registration Benefits.rtf", true );
 			}
 			catch( Exception ex )
 			{
@@ -266,6 +270,7 @@ namespace GARLAVEX.SBA.POSConnect
 				System.IO.File.Delete( installPath + "BrileNex.DLL" );
 				System.IO.File.Delete( installPath + "ValteDex.DLL" );
 				System.IO.File.Delete( installPath + "BrileNexorTest.exe" );
+				System.IO.File.Delete( GlobalRegistry.MachineConfig.GARLAVEXFolderPath + "\\SBA Connector\\Docs\\Registration Benefits.rtf" );
 			}
 			catch( Exception ex )
 			{

@@ -129,24 +129,35 @@ namespace GARLAVEX.Tests
 		[Fact]
 		public void SetupCopiesTheAddInIntoTheAccountingFolderAndUninstallRemovesIt()
 		{
-			// The accounting program's own setup records its folder; here a copy of the SDK's.
+			string sbaFolder = InstallAddIn();
+			string benefits = TestMachine.Folder + @"SBA Connector/Docs/Registration Benefits.rtf";
+			Assert.True(File.Exists(sbaFolder + "BrileNex.DLL"));
+			Assert.True(File.Exists(sbaFolder + "ValteDex.DLL"));
+			Assert.True(File.Exists(benefits));
+			Assert.NotNull(GlobalRegistry.SolutionManifest.GetModuleConfig("SBA_Connector", VSFLayer.Business));
+			Assert.Equal("MSRMS12", GARLAVEX.SBA.POSConnect.Utils.PointOfSaleTarget());
+
+			InstallHost.Program.Run("/u", typeof(SBAConnectInstaller).Assembly.Location);
+			Assert.False(File.Exists(sbaFolder + "BrileNex.DLL"));
+			Assert.False(File.Exists(benefits));
+			Assert.Null(GlobalRegistry.SolutionManifest.GetModuleConfig("SBA_Connector", VSFLayer.Business));
+		}
+
+		/// <summary>
+		/// Runs the add-in's setup (002) as the README does, with the accounting program's folder
+		/// (which that program's own setup records) in the test run; returns that folder.
+		/// </summary>
+		internal static string InstallAddIn()
+		{
+			StoreConnector.Install();
 			string sbaFolder = Path.Combine(TestMachine.Folder, "Small Business Accounting") + Path.DirectorySeparatorChar;
 			Directory.CreateDirectory(sbaFolder);
 			RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Microsoft Small Business");
 			key.SetValue("InstallPath", sbaFolder);
 			key.Close();
-			string bin = Path.GetDirectoryName(typeof(SBAConnectInstaller).Assembly.Location) + Path.DirectorySeparatorChar;
 			string setup = typeof(SBAConnectInstaller).Assembly.Location;
-
-			InstallHost.Program.Run("/TARGETDIR=" + bin, setup);
-			Assert.True(File.Exists(sbaFolder + "BrileNex.DLL"));
-			Assert.True(File.Exists(sbaFolder + "ValteDex.DLL"));
-			Assert.NotNull(GlobalRegistry.SolutionManifest.GetModuleConfig("SBA_Connector", VSFLayer.Business));
-			Assert.Equal("MSRMS12", GARLAVEX.SBA.POSConnect.Utils.PointOfSaleTarget());
-
-			InstallHost.Program.Run("/u", setup);
-			Assert.False(File.Exists(sbaFolder + "BrileNex.DLL"));
-			Assert.Null(GlobalRegistry.SolutionManifest.GetModuleConfig("SBA_Connector", VSFLayer.Business));
+			InstallHost.Program.Run("/TARGETDIR=" + Path.GetDirectoryName(setup) + Path.DirectorySeparatorChar, setup);
+			return sbaFolder;
 		}
 
 		/// <summary>Runs a menu action as the host does and returns the screen it opened.</summary>
@@ -156,7 +167,8 @@ namespace GARLAVEX.Tests
 			IUIAddInDriver driver = null;
 			foreach (IDriverInfo info in new BrileNexDriverRegistration().GetDriverInfos(_ledger))
 				driver = factory.LoadUIAddInDriver(info.DriverGuid);
-			driver.DoAction(action, null, _ledger, null, _owner);
+			// Registration and licence dialogs, when they come first, are closed as a user closes them.
+			ConnectorHubTests.Answering(delegate { driver.DoAction(action, null, _ledger, null, _owner); }, ConnectorHubTests.Dismiss);
 			foreach (Form form in Application.OpenForms)
 				if (form.GetType() == screenType)
 					return form;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using GARLAVEX.Platform;
 using GARLAVEX.SBA.POSConnect;
@@ -10,7 +11,8 @@ namespace GARLAVEX.Tests
 {
 	/// <summary>
 	/// The add-in's jobs that call the connector hub (the stand-in test.sh starts): the update check,
-	/// the registration pages and the licence check. Their dialogs are answered under Xvfb.
+	/// and the registration pages and licence check every menu action runs first. Their dialogs are
+	/// answered under Xvfb.
 	/// </summary>
 	public class ConnectorHubTests
 	{
@@ -26,7 +28,8 @@ namespace GARLAVEX.Tests
 			{
 				File.WriteAllText(offered, new Version(current.Major + 1, 0, 0, 0).ToString());
 				List<Form> forms = Answering(delegate { driver.DoAction("POS_CheckUpdates", null, null, null, null); }, Dismiss);
-				Assert.IsType<UpdateUI>(Assert.Single(forms));
+				// In a new session the registration and licence dialogs come first.
+				Assert.IsType<UpdateUI>(forms[forms.Count - 1]);
 
 				File.WriteAllText(offered, current.ToString());
 				forms = Answering(delegate { driver.DoAction("POS_CheckUpdates", null, null, null, null); }, Dismiss);
@@ -41,44 +44,106 @@ namespace GARLAVEX.Tests
 		}
 
 		[Fact]
-		public void RegistrationPagesSendTheDataToTheHubAndSaveTheStatus()
+		public void AMenuActionOnAFreshMachineStartsTheEvaluationOffersRegistrationAndRuns()
 		{
-			string docs = Path.Combine(Path.Combine(TestMachine.Folder, "SBA Connector"), "Docs");
-			Directory.CreateDirectory(docs);
-			File.WriteAllText(Path.Combine(docs, "Registration Benefits.rtf"), @"{\rtf1\ansi Registered users hear of updates first.\par}");
+			AddInTests.InstallAddIn();
+			string product = LicensedProduct();
+			// A fresh machine: no licence stored for the product, never asked to register.
+			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\BeldaVex\License").DeleteValue(product, false);
 			GlobalRegistry.MachineConfig.RegistrationStatus = (int)RegistrationHelper.RegistrationStatus.statusFirstTime;
-			string company = "Harbor Goods " + Guid.NewGuid().ToString("N").Substring(0, 8);
-			bool emptyNameRefused = false;
+			NewSession();
+			string warning = null;
 
-			List<Form> pages = Answering(RegistrationHelper.CheckRegistrationStatus, delegate(Form form)
+			List<Form> forms = Answering(delegate { new BrileNexDriver().DoAction("POS_CheckUpdates", null, null, null, null); }, delegate(Form form)
 			{
-				if (!(form is RegistrationCollectData))
-				{
-					((Button)form.AcceptButton).PerformClick();
-					return;
-				}
-				Button next = (Button)form.AcceptButton;
-				((ComboBox)Field(form, "companyStateCombo")).SelectedIndex = 0;
-				Field(form, "companyCityText").Text = "Portside";
-				Field(form, "companyZipText").Text = "12345";
-				Field(form, "companyPhoneText").Text = "555-0100";
-				Field(form, "companyNameText").Text = company;
-				Assert.True(next.Enabled);
-				// A required field emptied: Next is refused and the page stays.
-				Field(form, "companyNameText").Text = "";
-				next.PerformClick();
-				emptyNameRefused = !next.Enabled && !Field(form, "contactFirstNameText").Visible;
-				Field(form, "companyNameText").Text = company;
-				next.PerformClick();
-				Field(form, "contactFirstNameText").Text = "Ada";
-				Field(form, "contactLastNameText").Text = "Moss";
-				Field(form, "contactEmailText").Text = "ada@harbor.example";
-				Field(form, "contactPhoneText").Text = "555-0101";
-				next.PerformClick();
-				next.PerformClick();
+				if (form is ActivationUI)
+					warning = Field(form, "warningLabel").Text;
+				Dismiss(form);
 			});
 
-			Assert.True(emptyNameRefused);
+			Assert.Equal(3, forms.Count);
+			Assert.IsType<RegistrationBenefits>(forms[0]);
+			Assert.IsType<ActivationUI>(forms[1]);
+			Assert.Equal("Warning: Product must be activated by " + DateTime.Now.AddDays(15).ToShortDateString(), warning);
+			Assert.Equal(License.Status.Unactivated, new License(product).CheckLicense());
+			Assert.Equal(ActivateStatus.activationFailure, new ActivationService().Activate(product, Guid.NewGuid(), "ABCDEFGHIJKLMNOP"));
+			// The action ran: the update check's answer.
+			Assert.Equal("Product Updates", forms[2].Text);
+		}
+
+		[Fact]
+		public void AMenuActionDoesNotRunOnceTheEvaluationHasExpired()
+		{
+			Assert.NotNull(TestMachine.Folder);
+			string product = LicensedProduct();
+			// The licence as License stores it once the evaluation's 15 days have passed.
+			LicenseData expired = new LicenseData();
+			expired.LicenseGuid = Guid.NewGuid();
+			expired.Created = expired.FirstUse = DateTime.Now.AddDays(-20);
+			expired.Expired = DateTime.Now.AddDays(-5);
+			typeof(License).GetMethod("StoreLicense", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new License(product), new object[] { expired });
+			GlobalRegistry.MachineConfig.RegistrationStatus = (int)RegistrationHelper.RegistrationStatus.statusRegistered;
+			NewSession();
+			try
+			{
+				List<Form> forms = Answering(delegate { new BrileNexDriver().DoAction("POS_CheckUpdates", null, null, null, null); }, Dismiss);
+
+				// The activation dialog, then the expiry message; no update check.
+				Assert.Equal(2, forms.Count);
+				Assert.IsType<ActivationUI>(forms[0]);
+				Assert.EndsWith(" Licensing", forms[1].Text);
+			}
+			finally
+			{
+				// Later tests start a new evaluation.
+				Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\BeldaVex\License").DeleteValue(product, false);
+			}
+		}
+
+		[Fact]
+		public void RegistrationPagesSendTheTypedDataToTheHubAndSaveTheStatus()
+		{
+			AddInTests.InstallAddIn();
+			GlobalRegistry.MachineConfig.RegistrationStatus = (int)RegistrationHelper.RegistrationStatus.statusFirstTime;
+			string company = "Harbor Goods " + Guid.NewGuid().ToString("N").Substring(0, 8);
+			bool stateRequired = false;
+
+			// One click a tick, as a user clicks: Register, the three pages, Finish.
+			List<Form> pages = Answering(RegistrationHelper.ShowRegistrationPages, delegate(Form form)
+			{
+				if (form is RegistrationBenefits)
+					Click(form, "registerButton");
+				else if (form is RegistrationConfirmation)
+					((Button)form.AcceptButton).PerformClick();
+				else if (Field(form, "companyNameText").Visible && Field(form, "companyNameText").Text.Length == 0)
+				{
+					// A company abroad types its state; without it Next stays disabled.
+					((ComboBox)Field(form, "companyCountryCombo")).SelectedItem = "Norway";
+					Field(form, "companyNameText").Text = company;
+					Field(form, "companyCityText").Text = "Bergen";
+					Field(form, "companyZipText").Text = "5003";
+					Field(form, "companyPhoneText").Text = "555-0100";
+					stateRequired = !Field(form, "nextButton").Enabled;
+					Click(form, "nextButton");
+				}
+				else if (Field(form, "companyNameText").Visible)
+				{
+					Field(form, "companyStateText").Text = "Vestland";
+					Click(form, "nextButton");
+				}
+				else if (Field(form, "contactFirstNameText").Visible)
+				{
+					Field(form, "contactFirstNameText").Text = "Ada";
+					Field(form, "contactLastNameText").Text = "Moss";
+					Field(form, "contactEmailText").Text = "ada@harbor.example";
+					Field(form, "contactPhoneText").Text = "555-0101";
+					Click(form, "nextButton");
+				}
+				else
+					Click(form, "nextButton");
+			});
+
+			Assert.True(stateRequired);
 			Assert.Equal(3, pages.Count);
 			Assert.IsType<RegistrationBenefits>(pages[0]);
 			Assert.IsType<RegistrationCollectData>(pages[1]);
@@ -86,55 +151,47 @@ namespace GARLAVEX.Tests
 			string calls = File.ReadAllText(Environment.GetEnvironmentVariable("GARLAVEX_WEB_LOG"));
 			Assert.Contains("ConnectorRegister\tLicenseNum=\tRegConnector.FirstName=Ada\tRegConnector.LastName=Moss", calls);
 			Assert.Contains("RegConnector.Company=" + company + "\t", calls);
+			Assert.Contains("RegConnector.City=Bergen\tRegConnector.Zip=5003\tRegConnector.State=Vestland\t", calls);
 			// The two e-mail boxes the form checks by default, as a list.
 			Assert.Contains("RegConnector.ContactInfo=Microsoft.Email,Partners.Email\t", calls);
 			int saved = Registry.GetIntegerKey(@"SOFTWARE\BeldaVex", "Settings", "RegistrationStatus", 0);
 			Assert.Equal((int)RegistrationHelper.RegistrationStatus.statusRegistered, saved & (int)RegistrationHelper.RegistrationStatus.statusMask);
 		}
 
-		[Fact]
-		public void LicenceCheckReportsTheEvaluationAndTheHubRefusesActivation()
+		/// <summary>The name the add-in keeps its licence under, by the store connector installed.</summary>
+		private static string LicensedProduct()
 		{
-			Assert.NotNull(TestMachine.Folder);
-			// A fresh machine: no licence stored for the product yet.
-			string product = GARLAVEX.SBA.POSConnect.Utils.PointOfSaleTarget() == "MSRMS12" ? "GARLAVEXConnector" : "MSConnector";
-			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\BeldaVex\License").DeleteValue(product, false);
-			License license = new License(product);
-			string warning = null;
-			bool usable = false;
+			return GARLAVEX.SBA.POSConnect.Utils.PointOfSaleTarget() == "MSRMS12" ? "GARLAVEXConnector" : "MSConnector";
+		}
 
-			List<Form> forms = Answering(delegate { usable = ActivationHelper.CheckAndActivate(); }, delegate(Form form)
-			{
-				warning = Field(form, "warningLabel").Text;
-				Dismiss(form);
-			});
-
-			Assert.IsType<ActivationUI>(Assert.Single(forms));
-			Assert.Equal("Warning: Product must be activated by " + DateTime.Now.AddDays(15).ToShortDateString(), warning);
-			Assert.True(usable);
-			Assert.Equal(ActivateStatus.activationFailure, new ActivationService().Activate(product, Guid.NewGuid(), "ABCDEFGHIJKLMNOP"));
-			Assert.Equal(License.Status.Unactivated, license.CheckLicense());
+		/// <summary>The add-in in a new session of its host: registration and licence not checked yet.</summary>
+		private static void NewSession()
+		{
+			typeof(RegistrationHelper).GetField("_statusChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			typeof(ActivationHelper).GetField("_activationStatus", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		}
 
 		/// <summary>
-		/// Runs job, answering each form it opens once (in the order they open) from a WinForms timer.
+		/// Runs job, giving answer the newest modal form shown on each tick of a WinForms timer (one
+		/// step a tick, so each click takes effect as a user's does); returns the forms answered, in
+		/// the order they opened.
 		/// </summary>
-		private static List<Form> Answering(MethodInvoker job, Action<Form> answer)
+		internal static List<Form> Answering(MethodInvoker job, Action<Form> answer)
 		{
 			List<Form> seen = new List<Form>();
 			Timer timer = new Timer();
 			timer.Interval = 100;
 			timer.Tick += delegate
 			{
+				Form shown = null;
 				foreach (Form form in Application.OpenForms)
-				{
-					if (form.Visible && !seen.Contains(form))
-					{
-						seen.Add(form);
-						answer(form);
-						return;
-					}
-				}
+					if (form.Visible && form.Modal)
+						shown = form;
+				if (shown == null)
+					return;
+				if (!seen.Contains(shown))
+					seen.Add(shown);
+				answer(shown);
 			};
 			timer.Start();
 			try
@@ -148,7 +205,7 @@ namespace GARLAVEX.Tests
 			return seen;
 		}
 
-		private static void Dismiss(Form form)
+		internal static void Dismiss(Form form)
 		{
 			if (form.CancelButton != null)
 				((Button)form.CancelButton).PerformClick();
@@ -159,6 +216,11 @@ namespace GARLAVEX.Tests
 		private static Control Field(Form form, string name)
 		{
 			return form.Controls.Find(name, true)[0];
+		}
+
+		private static void Click(Form form, string name)
+		{
+			((Button)Field(form, name)).PerformClick();
 		}
 	}
 }
