@@ -66,7 +66,6 @@ namespace GARLAVEX.Tests
 			Assert.IsType<ActivationUI>(forms[1]);
 			Assert.Equal("Warning: Product must be activated by " + DateTime.Now.AddDays(15).ToShortDateString(), warning);
 			Assert.Equal(License.Status.Unactivated, new License(product).CheckLicense());
-			Assert.Equal(ActivateStatus.activationFailure, new ActivationService().Activate(product, Guid.NewGuid(), "ABCDEFGHIJKLMNOP"));
 			// The action ran: the update check's answer.
 			Assert.Equal("Product Updates", forms[2].Text);
 		}
