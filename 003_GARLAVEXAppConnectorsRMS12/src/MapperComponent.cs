@@ -500,15 +500,18 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 		}
 
 		/// <summary>
-		/// Sets the item's price as the base price of the product being loaded.
+		/// Sets the item's price as the base price of the product being loaded; on save, the
+		/// product's base price becomes the item's price.
 		/// </summary>
-		public void ProductPriceMap(decimal price) {
+		public void ProductPriceMap(ref decimal price) {
+			Product prod = Handler.Entity as Product;
 			if (IsLoad) {
-				Product prod = Handler.Entity as Product;
 				if (prod != null) {
 					prod.Price = new Price();
 					prod.Price.Base = new BusinessMoney(price);
 				}
+			} else if (prod != null && prod.Price != null && prod.Price.Base != null) {
+				price = prod.Price.Base.Value;
 			}
 		}
 

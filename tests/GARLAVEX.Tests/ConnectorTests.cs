@@ -106,6 +106,27 @@ namespace GARLAVEX.Tests
 		}
 
 		[Fact]
+		public void ALoadedSalesOrderAndShipToAreSavedAgainIntoTheirOwnRows()
+		{
+			Customer customer = ProcessTests.NewCustomer("Sol", 0m);
+			Location shipTo = new Location(customer.Id, new GARLAVEX.Platform.Entities.Address("7 Quay Lane", "Millbrook", "WA", "98001", "USA"));
+			shipTo.Save();
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.Purchaser = customer.PersonSummary;
+			order.ShipToId = shipTo.Id;
+			order.Save();
+
+			Location loadedShipTo = BusinessRegistry.Factory.CreateLocation();
+			Assert.True(loadedShipTo.Load(shipTo.Id));
+			loadedShipTo.Save();
+			SalesOrder loaded = BusinessRegistry.Factory.CreateSalesOrder();
+			Assert.True(loaded.Load(order.Id));
+			loaded.Save();
+			Assert.Equal(1, StoreConnector.Execute("SELECT COUNT(*) FROM garlavex_SalesOrder WHERE RMSId = " + order.Id.Value));
+			Assert.Equal(1, StoreConnector.Execute("SELECT COUNT(*) FROM garlavex_Location WHERE RMSId = " + shipTo.Id.Value));
+		}
+
+		[Fact]
 		public void InstallerInstallsTheConnectorAndRollbackOrUninstallRemovesIt()
 		{
 			string common = GlobalRegistry.MachineConfig.CommonConfigPath;
@@ -202,6 +223,14 @@ namespace GARLAVEX.Tests
 				connection.Open();
 				return new SqlCommand(sql, connection).ExecuteScalar();
 			}
+		}
+
+		public static DataRow Row(string sql)
+		{
+			DataTable table = new DataTable();
+			using (SqlConnection connection = new SqlConnection(GlobalRegistry.MachineConfig.DatabaseConfig.ConnectString))
+				new SqlDataAdapter(sql, connection).Fill(table);
+			return table.Rows[0];
 		}
 
 		public static int Execute(string sql)

@@ -60,6 +60,12 @@ namespace GARLAVEX.Tests
 			Assert.Equal(unsynced - 1, mapper.IsDataSyncNeeded(out lastCentral));
 			Assert.Equal(central, lastCentral);
 			Assert.Equal(unsynced - 1, mapper.BeginDataSync(DataSyncType.Partial, lastCentral));
+			// The customer Central knows, changed here after that sync, goes with the next partial one.
+			while (DateTime.Now <= central)
+				System.Threading.Thread.Sleep(100);
+			added.LastName = new BusinessString("Changed");
+			added.Save();
+			Assert.Equal(unsynced, mapper.BeginDataSync(DataSyncType.Partial, lastCentral));
 			mapper.EndDataSync("Customer", central.AddDays(1));
 			mapper.IsDataSyncNeeded(out lastCentral);
 			Assert.Equal(central.AddDays(1), lastCentral);

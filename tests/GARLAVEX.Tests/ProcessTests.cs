@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Data;
 using System.IO;
 using System.Xml;
 using GARLAVEX.DTOs;
@@ -182,10 +183,16 @@ namespace GARLAVEX.Tests
 			registered.FirstName = new BusinessString("Rhea");
 			registered.LastName = new BusinessString("Registrant");
 			registered.EMail = new Email("rhea@mail.example");
+			registered.Address = new GARLAVEX.Platform.Entities.Address("5 Birch Lane", "Astoria", "OR", "97103", "USA");
+			registered.Phone = new Phone("503-555-0101");
 			WriteDocument(new CustomerRegistrationDTO(), registered, config.InQueue + "CRP0001.xml");
 			Product product = new Product();
 			product.LookupCode = new BusinessString("NEW-100");
 			product.Name = new BusinessString("Olive Oil 500ml");
+			product.Price = new Price();
+			product.Price.Base = new BusinessMoney(3.25m);
+			product.Quantity = 24;
+			product.GarlavexId = new BusinessId(501);
 			WriteDocument(new CentralProductsDTO(), product, config.InQueue + "NIP0001.xml");
 
 			// As stubs/ProcessHost runs them: IsProcessReady, then Execute() or, for a process
@@ -201,25 +208,39 @@ namespace GARLAVEX.Tests
 			ArrayList found = new Customer().Search("LastName", new BusinessString("Registrant"));
 			Assert.Single(found);
 			Assert.Equal("rhea@mail.example", (string)((Customer)found[0]).EMail);
-			Assert.Single(new Product().Search("LookupCode", new BusinessString("NEW-100")));
+			Assert.False(BusinessString.IsNullOrEmpty(((Customer)found[0]).AccountNumber));
+			DataRow row = StoreConnector.Row("SELECT Address, City, State, Zip, Country, PhoneNumber FROM Customer WHERE ID = " + ((Customer)found[0]).Id.Value);
+			Assert.Equal(new object[] { "5 Birch Lane", "Astoria", "OR", "97103", "United States", "503-555-0101" }, row.ItemArray);
+			found = new Product().Search("LookupCode", new BusinessString("NEW-100"));
+			Assert.Single(found);
+			row = StoreConnector.Row("SELECT i.Price, i.Quantity, gp.GarlavexId FROM Item i JOIN garlavex_product gp ON gp.RMSId = i.ID WHERE i.ID = " + ((Product)found[0]).Id.Value);
+			Assert.Equal(3.25m, row[0]);
+			Assert.Equal(24.0, row[1]);
+			Assert.Equal(501, row[2]);
 			Assert.Empty(Directory.GetFiles(config.InQueue));
 			Assert.True(File.Exists(config.SuccessPath + "CRP0001.xml"));
 			Assert.True(File.Exists(config.SuccessPath + "NIP0001.xml"));
 		}
 
 		[Fact]
-		public void FedExAndUpsFilesListTheSelectedOrdersReceivers()
+		public void FedExAndUpsFilesListTheSelectedOrdersShipTos()
 		{
 			Customer customer = NewCustomer("Flo", 0m);
-			customer.CompanyName = new BusinessString("Flo Imports");
-			customer.EMail = new Email("flo@imports.example");
-			customer.Save();
-			// A work order of the store for the customer, as the point of sale writes it.
-			StoreConnector.Execute("INSERT INTO [Order] (Type, CustomerID, Total) VALUES (2, " + customer.Id.Value + ", 12.00)");
-			int orderId = StoreConnector.Execute("SELECT MAX(ID) FROM [Order]");
-			StoreConnector.Execute("INSERT INTO garlavex_SalesOrder (RMSId, GarlavexId, SalesChannel, PaymentStatus, ShipStatus) VALUES (" + orderId + ", 0, 0, 0, 0)");
 			Hashtable selected = new Hashtable();
-			selected[orderId] = new EntitySelection(orderId, null);
+			foreach (string street in new string[] { "12 Pier Street", "40 Mill Road" })
+			{
+				Location shipTo = new Location(customer.Id, new GARLAVEX.Platform.Entities.Address(street, "Astoria", "Oregon", "97103", "USA"));
+				shipTo.Name = new BusinessString("Flo Tester");
+				shipTo.CompanyName = new BusinessString("Flo Imports");
+				shipTo.Phone = new Phone("503-555-0188");
+				shipTo.Save();
+				SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+				order.Purchaser = customer.PersonSummary;
+				order.ShipToId = shipTo.Id;
+				order.Total = new BusinessMoney(12.00m);
+				order.Save();
+				selected[order.Id.Value] = new EntitySelection(order.Id.Value, null);
+			}
 			string folder = GlobalRegistry.MachineConfig.OutQueue;
 			Directory.CreateDirectory(folder);
 
@@ -227,14 +248,15 @@ namespace GARLAVEX.Tests
 			Assert.True(new ExportUPSOrdersProcess().Execute(selected, folder + "ups.csv"));
 
 			string[] fedex = File.ReadAllLines(folder + "fedex.csv");
-			Assert.Equal(2, fedex.Length);
+			Assert.Equal(3, fedex.Length);
 			Assert.StartsWith("AddressOne,AddressTwo,City,Company,Contact,", fedex[0]);
-			Assert.Contains("Flo Imports", fedex[1]);
-			Assert.Contains("flo@imports.example", fedex[1]);
+			Assert.Contains("12 Pier Street,,Astoria,Flo Imports,Flo Tester,US,5035550188,,,OR,97103,", fedex);
+			Assert.Contains("40 Mill Road,,Astoria,Flo Imports,Flo Tester,US,5035550188,,,OR,97103,", fedex);
 			string[] ups = File.ReadAllLines(folder + "ups.csv");
-			Assert.Equal(2, ups.Length);
+			Assert.Equal(3, ups.Length);
 			Assert.StartsWith("Company,Attention,Street,", ups[0]);
-			Assert.Contains("Flo Imports", ups[1]);
+			Assert.Contains("Flo Tester,Flo Imports,12 Pier Street,Astoria,Oregon,97103,United States,503-555-0188,,,", ups);
+			Assert.Contains("Flo Tester,Flo Imports,40 Mill Road,Astoria,Oregon,97103,United States,503-555-0188,,,", ups);
 		}
 
 		[Fact]
@@ -283,9 +305,11 @@ namespace GARLAVEX.Tests
 			club.OrderTemplate = template;
 			club.Save();
 			Hashtable members = new Hashtable();
+			string customers = "";
 			foreach (string name in new string[] { "Kai", "Lea" })
 			{
 				Customer customer = NewCustomer(name, 0m);
+				customers += "," + customer.Id.Value;
 				customer.CreditCard = new BusinessString("4111111111111111");
 				customer.Expiration = new BusinessString("1299");
 				customer.Save();
@@ -310,6 +334,10 @@ namespace GARLAVEX.Tests
 			Assert.StartsWith("Club - Knife Club - ", (string)group.Name);
 			// 2 x 25.00, taxed at 8.5%: 54.25 an order.
 			Assert.Equal(2, StoreConnector.Execute("SELECT COUNT(*) FROM [Order] o JOIN garlavex_SalesOrder so ON so.RMSId = o.ID WHERE so.OrderGroupId = " + group.Id.Value + " AND o.Total = 54.25"));
+			// Each member's order: a work order of the member's, with the template's line, saved
+			// twice (made, then added to the group) into one row.
+			Assert.Equal(2, StoreConnector.Execute("SELECT COUNT(*) FROM [Order] o JOIN garlavex_SalesOrder so ON so.RMSId = o.ID WHERE o.Type = 2 AND o.CustomerID IN (" + customers.Substring(1) + ")"));
+			Assert.Equal(2, StoreConnector.Execute("SELECT COUNT(*) FROM [Order] o JOIN garlavex_OrderLine ol ON ol.OrderId = o.ID WHERE o.CustomerID IN (" + customers.Substring(1) + ") AND ol.ProductId = 4 AND ol.Quantity = 2 AND ol.Price = 25"));
 		}
 
 		[Fact]
@@ -322,6 +350,8 @@ namespace GARLAVEX.Tests
 			Customer created = BusinessRegistry.Factory.CreateCustomer();
 			Assert.True(created.Load(first.Purchaser.Id));
 			Assert.Equal("Centralia", (string)created.LastName);
+			DataRow row = StoreConnector.Row("SELECT c.Address, gc.Address2, c.City, c.State, c.Zip, c.PhoneNumber FROM Customer c JOIN garlavex_customer gc ON gc.RMSId = c.ID WHERE c.ID = " + created.Id.Value);
+			Assert.Equal(new object[] { "9 Dune Road", "Flat 2", "Seaside", "OR", "97138", "503-555-0177" }, row.ItemArray);
 
 			SalesOrder second = BusinessRegistry.Factory.CreateSalesOrder();
 			second.Purchaser = CentralPurchaser();
@@ -368,6 +398,9 @@ namespace GARLAVEX.Tests
 			purchaser.GlobalId = new BusinessString("central-7001");
 			purchaser.FirstName = new BusinessString("Omar");
 			purchaser.LastName = new BusinessString("Centralia");
+			purchaser.Address = new GARLAVEX.Platform.Entities.Address("9 Dune Road", "Seaside", "OR", "97138", "USA");
+			purchaser.Address.Address2 = "Flat 2";
+			purchaser.Phone = new Phone("503-555-0177");
 			return purchaser;
 		}
 

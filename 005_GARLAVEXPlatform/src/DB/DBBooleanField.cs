@@ -212,7 +212,7 @@ namespace GARLAVEX.Platform.DB
 		public override FieldTypes FieldType			{ get { return FieldTypes.Image; } }
 		public override string DbType					{ get { return "image"; } }
 		public override System.Type DotNetType			{ get { return typeof(byte[]); } }
-		public override int SqlType						{ get { return (int) SqlDbType.TinyInt; } }
+		public override int SqlType						{ get { return (int) SqlDbType.Image; } }
 
 		public DBImageField(){}
 		public DBImageField( string name, DBConstraint constraint) : base(name,constraint){}
