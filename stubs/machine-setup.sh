@@ -2,7 +2,8 @@
 # Writes this machine's settings the way the product's setup does, through the project's own
 # CMachineConfig and CDatabaseConfig: the Folder setting (product folder) and the database settings
 # (a SQL login) into Mono's emulated registry (MONO_REGISTRY_PATH), logging on into the machine
-# configuration file, and creates the product's folders.
+# configuration file, and creates the product's folders, with the data exchange's folders
+# (Data\InQueue, OutQueue, Success, Failed) that the file processes of part 008 read and fill.
 # Usage (from a built checkout):
 #   MONO_REGISTRY_PATH=<dir> bash stubs/machine-setup.sh <product folder> <server> <database> <user> <password>
 set -euo pipefail
@@ -21,4 +22,6 @@ config.DatabaseConfig.Username = Environment.GetEnvironmentVariable("SETUP_USER"
 config.DatabaseConfig.Password = Environment.GetEnvironmentVariable("SETUP_PASSWORD");
 config.Logging = true;
 config.InstallSettings();
-config.SaveSettings();'
+config.SaveSettings();
+foreach (var folder in new[] { config.InQueue, config.OutQueue, config.SuccessPath, config.FailedPath })
+	System.IO.Directory.CreateDirectory(folder);'

@@ -244,6 +244,7 @@ namespace GARLAVEX.Tests
 			string folder = GlobalRegistry.MachineConfig.OutQueue;
 			Directory.CreateDirectory(folder);
 
+			// As stubs/ProcessHost runs the exports (--orders <id> ... --file <path>).
 			Assert.True(new ExportFedExOrdersProcess().Execute(selected, folder + "fedex.csv"));
 			Assert.True(new ExportUPSOrdersProcess().Execute(selected, folder + "ups.csv"));
 
@@ -341,42 +342,45 @@ namespace GARLAVEX.Tests
 		}
 
 		[Fact]
-		public void CentralOrdersPurchaserBecomesAStoreCustomerOnce()
+		public void CentralOrdersMakeOneStoreCustomerAndShipToThenReuseThem()
 		{
-			SalesOrder first = BusinessRegistry.Factory.CreateSalesOrder();
-			first.Purchaser = CentralPurchaser();
+			// As the program that receives Central's orders runs OrderProcess on each order.
+			SalesOrder first = CentralOrder();
 			new OrderProcess().CreateOrderPurchaser(first);
-			Assert.False(BusinessId.NullId(first.Purchaser.Id));
+			new OrderProcess().CreateOrderReceiver(first);
 			Customer created = BusinessRegistry.Factory.CreateCustomer();
 			Assert.True(created.Load(first.Purchaser.Id));
 			Assert.Equal("Centralia", (string)created.LastName);
 			DataRow row = StoreConnector.Row("SELECT c.Address, gc.Address2, c.City, c.State, c.Zip, c.PhoneNumber FROM Customer c JOIN garlavex_customer gc ON gc.RMSId = c.ID WHERE c.ID = " + created.Id.Value);
 			Assert.Equal(new object[] { "9 Dune Road", "Flat 2", "Seaside", "OR", "97138", "503-555-0177" }, row.ItemArray);
-
-			SalesOrder second = BusinessRegistry.Factory.CreateSalesOrder();
-			second.Purchaser = CentralPurchaser();
-			new OrderProcess().CreateOrderPurchaser(second);
-			Assert.Equal(first.Purchaser.Id.Value, second.Purchaser.Id.Value);
-			Assert.Single(new Customer().Search("LastName", new BusinessString("Centralia")));
-			// The purchaser takes the delivery when the order names no other receiver.
-			new OrderProcess().CreateOrderReceiver(second);
-			Assert.True(BusinessId.NullId(second.ShipToId));
-
-			// Another receiver gets a ship-to location of the purchaser's, made once and then reused.
-			second.Receiver = CentralReceiver();
-			new OrderProcess().CreateOrderReceiver(second);
-			Assert.False(BusinessId.NullId(second.ShipToId));
 			Location location = BusinessRegistry.Factory.CreateLocation();
-			Assert.True(location.Load(second.ShipToId));
-			Assert.Equal(first.Purchaser.Id.Value, location.PartyId.Value);
+			Assert.True(location.Load(first.ShipToId));
+			Assert.Equal(created.Id.Value, location.PartyId.Value);
 			Assert.Equal("Rosa", location.FirstName);
 			Assert.Equal("1 Harbour Road", location.Address1);
-			SalesOrder third = BusinessRegistry.Factory.CreateSalesOrder();
-			third.Purchaser = CentralPurchaser();
-			new OrderProcess().CreateOrderPurchaser(third);
-			third.Receiver = CentralReceiver();
-			new OrderProcess().CreateOrderReceiver(third);
-			Assert.Equal(second.ShipToId.Value, third.ShipToId.Value);
+
+			SalesOrder second = CentralOrder();
+			new OrderProcess().CreateOrderPurchaser(second);
+			new OrderProcess().CreateOrderReceiver(second);
+			Assert.Equal(created.Id.Value, second.Purchaser.Id.Value);
+			Assert.Equal(location.Id.Value, second.ShipToId.Value);
+			Assert.Single(new Customer().Search("LastName", new BusinessString("Centralia")));
+			Assert.Single(location.Query.QueryShipToLocations(created.Id.Value));
+
+			// The purchaser takes the delivery when the order names no other receiver.
+			SalesOrder own = CentralOrder();
+			own.Receiver = null;
+			new OrderProcess().CreateOrderPurchaser(own);
+			new OrderProcess().CreateOrderReceiver(own);
+			Assert.True(BusinessId.NullId(own.ShipToId));
+		}
+
+		static SalesOrder CentralOrder()
+		{
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.Purchaser = CentralPurchaser();
+			order.Receiver = CentralReceiver();
+			return order;
 		}
 
 		static DeliveryReceiver CentralReceiver()
