@@ -44,10 +44,8 @@ namespace ProcessHost
 					selection = orders = new Hashtable();
 				else if (args[i] == "--file" && i + 1 < args.Length)
 					file = args[++i];
-				else if (selection == orders && orders != null)
-					orders[int.Parse(args[i])] = new EntitySelection(int.Parse(args[i]), null);
 				else if (selection != null)
-					selection[int.Parse(args[i])] = null;
+					selection[int.Parse(args[i])] = selection == orders ? new EntitySelection(int.Parse(args[i]), null) : null;
 				else
 					parameters.Add(int.Parse(args[i]));
 			}

@@ -110,11 +110,8 @@ namespace GARLAVEX.Tests
 		/// <summary>Runs stubs/connector-update.sh from the checkout.</summary>
 		private static void ConnectorUpdate(string folder, string version, string setupFile)
 		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			while (!File.Exists(Path.Combine(dir, "stubs/connector-update.sh")))
-				dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
 			ProcessStartInfo start = new ProcessStartInfo("bash", "stubs/connector-update.sh \"" + folder + "\" " + version + " " + setupFile);
-			start.WorkingDirectory = dir;
+			start.WorkingDirectory = TestMachine.Checkout;
 			start.UseShellExecute = false;
 			start.RedirectStandardError = true;
 			using (Process script = Process.Start(start))

@@ -230,10 +230,7 @@ namespace GARLAVEX.Tests
 			if (_storeLoaded) return;
 			if (Execute("SELECT Found=IsNull((SELECT 1 FROM sysobjects WHERE id=object_id('Batch')),2)") != 1)
 			{
-				string dir = AppDomain.CurrentDomain.BaseDirectory;
-				while (!File.Exists(Path.Combine(dir, "stubs/StoreDatabase/store.sql")))
-					dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-				ExecuteScalar(File.ReadAllText(Path.Combine(dir, "stubs/StoreDatabase/store.sql")));
+				ExecuteScalar(File.ReadAllText(Path.Combine(TestMachine.Checkout, "stubs/StoreDatabase/store.sql")));
 			}
 			_storeLoaded = true;
 		}

@@ -159,9 +159,7 @@ namespace GARLAVEX.Tests
 
 		public ExampleWebSite()
 		{
-			string root = AppDomain.CurrentDomain.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(root, "stubs/Examples/Web")))
-				root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+			string root = TestMachine.Checkout;
 			string pages = Path.Combine(root, "stubs/Examples/Web");
 			string site = Path.Combine(Path.GetDirectoryName(TestMachine.Folder.TrimEnd(Path.DirectorySeparatorChar)), "web");
 			foreach (string file in Directory.GetFiles(pages, "*", SearchOption.AllDirectories))

@@ -52,13 +52,7 @@ namespace GARLAVEX.Tests
 			frequent.TriggerQty = 3;
 			frequent.AwardAmount = 2.50m;
 			frequent.Save();
-			CustomerRuleAssoc history = BusinessRegistry.Factory.CreateCustomerRuleAssoc();
-			history.CustomerId = customer.Id;
-			history.RuleId = frequent.Id;
-			history.ProductId = new BusinessId(2);
-			history.QtyBalance = new BusinessQuantity(2);
-			history.Balance = new BusinessMoney(0m);
-			history.Save();
+			History(customer, frequent, 2);
 
 			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
 			order.AddOrderLine(Line(1, 3, 1.00m));
@@ -67,7 +61,7 @@ namespace GARLAVEX.Tests
 			order.AddOrderLine(Line(5, 1, 15.00m));
 			order.AddOrderLine(Line(4, 1, 25.00m));
 			EventContext context = Sale(customer.Id.Value, order);
-			BusinessRegistry.EventLibrary.FireEvent((int)BusinessLayerEvents.CalculateDiscounts, context);
+			CalculateDiscounts(context);
 
 			ArrayList discounts = (ArrayList)context.Dictionary["Discounts"];
 			Assert.Equal(4, discounts.Count);
@@ -511,14 +505,20 @@ namespace GARLAVEX.Tests
 			frequent.TriggerQty = 3;
 			frequent.AwardQty = 1;
 			frequent.Save();
+			History(customer, frequent, history);
+			return frequent;
+		}
+
+		// The customer's record of item 2 bought under the rule.
+		static void History(Customer customer, DiscountRule rule, float quantity)
+		{
 			CustomerRuleAssoc assoc = BusinessRegistry.Factory.CreateCustomerRuleAssoc();
 			assoc.CustomerId = customer.Id;
-			assoc.RuleId = frequent.Id;
+			assoc.RuleId = rule.Id;
 			assoc.ProductId = new BusinessId(2);
-			assoc.QtyBalance = new BusinessQuantity(history);
+			assoc.QtyBalance = new BusinessQuantity(quantity);
 			assoc.Balance = new BusinessMoney(0m);
 			assoc.Save();
-			return frequent;
 		}
 
 		static DiscountRule NewRule(DiscountRuleType type, DiscountAwardType award, int itemId)

@@ -41,6 +41,18 @@ namespace GARLAVEX.Tests
 			}
 		}
 
+		/// <summary>The checkout the tests were built in (the folder that holds stubs/).</summary>
+		public static string Checkout
+		{
+			get
+			{
+				string dir = AppDomain.CurrentDomain.BaseDirectory;
+				while (!Directory.Exists(Path.Combine(dir, "stubs")))
+					dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+				return dir;
+			}
+		}
+
 		private static string Setting(string name, string defaultValue)
 		{
 			string value = Environment.GetEnvironmentVariable(name);
