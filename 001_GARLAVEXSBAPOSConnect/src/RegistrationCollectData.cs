@@ -1194,7 +1194,7 @@ namespace GARLAVEX.SBA.POSConnect
 					// Display the combo box again.
 					companyStateCombo.Visible = true;
 					companyStateText.Visible = false;
-					companyStateCombo.FindString(companyStateText.Text);
+					companyStateCombo.SelectedIndex = companyStateCombo.FindString(companyStateText.Text);
 				}
 			}
 		}

@@ -1,6 +1,7 @@
 using System;
 
 using System.Data;
+using System.Data.SqlClient;
 using System.Collections;
 
 using GARLAVEX.Platform;
@@ -75,5 +76,37 @@ namespace GARLAVEX.AppConnectors.RMS12
             return PerformQuery(queryString, properties);
         }
         #endregion
+
+        /// <summary>
+        /// A rule's department links (garlavex_DepartmentDiscountAssoc) join its category links,
+        /// each with the department's top-level category: DepartmentId set, no DeptCategoryId.
+        /// They are keyed by the negative department id, apart from the category ids.
+        /// </summary>
+        public override bool LoadAssociations(Entity entity, bool loadSubTree, bool fCheckDependentEntities)
+        {
+            if (!base.LoadAssociations(entity, loadSubTree, fCheckDependentEntities))
+                return false;
+
+            DiscountRule rule = (DiscountRule)entity;
+            using (SqlConnection conn = new SqlConnection(GlobalRegistry.MachineConfig.ConnectionString))
+            {
+                SqlCommand cmd = new SqlCommand("select DeptId from garlavex_DepartmentDiscountAssoc where RuleId = @RuleId", conn);
+                cmd.Parameters.AddWithValue("@RuleId", rule.Id.Value);
+                conn.Open();
+                using (SqlDataReader reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        Category department = BusinessRegistry.Factory.CreateCategory();
+                        department.DepartmentId = new BusinessId(reader.GetInt32(0));
+                        CategoryDiscountAssoc assoc = new CategoryDiscountAssoc();
+                        assoc.RuleId = rule.Id;
+                        assoc.Category = department;
+                        rule.Categories[-department.DepartmentId.Value] = assoc;
+                    }
+                }
+            }
+            return true;
+        }
     }
 }

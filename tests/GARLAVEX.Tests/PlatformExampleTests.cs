@@ -91,11 +91,13 @@ namespace GARLAVEX.Tests
 			rule.Name = new BusinessString("Spring sale");
 			rule.GarlavexId = new BusinessId(7001);
 			rule.Save();
+			rule.GlobalId = new BusinessString("central-8199");
 			rule.Delete();
 			ArrayList records = deleted.GetDeletedEntities("DiscountRule");
 			DeletedEntity record = Assert.IsType<DeletedEntity>(Assert.Single(records));
 			Assert.Equal(rule.Id.Value, record.Id.Value);
 			Assert.Equal(7001, record.GarlavexId.Value);
+			Assert.Equal("central-8199", (string)record.GlobalId);
 
 			rule = BusinessRegistry.Factory.CreateDiscountRule();
 			rule.Name = new BusinessString("Central delete");

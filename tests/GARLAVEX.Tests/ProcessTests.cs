@@ -28,6 +28,7 @@ namespace GARLAVEX.Tests
 			StoreConnector.Execute("DELETE FROM garlavex_DiscountRule");
 			StoreConnector.Execute("DELETE FROM garlavex_ProductDiscountAssoc");
 			StoreConnector.Execute("DELETE FROM garlavex_CategoryDiscountAssoc");
+			StoreConnector.Execute("DELETE FROM garlavex_DepartmentDiscountAssoc");
 		}
 
 		[Fact]
@@ -114,6 +115,28 @@ namespace GARLAVEX.Tests
 
 			Assert.Single((ArrayList)context.Dictionary["Discounts"]);
 			Assert.Equal(10f, ((PercentDiscount)((OrderLine)order.OrderLines[2]).DiscountApplied).DiscountPct);
+		}
+
+		[Fact]
+		public void DepartmentRuleDiscountsItsDepartmentsItemsAndNoOthers()
+		{
+			// 5% off the Grocery department (1), linked as garlavex_DepartmentDiscountAssoc holds it:
+			// the crackers (3) are Grocery, the cutting board (5) Housewares.
+			DiscountRule percent = NewRule(DiscountRuleType.SingleOrderDiscount, DiscountAwardType.PurchasePercent, 0);
+			percent.TriggerQty = 1;
+			percent.AwardPercent = 5;
+			percent.Save();
+			StoreConnector.Execute("INSERT INTO garlavex_DepartmentDiscountAssoc (RuleId, DeptId, DiscountMode) VALUES (" + percent.Id.Value + ", 1, 0)");
+
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			order.AddOrderLine(Line(3, 1, 20.00m));
+			order.AddOrderLine(Line(5, 1, 15.00m));
+			EventContext context = Sale(0, order);
+			CalculateDiscounts(context);
+			ApplyDiscounts(context);
+
+			Assert.Equal(19.00m, ((OrderLine)order.OrderLines[0]).Price.Value);
+			Assert.Equal(15.00m, ((OrderLine)order.OrderLines[1]).Price.Value);
 		}
 
 		[Fact]
