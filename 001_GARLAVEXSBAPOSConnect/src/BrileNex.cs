@@ -160,9 +160,8 @@ namespace GARLAVEX.SBA.POSConnect
 			if( _databaseChecked )
 				return true;
 			
-			// The flag is set before any check runs, so a failed or cancelled check still counts
-			// as done and later actions in this session skip the whole check.
-			_databaseChecked = true;
+			// The flag is set only when every check passes, so a failed or cancelled check is
+			// run again by the next action in this session.
 
 			// check the verion info in the DB; if it's below the current assembly version, an upgrade is needed
 			ModuleAdmin.UpgradeStatus status = ModuleAdmin.IsDBUpgradeNeeded("SBA_Connector");
@@ -236,6 +235,7 @@ namespace GARLAVEX.SBA.POSConnect
 			if(sbaID == Guid.Empty)
 			{
 				ConfigData.SaveConfig(configCompanyGuid.ToString(), cguid.ToString());
+				_databaseChecked = true;
 				return true;
 			}
 
@@ -255,6 +255,7 @@ namespace GARLAVEX.SBA.POSConnect
 				MapUtils.ResetAllAccountMaps();
 			}
 
+			_databaseChecked = true;
 			return true;
 		}
 
