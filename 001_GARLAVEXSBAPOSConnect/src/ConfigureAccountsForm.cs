@@ -683,7 +683,7 @@ namespace GARLAVEX.SBA.POSConnect
 							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.AcctIdStockTransfersDifference)
 								finAcct = CreateSbaAccount(accountMap, FinancialAccountType.CostOfGoodsSold);
 							if (accountMap.PosAcctId == GARLAVEX.Entities.AccountMap.AcctId.AcctIdStockInventoryShrink)
-								finAcct = CreateSbaAccount(accountMap, FinancialAccountType.Bank);
+								finAcct = CreateSbaAccount(accountMap, FinancialAccountType.CostOfGoodsSold);
 						}
 
 						if (finAcct != null)
@@ -899,7 +899,7 @@ namespace GARLAVEX.SBA.POSConnect
 				if (taxAccountMap != null)
 				{
 					// item map exists, see if it has an sba acct tied to it...
-					ITaxCode taxCode = _iSbi.TaxCodes.GetByPrimaryKey(taxAccountMap.SbaTaxCodeId.Value) as ITaxCode;
+					ITaxCode taxCode = (taxAccountMap.SbaTaxCodeId == null ? null : _iSbi.TaxCodes.GetByPrimaryKey(taxAccountMap.SbaTaxCodeId.Value) as ITaxCode);
 					if (taxCode != null)
 						sbaAcctName = taxCode.Name;
 				}
