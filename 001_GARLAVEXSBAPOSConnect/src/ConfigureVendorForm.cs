@@ -335,8 +335,18 @@ namespace GARLAVEX.SBA.POSConnect
 
 			if (sbaVendorBox.SelectedIndex == -1)
 			{
-				// If no vendor matches the stored id, the first row is selected.
+				// If no vendor matches the stored id, the no-map row is selected when shown,
+				// otherwise the first row.
 				sbaVendorBox.SelectedIndex = 0;
+				for (int i = 0; _noMapOption && i < sbaVendorBox.Items.Count; i++)
+				{
+					AccountRow row = sbaVendorBox.Items[i] as AccountRow;
+					if (row != null && row.Type == AccountRow.RowType.NoMap)
+					{
+						sbaVendorBox.SelectedIndex = i;
+						break;
+					}
+				}
 			}
 
 			// Example: widths 121 and 80 need 121 + 80 + 2 = 203 pixels. The drop-down is only
