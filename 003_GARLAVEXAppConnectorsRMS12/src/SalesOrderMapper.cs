@@ -36,7 +36,7 @@ namespace GARLAVEX.AppConnectors.RMS12 {
         }
 
         /// <summary>
-        /// Posts every open paid work order that did not come from the web store channel: ordered
+        /// Posts every open paid work order that came from the web store channel: ordered
         /// quantities become purchased quantities and the full amount due goes to the configured
         /// web tender. A failure on one order is logged and the loop moves on.
         /// </summary>
@@ -70,7 +70,7 @@ namespace GARLAVEX.AppConnectors.RMS12 {
 
             string sql =
                 string.Format("select Id from [Order] a join [garlavex_SalesOrder] b on a.ID = b.RMSId " +
-                              "Where a.Type = {0} And a.Closed = 0 and b.SalesChannel <> '{1}' and b.PaymentStatus = {2}",
+                              "Where a.Type = {0} And a.Closed = 0 and b.SalesChannel = '{1}' and b.PaymentStatus = {2}",
                               (int) OrderType.WorkOrder, (int) SalesChannel.WebStore, (int) PaymentStatus.Approved);
 
             Recordset rs = (Recordset) session.Database.OpenRecordset(sql, true);
