@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using GARLAVEX.Entities;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
@@ -58,7 +59,7 @@ end
 else
 begin
 update garlavex_entitysyncstatus set LocalLastExport='{0}' where Name='DigitalReceipt'
-end", DateTime.Now);
+end", DateTime.Now.ToString("s", CultureInfo.InvariantCulture));
             this.PerformNonQuery(query);
         }
     }
