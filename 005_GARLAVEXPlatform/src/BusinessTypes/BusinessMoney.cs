@@ -33,9 +33,8 @@ namespace GARLAVEX.Platform.BusinessTypes {
 				return this.Value;
 			}
 			set {
-				// Unboxes as int, so only a boxed int is accepted; a boxed decimal or double
-				// throws InvalidCastException.
-				Value = (decimal) (int) value;
+				// Converts any boxed numeric value, such as int, decimal or double, to decimal.
+				Value = Convert.ToDecimal(value);
 			}
 		}
 
