@@ -20,8 +20,8 @@ namespace GARLAVEX.Platform.BusinessTypes {
 				return this.Value;
 			}
 			set {
-				// Unboxes as int, so only a boxed int is accepted here; a boxed decimal throws.
-				Value = (decimal) (int) value;
+				// Converts the boxed number to decimal, so a boxed int or a boxed decimal is accepted here.
+				Value = System.Convert.ToDecimal(value);
 			}
 		}
 
