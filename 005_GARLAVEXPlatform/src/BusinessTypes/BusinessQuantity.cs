@@ -27,9 +27,9 @@ namespace GARLAVEX.Platform.BusinessTypes {
 				return this.Value;
 			}
 			set {
-				// Unboxes as int, so a boxed float throws, and fractional quantities cannot come
-				// in through this setter.
-				Value = (int) value;
+				// Converts any boxed numeric (float, int, ...) to float, so fractional quantities
+				// can come in through this setter.
+				Value = System.Convert.ToSingle(value);
 			}
 		}
 
