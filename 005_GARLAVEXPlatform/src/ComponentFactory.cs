@@ -497,8 +497,8 @@ namespace GARLAVEX.Platform
             objValue = null;
             try
             {
-                // Exceptions from the invoked method are logged and swallowed here, so neither the
-                // return value nor out parameters are saved when the method fails.
+                // Exceptions from the invoked method are logged and rethrown as a VSFException, so
+                // neither the return value nor out parameters are saved when the method fails.
                 objValue = mi.Invoke(objClass, objParms);
             }
             catch (System.Exception err)
@@ -506,7 +506,15 @@ namespace GARLAVEX.Platform
                 string errorMessage;
                 errorMessage = string.Format("Component Object Method Execute Failed for Component {0} and Entity {1} (Library={2}, Namespace={3}, Class={4}, Method={5})!", this.ComponentName, this.EntityName, this.LibraryName, this.NamespaceName, this.ClassName, this.MethodName);
                 Logger.LogError(Logger.Logs.Component, "ComponentFactory.ExecuteComponent()", errorMessage, null, err);
-                return;
+                string localString2 = "Component Object Method Execute Failed for Component {0} and Entity {1} (Library={2}, Namespace={3}, Class={4}, Method={5})!";
+                object[] VSFError2 = new object[6];
+                VSFError2[0] = this.ComponentName;
+                VSFError2[1] = this.EntityName;
+                VSFError2[2] = this.LibraryName;
+                VSFError2[3] = this.NamespaceName;
+                VSFError2[4] = this.ClassName;
+                VSFError2[5] = this.MethodName;
+                throw new VSFException(VSFLayer.Component, localString2, VSFError2);
             }
             // The return value is passed on even when the method is void, in which case Invoke
             // yields null.
