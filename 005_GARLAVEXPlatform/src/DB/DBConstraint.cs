@@ -76,9 +76,13 @@ namespace GARLAVEX.Platform.DB {
 						string constr = DbaseConstraint.Substring(idPos);
 
 						int spacePos = constr.IndexOf(" ");
-						// Keeps only the text up to the first space, so "IDENTITY (12345, 1)"
-						// gives just "IDENTITY" without the seed and increment.
-						if (spacePos > 0) {
+						int closePos = constr.IndexOf(")");
+						bool hasArgs = constr.Substring("IDENTITY".Length).TrimStart().StartsWith("(");
+						// Keeps the text through the closing parenthesis, so "IDENTITY (12345, 1)"
+						// keeps its seed and increment; otherwise up to the first space.
+						if (hasArgs && closePos > 0) {
+							constraint = constr.Substring(0, closePos + 1);
+						} else if (spacePos > 0) {
 							constraint = constr.Substring(0, spacePos);
 						} else {
 							constraint = constr;
