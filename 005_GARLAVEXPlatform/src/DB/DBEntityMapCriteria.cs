@@ -35,9 +35,8 @@ namespace GARLAVEX.Platform.DB {
 				return pageSize;
 			}
 			set {
-				// The check reads the current pageSize rather than the incoming value, so any
-				// value is stored while the current size is within 0 to 100.
-				if (pageSize < 0 || pageSize > 100) {
+				// The incoming value must be within 0 to 100.
+				if (value < 0 || value > 100) {
 					throw (new ArgumentOutOfRangeException("PageSize"));
 				}
 
@@ -305,7 +304,7 @@ namespace GARLAVEX.Platform.DB {
 				}
 				// Single quotes in the value are doubled so it stays inside its string literal;
 				// the column is not escaped this way.
-				joinClause = propMap.Table.Alias + ".[" + propMap.Field.Name + "]='" + this.SearchValue.ToString().Replace("'", "''") + "'";
+				joinClause = propMap.Table.Alias + ".[" + propMap.Field.Name + "]='" + Convert.ToString(this.SearchValue).Replace("'", "''") + "'";
 
 				// With one table there is nothing to join, so only the search condition is used.
 				if (TablesToMap.Count > 1) {
@@ -337,8 +336,8 @@ namespace GARLAVEX.Platform.DB {
 			if (propMap == null) {
 				throw new InvalidPropertyException("DBEntityMapCriteria.AppendOrderClause()", null, _dbem, OrderProperty);
 			}
-			// Uses the bare field name without the table alias.
-			query = query + " ORDER BY " + propMap.Field.Name;
+			// Uses the field name qualified by its table alias.
+			query = query + " ORDER BY " + propMap.Table.Alias + ".[" + propMap.Field.Name + "]";
 		}
 
 		/// <summary>
@@ -417,7 +416,8 @@ namespace GARLAVEX.Platform.DB {
 				// If no join clause was added, the search condition has to begin the WHERE itself.
 				string keyword = (joinClause != null) ? " and" : " where";
 				// Closing brackets are doubled in the column name and quotes doubled in the value.
-				query += string.Format("{0} [{1}] = '{2}'", keyword, SearchProperty.Replace("]", "]]"), Convert.ToString(SearchValue).Replace("'", "''"));
+				DBPropertyMap propMap = GetPropertyMap(SearchProperty);
+				query += string.Format("{0} {1}.[{2}] = '{3}'", keyword, propMap.Table.Alias, propMap.Field.Name.Replace("]", "]]"), Convert.ToString(SearchValue).Replace("'", "''"));
 			}
 			return query;
 		}
