@@ -750,6 +750,12 @@ namespace GARLAVEX.Platform.DB
             ++iActual;
           }
         }
+        if (iActual < nAssocEntities)
+        {
+          EntityAssociationMap[] actualMaps = new EntityAssociationMap[iActual];
+          Array.Copy(_entityAssocMaps, actualMaps, iActual);
+          _entityAssocMaps = actualMaps;
+        }
       }
 
       SetComponentMaps(mapName, tables, tableMaps, propertyMapDefinition.Components);
@@ -1916,7 +1922,7 @@ namespace GARLAVEX.Platform.DB
       }
       catch (Exception e)
       {
-        if (sqlTran != null)
+        if ((sqlTran != null) && (sqlTran.Connection != null))
           sqlTran.Rollback();
         SqlException sqlException = e as SqlException;
         if (sqlException != null)
@@ -2093,7 +2099,7 @@ namespace GARLAVEX.Platform.DB
       }
       catch (Exception e)
       {
-        if (sqlTran != null)
+        if ((sqlTran != null) && (sqlTran.Connection != null))
           sqlTran.Rollback();
 
         SqlException sqlException = e as SqlException;
