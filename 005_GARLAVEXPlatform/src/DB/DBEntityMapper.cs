@@ -1259,6 +1259,7 @@ namespace GARLAVEX.Platform.DB
         {
           if (context != null)
             context.Revert();
+          switchDirective.Dispose();
         }
       }
 
@@ -1344,6 +1345,7 @@ namespace GARLAVEX.Platform.DB
       {
         if (context != null)
           context.Revert();
+        switchDirective.Dispose();
       }
 
       return entities;
@@ -1942,6 +1944,7 @@ namespace GARLAVEX.Platform.DB
       {
         if (context != null)
           context.Revert();
+        switchDirective.Dispose();
         ClearPropertyMapStorage();
       }
 

@@ -8,7 +8,7 @@ namespace GARLAVEX.Platform.DB
 	/// <summary>
 	/// Component class which supports the use of custom maps and map directives for DBEntity objects.
 	/// </summary>
-	public class SwitchDirective
+	public class SwitchDirective : IDisposable
 	{
 		private DBEntityMapper _mapper = null;
 		private ExecuteDirectives _saveDirective;
@@ -25,6 +25,12 @@ namespace GARLAVEX.Platform.DB
 		~SwitchDirective()
 		{
 			RestoreDirective();
+		}
+
+		public void Dispose()
+		{
+			RestoreDirective();
+			GC.SuppressFinalize(this);
 		}
 
 		public SwitchDirective(DBEntityMapper mapper, ExecuteDirectives ed) : this (mapper, ed, true)
@@ -519,6 +525,7 @@ namespace GARLAVEX.Platform.DB
 
 		public bool PerformLookup(string query)
 		{
+			_lookupValue = int.MinValue;
 			QueryCallback qc = new QueryCallback( LookupQueryCallback );
 			PerformQuery(query, 1, qc);
 			if (_lookupValue != 1)
