@@ -440,8 +440,10 @@ namespace GARLAVEX.Platform.Data
 			obj = EntityMapper.EntityFactory(objType);
 
 			this.m_xmlReader.ReadStartElement();
+			bool fSkipRead = false;
 			do
 			{
+				fSkipRead = false;
 				// Empty elements are skipped, so properties whose tags are self-closing keep the
 				// values set by the entity factory.
 				if (this.m_xmlReader.NodeType == XmlNodeType.Element && !(this.m_xmlReader.IsEmptyElement))
@@ -484,6 +486,8 @@ namespace GARLAVEX.Platform.Data
 							else
 							{
 								val = this.DeserializeNextObject(elementName, nestingLevel+1);
+								// The child already consumed its closing tag, so the reader sits on the next node.
+								fSkipRead = true;
 							}
 
 							this.SetPropValue(obj, childElement.PropName, null, val);
@@ -496,7 +500,7 @@ namespace GARLAVEX.Platform.Data
 						}
 					}
 				}
-			} while (this.m_xmlReader.Read() &&
+			} while ((fSkipRead || this.m_xmlReader.Read()) &&
 				(this.m_xmlReader.NodeType != XmlNodeType.EndElement ||
 				this.m_xmlReader.Depth > nestingLevel));
 
