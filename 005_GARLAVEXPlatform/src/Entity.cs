@@ -101,7 +101,7 @@ namespace GARLAVEX.Platform {
 			string suffix;
 			this.SplitNamespace(property, out prefix, out suffix);
 			// GetPropValue throws if prefix names no public member.
-			object subEntity = GetPropValue(prefix);
+			object subEntity = base.IsPropertyExist(prefix) ? GetPropValue(prefix) : null;
 			Entity subEntityObj = subEntity as Entity;
 			if (subEntityObj == null) {
 				// A null or non-entity member passes when it exists as a property, and its suffix
