@@ -100,7 +100,10 @@ namespace GARLAVEX.Platform
 					throw new ArgumentNullException("value");
 				if (!(value is Entity))
 					throw new ArgumentException("value must derive from the Entity class");
-				int key = base.BaseGetAllKeys().Length;
+				string[] keys = base.BaseGetAllKeys();
+				int key = keys.Length;
+				while (Array.IndexOf(keys, key.ToString()) >= 0)
+					key++;
 				base.BaseAdd(key.ToString(), value);
 				return key;
 			}
