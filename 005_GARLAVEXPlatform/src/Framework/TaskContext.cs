@@ -210,7 +210,7 @@ namespace GARLAVEX.Platform.Framework
 				selection = new Hashtable();
 			}
 
-            selection[entityId] = null;
+            selection.Remove(entityId);
 			if (fSelected)
 			{
 				EntitySelection item = new EntitySelection(entityId, value);
