@@ -13,6 +13,7 @@ namespace GARLAVEX.Platform.IO
 		private string m_EncryptionKeyAscii = "";
                private string m_EncryptionKeyUcode = "";
 		private char[] m_OutputBuffer = null;
+		private byte[] m_OutputBytes = null;
 
 		// Default Encoding for output stream
 		// Latin-1 maps every byte to one char and back, as the ANSI code page does on Windows;
@@ -28,7 +29,7 @@ namespace GARLAVEX.Platform.IO
 		}
 		public byte[] Value_Bytes
 		{
-			get{ return m_EncDefault.GetBytes(m_OutputBuffer); }
+			get{ return m_OutputBytes; }
 		}
 		public string Value_String
 		{
@@ -109,6 +110,7 @@ namespace GARLAVEX.Platform.IO
 				}
 
 				// Convert output data using the default encoding
+				m_OutputBytes = inChars;
 				m_OutputBuffer = new char[m_EncDefault.GetCharCount(inChars,0,inChars.Length)];
 				m_EncDefault.GetChars(inChars, 0, inChars.Length, m_OutputBuffer, 0);
 				return true;
