@@ -137,9 +137,10 @@ namespace GARLAVEX.Platform.IO
             }
             else
             {
-                int size = strFile.Length;
-                strFilename = strFile.Substring(0, size - DefaultSuffix.Length);
-                strPostfix = strFile.Substring(size - DefaultSuffix.Length);
+                int dot = strFile.LastIndexOf('.');
+                int size = dot >= 0 ? dot : strFile.Length;
+                strFilename = strFile.Substring(0, size);
+                strPostfix = strFile.Substring(size);
             }
 
 
@@ -241,7 +242,7 @@ namespace GARLAVEX.Platform.IO
             for (int i = 0; i < len - 1; i++)
             {
                 string val = splitVals[i];
-                if (val != null && val.Length > 0)
+                if (val != null && (val.Length > 0 || dir.Trim(Backslash[0]).Length == 0))
                     dir += val + Backslash;
             }
             file = splitVals[len - 1];
