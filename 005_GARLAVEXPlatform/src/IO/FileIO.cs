@@ -102,6 +102,7 @@ namespace GARLAVEX.Platform.IO
 #region Copy File(s)
 			string			srcPath;
 			string			outPath;
+			FSTATUS			failStatus = FSTATUS.Success;
 
 			m_Status = FSTATUS.Success;
 
@@ -135,7 +136,14 @@ namespace GARLAVEX.Platform.IO
 				{
 					srcPath = parms;
 					SetEndNode(ref srcPath, ref Target, out outPath);
-					FileCopy(ref srcPath, ref outPath, MAX_COPY_RETRIES);
+					if (!FileCopy(ref srcPath, ref outPath, MAX_COPY_RETRIES))
+					{
+						failStatus = m_Status;
+					}
+				}
+				if (failStatus != FSTATUS.Success)
+				{
+					m_Status = failStatus;
 				}
 			}
 			catch (DirectoryNotFoundException)
@@ -160,7 +168,14 @@ namespace GARLAVEX.Platform.IO
 						// A directory path from GetDirectories has no trailing delimiter, so its
 						// last name is taken as the end node and mirrored under Target.
 						SetEndNode(ref srcPath, ref Target, out outPath);
-						XFileCopy(srcPath, outPath, CopySubdirs);
+						if (!XFileCopy(srcPath, outPath, CopySubdirs))
+						{
+							failStatus = m_Status;
+						}
+					}
+					if (failStatus != FSTATUS.Success)
+					{
+						m_Status = failStatus;
 					}
 				}
 				catch
@@ -338,6 +353,11 @@ namespace GARLAVEX.Platform.IO
 			FileInfo srcInfo = new FileInfo(Source);
 			FileInfo outInfo = new FileInfo(Target);
 
+            if (!CopyMissing && !outInfo.Exists)
+            {
+                return true;
+            }
+
             // A missing Target reports a LastWriteTime in 1601, so the first test differs and
             // short-circuits before Length, which throws for a missing file.
             if ((srcInfo.LastWriteTime != outInfo.LastWriteTime) || (srcInfo.Length != outInfo.Length))
@@ -432,6 +452,7 @@ namespace GARLAVEX.Platform.IO
 
             if (CompareSubdirs)
             {
+                FSTATUS failStatus = m_Status;
                 // Check each subdirectory too
                 try
                 {
@@ -441,7 +462,10 @@ namespace GARLAVEX.Platform.IO
                         SetEndNode(ref Item, ref Target, out Dst);
 
                         int subTotal = 0, subDeltas = 0, subExtras = 0;
-                        XFileCompare(Item, Dst, ref subTotal, ref subDeltas, ref subExtras, CompareSubdirs);
+                        if (!XFileCompare(Item, Dst, ref subTotal, ref subDeltas, ref subExtras, CompareSubdirs))
+                        {
+                            failStatus = m_Status;
+                        }
                         NumTotal += subTotal;
                         NumDeltas += subDeltas;
                         NumExtras += subExtras;
@@ -450,6 +474,10 @@ namespace GARLAVEX.Platform.IO
                 catch
                 {
                     LogError(FSTATUS.FailUpdating);
+                }
+                if (failStatus != FSTATUS.Success)
+                {
+                    m_Status = failStatus;
                 }
             }
 
@@ -558,9 +586,9 @@ namespace GARLAVEX.Platform.IO
 			{
 				m_Status = FSTATUS.Success;
 				
-				// Counts only files directly in Target that match the file mask; any failure
-				// returns 0.
-				return Directory.GetFiles(Target, m_FileMask).Length;
+				// Counts files in Target, and in all its subdirectories when CountSubdirs is set,
+				// that match the file mask; any failure returns 0.
+				return Directory.GetFiles(Target, m_FileMask, CountSubdirs ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).Length;
 			}
 			catch
 			{
@@ -783,6 +811,8 @@ namespace GARLAVEX.Platform.IO
 
 			//Note: Case matters, prefix must be included
 			XmlTextReader xmlReader = new XmlTextReader(Pathname);
+			try
+			{
 			// External DTDs and entities are not resolved while reading.
 			xmlReader.XmlResolver = null;
 			//Count the values already present, so the scan ends when all values are retrieved
@@ -837,6 +867,11 @@ namespace GARLAVEX.Platform.IO
 				}
 			}
 			return count;
+			}
+			finally
+			{
+				xmlReader.Close();
+			}
 		}
 		#endregion
 		
