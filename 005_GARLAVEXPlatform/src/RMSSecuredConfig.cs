@@ -113,7 +113,7 @@ namespace GARLAVEX.Platform
 						switch (tr.Name)
 						{
 							case "databaseName":
-								tr.Read();
+								if (!tr.IsEmptyElement) tr.Read();
 								if (tr.NodeType == XmlNodeType.Text)
 								{
 									_database = tr.Value;
@@ -121,7 +121,7 @@ namespace GARLAVEX.Platform
 								break;
 
 							case "instanceName":
-								tr.Read();
+								if (!tr.IsEmptyElement) tr.Read();
 								if (tr.NodeType == XmlNodeType.Text)
 								{
 									_instance = tr.Value;
@@ -129,7 +129,7 @@ namespace GARLAVEX.Platform
 								break;
 
 							case "serverName":
-								tr.Read();
+								if (!tr.IsEmptyElement) tr.Read();
 								if (tr.NodeType == XmlNodeType.Text)
 								{
 									_server = tr.Value;
