@@ -151,6 +151,7 @@ namespace GARLAVEX.Platform
             }
             else
             {
+                _newVersion = newVersion;
                 UpdateUI dlg = new UpdateUI();
                 try
                 {
