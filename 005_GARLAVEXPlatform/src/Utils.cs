@@ -12,7 +12,7 @@ namespace GARLAVEX.Platform
 		public static int GetRnd(int Lo, int Hi)
 		{
 			Random r = new Random();
-			int i=0;
+			int i = r.Next(Lo, Hi+1);
 			// Next's upper bound is exclusive, hence Hi+1, so Hi itself can be returned.
 			while (i < Lo || i>Hi)
 			{
@@ -122,7 +122,7 @@ namespace GARLAVEX.Platform
 			TextHi = Source.Substring(i);
 
 			// get the string outside Upper delimiter
-			i = TextHi.IndexOf(DelimHi);
+			i = TextHi.IndexOf(DelimHi, DelimLo.Length);
 			if (i < 0) return false;
 			TextIn = TextHi.Substring(DelimLo.Length, i - DelimLo.Length);
 			TextHi = TextHi.Substring(i+1);
