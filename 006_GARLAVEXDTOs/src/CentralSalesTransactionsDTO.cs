@@ -7,7 +7,7 @@ namespace GARLAVEX.DTOs
   using GARLAVEX.Entities;
 
   // This file shares the SalesOrders, SalesOrder, Items, Receivers and Purchasers element names
-  // and the typeof(SalesOrder) element declaration with CentralSalesOrdersDTO, while its maps are
+  // with CentralSalesOrdersDTO, while its SalesOrder element is declared as typeof(SalesTransaction) and its maps are
   // keyed on SalesTransaction. A transaction document therefore has the same XML shape as an order
   // document. ShippingCharge is written here as ShippingCharge, but the order DTO writes it as
   // Shipping. A reader that expects one of these names will not find the value under the other
@@ -82,7 +82,7 @@ namespace GARLAVEX.DTOs
   [DTOXmlMap( typeof( PartySummary ), "Address", "Country", "Country" )]
 
   [DTOXmlNamespace]
-  [DTOXmlElement( "SalesOrders", null, typeof(SalesOrder), "SalesOrder" )]
+  [DTOXmlElement( "SalesOrders", null, typeof(SalesTransaction), "SalesOrder" )]
   [DTOXmlElement( "SalesOrder", "OrderLines", typeof(ArrayList), "Items" )]
   [DTOXmlElement( "Items", "[]", typeof(OrderLine), "Item" )]
   [DTOXmlElement( "SalesOrder", "Receivers", typeof(ArrayList), "Receivers" )]
