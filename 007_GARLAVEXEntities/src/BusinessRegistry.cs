@@ -70,6 +70,11 @@ namespace GARLAVEX.Entities
 						{ 
 								if (_ruleLibrary == null)
 								{
+										// Build the event library first; it creates the rule library.
+										BusinessEventLibrary eventLibrary = EventLibrary;
+								}
+								if (_ruleLibrary == null)
+								{
 										_ruleLibrary = new BusinessRuleLibrary();
 								}
 								return _ruleLibrary;
