@@ -127,7 +127,9 @@ namespace GARLAVEX.Entities
 			set
 			{
 				parent = value;
-				if (parent != null && !BusinessId.NullId(parent.Id))
+				if (parent == null)
+					this.parentId = 0;
+				else if (!BusinessId.NullId(parent.Id))
 					this.parentId = parent.Id.Value;
 			}
 
