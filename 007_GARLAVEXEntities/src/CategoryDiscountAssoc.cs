@@ -116,7 +116,7 @@ namespace GARLAVEX.Entities
                 {
                     RuleId = rule.Id;
                 }
-                else
+                else if (rule != null)
                 {
                     DiscountRule rule2 = BusinessRegistry.Factory.CreateDiscountRule();
                     if (!BusinessId.NullId(rule.GarlavexId) && rule2.LoadByGarlavexId(rule.GarlavexId))
@@ -168,7 +168,7 @@ namespace GARLAVEX.Entities
                 {
                     CategoryId = category.Id;
                 }
-                else
+                else if (category != null)
                 {
                     Category category2 = BusinessRegistry.Factory.CreateCategory();
                     if (!BusinessId.NullId(category.GarlavexId) && category2.LoadByGarlavexId(category.GarlavexId))
