@@ -94,8 +94,8 @@ namespace GARLAVEX.Entities
 		}
 
 		/// <summary>
-		/// Copies the club fields after the base group fields; PriceLevel and the cached template
-		/// are not copied, and a non-Club target gets only the base copy.
+		/// Copies the club fields after the base group fields; the cached template
+		/// is not copied, and a non-Club target gets only the base copy.
 		/// </summary>
 		public override void DataSyncCopyTo(Entity entityTo)
 		{
@@ -105,6 +105,7 @@ namespace GARLAVEX.Entities
 				{
 					dest.OrderTemplateId = BusinessId.Copy(this.OrderTemplateId);
 					dest.ClubType = this.ClubType;
+					dest.PriceLevel = this.PriceLevel;
 					dest.ClubInterval = this.ClubInterval;
 					dest.LastProcessed = BusinessDateTime.Copy(this.LastProcessed);
 					dest.NextScheduled = BusinessDateTime.Copy(this.NextScheduled);
