@@ -252,6 +252,10 @@ namespace GARLAVEX.Entities
                 {
                     RuleId = rule.Id.Value;
                 }
+                else if (rule == null)
+                {
+                    RuleId = 0;
+                }
                 else
                 {
                     DiscountRule rule2 = BusinessRegistry.Factory.CreateDiscountRule();
