@@ -82,7 +82,7 @@ namespace GARLAVEX.Entities
                 {
                     CustomerId = customer.Id;
                 }
-                else
+                else if (customer != null)
                 {
                     Customer customer2 = BusinessRegistry.Factory.CreateCustomer();
                     if (!BusinessId.NullId(customer.GarlavexId) && customer2.LoadByGarlavexId(customer.GarlavexId))
@@ -153,7 +153,7 @@ namespace GARLAVEX.Entities
                 {
                     ProductId = product.Id;
                 }
-                else
+                else if (product != null)
                 {
                     Product product2 = BusinessRegistry.Factory.CreateProduct();
                     if (!BusinessId.NullId(product.GarlavexId) && product2.LoadByGarlavexId(product.GarlavexId))
