@@ -144,9 +144,9 @@ namespace GARLAVEX.Entities
             }
             set
             {
+                _lastName = LastName;
                 _firstName = value;
-                // Rebuilds the full name from both cached parts. Read LastName first if _lastName
-                // may be stale.
+                // Rebuilds the full name from the new first name and the last name taken from _name.
                 _name = StrUtil.CreateFullName(new BusinessString(_firstName), new BusinessString(_lastName));
             }
         }
@@ -165,6 +165,7 @@ namespace GARLAVEX.Entities
             }
             set
             {
+                _firstName = FirstName;
                 _lastName = value;
                 _name = StrUtil.CreateFullName(new BusinessString(_firstName), new BusinessString(_lastName));
             }
