@@ -116,7 +116,7 @@ namespace GARLAVEX.Entities
                 {
                     RuleId = rule.Id;
                 }
-                else
+                else if (rule != null)
                 {
                     DiscountRule rule2 = BusinessRegistry.Factory.CreateDiscountRule();
                     if (!BusinessId.NullId(rule.GarlavexId) && rule2.LoadByGarlavexId(rule.GarlavexId))
@@ -169,7 +169,7 @@ namespace GARLAVEX.Entities
                 {
                     ProductId = product.Id;
                 }
-                else
+                else if (product != null)
                 {
                     Product product2 = BusinessRegistry.Factory.CreateProduct();
                     if (!BusinessId.NullId(product.GarlavexId) && product2.LoadByGarlavexId(product.GarlavexId))
