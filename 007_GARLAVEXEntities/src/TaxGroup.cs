@@ -168,8 +168,7 @@ namespace GARLAVEX.Entities
 			// Returns the later of Updated and RowUpdated; NullDate when both are null.
 			DateTime date = Timeline.NullDate;
 
-			// If Updated is set but RowUpdated is null, the result stays NullDate and Updated is
-			// ignored.
+			// If Updated is set but RowUpdated is null, the result is Updated.
 			if (Updated == null)
 			{
 				if (RowUpdated != null)
@@ -184,6 +183,8 @@ namespace GARLAVEX.Entities
 					else
 						date = RowUpdated.Value;
 				}
+				else
+					date = Updated.Value;
 			}
 
 			return date;
