@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Reflection;
@@ -7,6 +8,7 @@ using System.Windows.Forms;
 using GARLAVEX.Entities;
 using GARLAVEX.Platform;
 using GARLAVEX.Platform.BusinessTypes;
+using GARLAVEX.Platform.Entities;
 using GARLAVEX.SBA.POSConnect;
 using Microsoft.BusinessSolutions.SmallBusinessAccounting;
 using Microsoft.BusinessSolutions.SmallBusinessAccounting.ActionSupport;
@@ -110,6 +112,11 @@ namespace GARLAVEX.Tests
 			Supplier cedar = (Supplier)new Supplier().Search("Name", new BusinessString("Cedar Lane Kitchenware"))[0];
 			Assert.True(cedar.SbaVendorId == null || cedar.SbaVendorId.Value == 0);
 
+			// The dialog opens on "<No Map Selected>" for a supplier with no vendor: OK on it creates none.
+			Configure(screen, "sbaVendorBox", "okButton", "");
+			cedar = (Supplier)new Supplier().Search("Name", new BusinessString("Cedar Lane Kitchenware"))[0];
+			Assert.True(cedar.SbaVendorId == null || cedar.SbaVendorId.Value == 0);
+
 			list.SelectedIndex = Index(list, "Bluefin Snack Company");
 			Configure(screen, "sbaVendorBox", "okButton", "<Create this vendor>");
 			Supplier bluefin = (Supplier)new Supplier().Search("Name", new BusinessString("Bluefin Snack Company"))[0];
@@ -160,13 +167,50 @@ namespace GARLAVEX.Tests
 			return sbaFolder;
 		}
 
-		/// <summary>Runs a menu action as the host does and returns the screen it opened.</summary>
-		private Form Open(string action, Type screenType)
+		[Fact]
+		public void DecliningTheCompanyResetOpensNoScreenAndTheNextActionAsksAgain()
+		{
+			// The store database is mapped to another accounting company.
+			string companyKey = "80B9FA9C-E0F5-4fd4-B819-FF23C53BD283";
+			ConfigData.SaveConfig(companyKey, Guid.NewGuid().ToString());
+			IUIAddInDriver driver = Driver();
+			try
+			{
+				for (int action = 0; action < 2; action++)
+				{
+					List<Form> shown = ConnectorHubTests.Answering(delegate { driver.DoAction("POS_MapVendors", null, _ledger, null, _owner); }, delegate(Form form)
+					{
+						if (form.Text != "Point of Sale Connector")
+							ConnectorHubTests.Dismiss(form);
+						foreach (Control button in form.Controls)
+							if (button is Button && button.Text.Replace("&", "") == "No")
+								((Button)button).PerformClick();
+					});
+					Assert.Contains(shown, delegate(Form form) { return form.Text == "Point of Sale Connector"; });
+					foreach (Form form in Application.OpenForms)
+						Assert.IsNotType<ConfigureVendorsForm>(form);
+				}
+			}
+			finally
+			{
+				ConfigData.SaveConfig(companyKey, Convert.ToString(_ledger.Companies.DataView.Table.Rows[0]["CompanyId"]));
+			}
+		}
+
+		/// <summary>The add-in's driver, as the host loads it for a session.</summary>
+		private IUIAddInDriver Driver()
 		{
 			IDriverFactory factory = new BrileNexDriverRegistration();
 			IUIAddInDriver driver = null;
 			foreach (IDriverInfo info in new BrileNexDriverRegistration().GetDriverInfos(_ledger))
 				driver = factory.LoadUIAddInDriver(info.DriverGuid);
+			return driver;
+		}
+
+		/// <summary>Runs a menu action as the host does and returns the screen it opened.</summary>
+		private Form Open(string action, Type screenType)
+		{
+			IUIAddInDriver driver = Driver();
 			// Registration and licence dialogs, when they come first, are closed as a user closes them.
 			ConnectorHubTests.Answering(delegate { driver.DoAction(action, null, _ledger, null, _owner); }, ConnectorHubTests.Dismiss);
 			foreach (Form form in Application.OpenForms)
@@ -177,7 +221,7 @@ namespace GARLAVEX.Tests
 
 		/// <summary>
 		/// Clicks the screen's Configure button and answers the dialog: picks the row shown as
-		/// <paramref name="choice"/> (none when null) and clicks OK.
+		/// <paramref name="choice"/> (none when null, the dialog's own when empty) and clicks OK.
 		/// </summary>
 		private static void Configure(Form screen, string box, string ok, string choice)
 		{
@@ -191,7 +235,8 @@ namespace GARLAVEX.Tests
 				if (dialog == null || !dialog.Modal) return;
 				answer.Stop();
 				ComboBox combo = (ComboBox)dialog.Controls.Find(box, true)[0];
-				combo.SelectedIndex = -1;
+				if (choice != "")
+					combo.SelectedIndex = -1;
 				foreach (object item in combo.Items)
 					if (choice != null && (string)item.GetType().GetProperty("Name").GetValue(item, null) == choice)
 						combo.SelectedItem = item;
