@@ -750,6 +750,12 @@ namespace GARLAVEX.Platform.DB
             ++iActual;
           }
         }
+        if (iActual < nAssocEntities)
+        {
+          EntityAssociationMap[] actualMaps = new EntityAssociationMap[iActual];
+          Array.Copy(_entityAssocMaps, actualMaps, iActual);
+          _entityAssocMaps = actualMaps;
+        }
       }
 
       SetComponentMaps(mapName, tables, tableMaps, propertyMapDefinition.Components);
@@ -1253,6 +1259,7 @@ namespace GARLAVEX.Platform.DB
         {
           if (context != null)
             context.Revert();
+          switchDirective.Dispose();
         }
       }
 
@@ -1338,6 +1345,7 @@ namespace GARLAVEX.Platform.DB
       {
         if (context != null)
           context.Revert();
+        switchDirective.Dispose();
       }
 
       return entities;
@@ -1916,7 +1924,7 @@ namespace GARLAVEX.Platform.DB
       }
       catch (Exception e)
       {
-        if (sqlTran != null)
+        if ((sqlTran != null) && (sqlTran.Connection != null))
           sqlTran.Rollback();
         SqlException sqlException = e as SqlException;
         if (sqlException != null)
@@ -1936,6 +1944,7 @@ namespace GARLAVEX.Platform.DB
       {
         if (context != null)
           context.Revert();
+        switchDirective.Dispose();
         ClearPropertyMapStorage();
       }
 
@@ -2093,7 +2102,7 @@ namespace GARLAVEX.Platform.DB
       }
       catch (Exception e)
       {
-        if (sqlTran != null)
+        if ((sqlTran != null) && (sqlTran.Connection != null))
           sqlTran.Rollback();
 
         SqlException sqlException = e as SqlException;
