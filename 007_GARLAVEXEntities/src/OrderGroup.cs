@@ -125,7 +125,7 @@ namespace GARLAVEX.Entities
 
 				// The quantity goes through float before decimal, so fractional quantities can
 				// pick up float rounding, for example 0.1 can come out as 0.100000001.
-				amount += line.Price.Value * (decimal)(float)line.Quantity.Value;
+				amount += line.Price.Value * (decimal)line.Quantity.Value;
 
 				so.AddOrderLine(line);
 			}

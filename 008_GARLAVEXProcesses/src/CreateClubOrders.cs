@@ -67,7 +67,7 @@ namespace GARLAVEX.Processes
 		{
 			if( club == null )
 			{
-				throw new BusinessException( "No club is specified however required to create order group.", typeof( Club ), (int)0 );
+				throw new BusinessException( "No club is specified however required to create order group.", typeof( Club ), 0 );
 			}
 
 			OrderGroup orderGroup = null;
@@ -127,7 +127,7 @@ namespace GARLAVEX.Processes
 			{
 				string errMsg = "Cannot create orders.  Order Template was not found.";
 				Logger.LogError( Logger.Logs.UI, "CreateClubOrders.Execute()", null, this, errMsg );
-				throw new BusinessException( errMsg, typeof( OrderTemplate ), (int)0 );
+				throw new BusinessException( errMsg, typeof( OrderTemplate ), 0 );
 			}
 
 			// Create new Order Group
