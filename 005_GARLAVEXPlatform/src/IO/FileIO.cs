@@ -813,60 +813,60 @@ namespace GARLAVEX.Platform.IO
 			XmlTextReader xmlReader = new XmlTextReader(Pathname);
 			try
 			{
-			// External DTDs and entities are not resolved while reading.
-			xmlReader.XmlResolver = null;
-			//Count the values already present, so the scan ends when all values are retrieved
-			for (int i=0; i<Values.Length; i++)
-			{
-				// Preset non-null entries count as already found, so the scan can end early once
-				// the remaining fields are filled.
-				if (Values[i] != null)
-					count++;
-			}
-			// Scan the XML file
-			while (xmlReader.Read())
-			{
-				switch (xmlReader.NodeType)
+				// External DTDs and entities are not resolved while reading.
+				xmlReader.XmlResolver = null;
+				//Count the values already present, so the scan ends when all values are retrieved
+				for (int i=0; i<Values.Length; i++)
 				{
-					case XmlNodeType.Element:
+					// Preset non-null entries count as already found, so the scan can end early once
+					// the remaining fields are filled.
+					if (Values[i] != null)
+						count++;
+				}
+				// Scan the XML file
+				while (xmlReader.Read())
+				{
+					switch (xmlReader.NodeType)
 					{
-						// Match the name - once encountered, the next text will be returned too.
-						for (int i=0; i<Values.Length; i++)
+						case XmlNodeType.Element:
 						{
-							// Name includes any namespace prefix, e.g. "ns:Products". Fields must
-							// be at least as long as Values.
-							if (xmlReader.Name == Fields[i])
+							// Match the name - once encountered, the next text will be returned too.
+							for (int i=0; i<Values.Length; i++)
 							{
-								keyIdx = i;
-								break;
+								// Name includes any namespace prefix, e.g. "ns:Products". Fields must
+								// be at least as long as Values.
+								if (xmlReader.Name == Fields[i])
+								{
+									keyIdx = i;
+									break;
+								}
 							}
+							break;
 						}
-						break;
-					}
-					case XmlNodeType.Text:
-					{
-						// Return the text
-						if (keyIdx > -1)
+						case XmlNodeType.Text:
 						{
-							// Only the first text node after a matching element is taken. A field
-							// appearing twice overwrites its value and is counted again.
-							Values[keyIdx] = xmlReader.Value;
-							keyIdx = -1;
-							count++;
+							// Return the text
+							if (keyIdx > -1)
+							{
+								// Only the first text node after a matching element is taken. A field
+								// appearing twice overwrites its value and is counted again.
+								Values[keyIdx] = xmlReader.Value;
+								keyIdx = -1;
+								count++;
+							}
+							break;
 						}
-						break;
-					}
-					case XmlNodeType.EndElement:
-					{
-						// The file is scanned only to the end element at which every Values entry
-						// has been counted.
-						if (count == Values.Length)
-							return count;
-						break;
+						case XmlNodeType.EndElement:
+						{
+							// The file is scanned only to the end element at which every Values entry
+							// has been counted.
+							if (count == Values.Length)
+								return count;
+							break;
+						}
 					}
 				}
-			}
-			return count;
+				return count;
 			}
 			finally
 			{
