@@ -7,7 +7,7 @@ namespace GARLAVEX.DTOs
   using GARLAVEX.Entities;
 
   // This file shares the SalesOrders, SalesOrder, Items, Receivers and Purchasers element names
-  // with CentralSalesOrdersDTO, while its SalesOrder element is declared as typeof(SalesTransaction) and its maps are
+  // with CentralSalesOrdersDTO; its SalesOrder element is typeof(SalesTransaction) and its maps are
   // keyed on SalesTransaction. A transaction document therefore has the same XML shape as an order
   // document. ShippingCharge is written here as ShippingCharge, but the order DTO writes it as
   // Shipping. A reader that expects one of these names will not find the value under the other
