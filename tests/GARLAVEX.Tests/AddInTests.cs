@@ -182,9 +182,10 @@ namespace GARLAVEX.Tests
 					{
 						if (form.Text != "Point of Sale Connector")
 							ConnectorHubTests.Dismiss(form);
-						foreach (Control button in form.Controls)
-							if (button is Button && button.Text.Replace("&", "") == "No")
-								((Button)button).PerformClick();
+						else
+							foreach (Control button in form.Controls)
+								if (button is Button && button.Text.Replace("&", "") == "No")
+									((Button)button).PerformClick();
 					});
 					Assert.Contains(shown, delegate(Form form) { return form.Text == "Point of Sale Connector"; });
 					foreach (Form form in Application.OpenForms)
