@@ -97,6 +97,8 @@ namespace GARLAVEX.Tests
 			library.AddEvent(new BusinessEvent(1));
 			BusinessRule rule = new BusinessRule("Widget sites", new RuleAction(MarkHit));
 			rule.AddCondition("Site.Name", OpType.EQ, new BusinessString("Widget"));
+			// A constant true condition keeps an earlier failure.
+			rule.AddCondition(true);
 			library.Subscribe(1, rule);
 
 			EventContext context = new EventContext();
@@ -108,6 +110,22 @@ namespace GARLAVEX.Tests
 
 			site.Name = new BusinessString("Widget");
 			library.FireEvent(1, context);
+			Assert.Equal(true, context.Dictionary["hit"]);
+
+			// A number compares as a number; a condition on a property the context lacks fails.
+			library.AddEvent(new BusinessEvent(2));
+			BusinessRule big = new BusinessRule("Big sites", new RuleAction(MarkHit));
+			big.AddCondition(new Condition("Site.Id", OpType.GT, 9));
+			library.Subscribe(2, big);
+			BusinessRule named = new BusinessRule("Customers' sites", new RuleAction(MarkHit));
+			named.AddCondition("Customer.Name", OpType.EQ, "Site.Name");
+			library.Subscribe(2, named);
+			context.Dictionary.Remove("hit");
+			site.Id = new BusinessId(5);
+			library.FireEvent(2, context);
+			Assert.False(context.Dictionary.ContainsKey("hit"));
+			site.Id = new BusinessId(10);
+			library.FireEvent(2, context);
 			Assert.Equal(true, context.Dictionary["hit"]);
 		}
 

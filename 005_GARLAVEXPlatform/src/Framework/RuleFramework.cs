@@ -154,8 +154,8 @@ namespace GARLAVEX.Platform.Framework
 		  public bool Evaluate(EventContext eventContext)
 		  {
 				bool bolResult = true;
-				// Conditions combine with AND, but a constant "true" PredicateValue resets the
-				// result to true and wipes out any earlier failure; keep such conditions first.
+				// Conditions combine with AND; a constant "true" PredicateValue leaves the result
+				// as it is.
 				foreach (Condition cond in Conditions)
 				{
 					 switch (cond.Type)
@@ -164,15 +164,14 @@ namespace GARLAVEX.Platform.Framework
 								bolResult &= cond.Proposition(eventContext);
 								break;
 						  case ConditionType.Predicate:
-								// A missing property reads as null, and Condition.Evaluate then
-								// throws when it calls GetType on it.
+								// A missing property reads as null, and the condition fails.
 								object lval = eventContext.GetProperty(cond.LeftProperty);
 								object rval = eventContext.GetProperty(cond.RightProperty);
 								bolResult &= cond.Evaluate(lval, rval);
 								break;
 						  case ConditionType.PredicateValue:
 								if (cond.LeftProperty == "true")
-									 bolResult = true;
+									 bolResult &= true;
 								else
 								{
 									 object val = eventContext.GetProperty(cond.LeftProperty);
@@ -292,9 +291,11 @@ namespace GARLAVEX.Platform.Framework
 		  public bool Evaluate(object leftValue, object rightValue)
 		  {
 				bool result = false;
-				// Only strings are compared; any other type throws, and a null leftValue throws
-				// when GetType is called.
-				if (leftValue.GetType() == typeof(string))
+				// Only strings are compared; any other type throws, and a null leftValue (a
+				// property the context lacks) fails the condition.
+				if (leftValue == null)
+					 result = false;
+				else if (leftValue.GetType() == typeof(string))
 					 result = EvaluateString((string)leftValue, (string)rightValue);
 				else throw (new Exception(string.Format("Condition object type {0} is not supported at this time", leftValue.GetType().ToString())));
 				return result;
@@ -308,8 +309,12 @@ namespace GARLAVEX.Platform.Framework
 		  public bool Evaluate(object leftValue)
 		  {
 				bool result = false;
-				if (leftValue.GetType() == typeof(string))
-					 result = EvaluateString((string)leftValue, strValue);
+				// A condition made with an int value (no strValue) compares the left value as a
+				// number.
+				if (leftValue == null)
+					 result = false;
+				else if (leftValue.GetType() == typeof(string))
+					 result = (strValue == null) ? EvaluateInt(Int32.Parse((string)leftValue)) : EvaluateString((string)leftValue, strValue);
 				else throw (new Exception(string.Format("Condition object type {0} is not supported at this time", leftValue.GetType().ToString())));
 				return result;
 		  }
@@ -339,6 +344,28 @@ namespace GARLAVEX.Platform.Framework
 		  }
 
 		  /// <summary>
+		  /// Internal method called by Evaluate to compare a number against intValue
+		  /// </summary>
+		  private bool EvaluateInt(int leftValue)
+		  {
+				bool result = false;
+				switch (Operator)
+				{
+					 case OpType.EQ: result = leftValue == intValue;
+						  break;
+					 case OpType.LT: result = leftValue < intValue;
+						  break;
+					 case OpType.GT: result = leftValue > intValue;
+						  break;
+					 case OpType.LTEQ: result = leftValue <= intValue;
+						  break;
+					 case OpType.GTEQ: result = leftValue >= intValue;
+						  break;
+				}
+				return result;
+		  }
+
+		  /// <summary>
 		  /// Class properties
 		  /// </summary>
 		  public DomainProposition Proposition = null;
@@ -347,10 +374,6 @@ namespace GARLAVEX.Platform.Framework
 		  public string RightProperty = null;
 
 		  public string strValue = null; // right now only strings are supported
-		  /// <summary>
-		  /// intValue is stored but never read during evaluation, so int conditions compare the
-		  /// string against strValue.
-		  /// </summary>
 		  public int    intValue = 0;
 
 		  public OpType Operator;
