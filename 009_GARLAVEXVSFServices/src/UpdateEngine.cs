@@ -102,7 +102,6 @@ namespace GARLAVEX.VSF.Services
 					{
 						case VSFLayer.Platform:
 						case VSFLayer.Business:
-						case VSFLayer.Vertical:
 						case VSFLayer.Connector:
 							bDoUpdate = flags.DoVSFUpdates;
 							if(bDoUpdate==false)
@@ -111,7 +110,7 @@ namespace GARLAVEX.VSF.Services
 							}
 							break;
 
-						case VSFLayer.Customization:
+						case VSFLayer.Vertical:
 							if((flags.DoVerticalUpdates == true) && (bFailedVSFUpdate == false))
 							{
 								bDoUpdate = true;
@@ -123,7 +122,7 @@ namespace GARLAVEX.VSF.Services
 							}
 							break;
 	
-						case VSFLayer.Content:
+						case VSFLayer.Customization:
 							if((flags.DoCustomizationUpdates==true) && (bFailedVSFUpdate==false) && (bFailedVerticalUpdate==false))
 							{
 								bDoUpdate = true;
@@ -134,6 +133,7 @@ namespace GARLAVEX.VSF.Services
 							}
 							break;
 	
+						case VSFLayer.Content:
 						case VSFLayer.Solution:
 							bDoUpdate = flags.DoContentUpdates;
 							break;

@@ -49,6 +49,12 @@ namespace GARLAVEX.Tests
 			UpdateEngine engine = new UpdateEngine();
 			ArrayList updates = engine.GetSolutionUpdates();
 			Assert.Single(updates);
+			// A vertical module's update waits for the vertical modules' setting, whatever the system's is.
+			UpdateRequest request = (UpdateRequest)updates[0];
+			ModuleConfiguration vertical = new ModuleConfiguration(module.Name, VSFLayer.Vertical, module.AdminLocation, typeof(RMS12Admin).Assembly, module.UpdateFilemask);
+			UpdateFlags systemOnly = new UpdateFlags(false);
+			systemOnly.DoVSFUpdates = true;
+			Assert.Equal(0, engine.BeginUpdates(new ArrayList { new UpdateRequest(vertical, request.UpdatePath, request.UpdateSetupFile) }, systemOnly));
 			Assert.Equal(1, engine.BeginUpdates(updates, new UpdateFlags(true)));
 			Assert.True(UpdateEngine.IsUpdateInProgress());
 			Assert.NotEmpty(Directory.GetFiles(machine.BackupDatabasesPath));
