@@ -207,7 +207,12 @@ namespace GARLAVEX.Entities
 			int year = 2000 + yearShortForm;
 
 			int month = MiscUtils.ConvertInteger(expiration.Substring(0, 2));
-			// The month is not range-checked here, so "1326" makes the DateTime constructor throw.
+			if (month < 1 || month > 12)
+			{
+				errorMessage = String.Format("Credit card expiration of {0} has no valid month for customer {1}!",
+					expiration, customerString);
+				throw new BusinessException(errorMessage, typeof (Customer), customerId);
+			}
 			DateTime expirationDate = new DateTime(year, month, 1);
 
 			// The card is valid through the last day of its expiration month.

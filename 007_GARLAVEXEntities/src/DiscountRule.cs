@@ -921,12 +921,13 @@ namespace GARLAVEX.Entities
                     if (IsRuleApplyToProduct(orderline.ProductId))
                     {
                         // The entry is only there if the first loop saw an undiscounted applicable
-                        // line for this product; otherwise it is null and the next line throws.
+                        // line for this product; without one no line of it can take an award.
                         customerQty = (CustomerRuleAssoc)customerQtys[orderline.ProductId];
 
                         // Each unit already given away takes TriggerQty off the running balance,
                         // so a fresh set of purchases is needed before the award fires again.
-                        customerQty.QtyBalance.Value -= orderline.Quantity.Value * this.TriggerQty;
+                        if (customerQty != null)
+                            customerQty.QtyBalance.Value -= orderline.Quantity.Value * this.TriggerQty;
                     }
                 }
             }

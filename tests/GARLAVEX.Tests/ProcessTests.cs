@@ -97,6 +97,31 @@ namespace GARLAVEX.Tests
 		}
 
 		[Fact]
+		public void FrequentBuyPassesOverAProductWhoseOnlyLineIsAlreadyDiscounted()
+		{
+			// Item 2's only line carries a discount reason of the point of sale's and takes 0.50 off
+			// from another rule first, so the frequent buy has no line of item 2 to award on.
+			Customer customer = NewCustomer("Finn", 0m);
+			DiscountRule amount = NewRule(DiscountRuleType.SingleOrderDiscount, DiscountAwardType.PurchaseAmount, 2);
+			amount.TriggerQty = 1;
+			amount.AwardAmount = 0.50m;
+			amount.Save();
+			DiscountRule frequent = FrequentBuyRule(customer, 4);
+			frequent.TriggerTarget = DiscountTriggerTarget.SameProduct;
+			frequent.Save();
+
+			SalesOrder order = BusinessRegistry.Factory.CreateSalesOrder();
+			OrderLine line = Line(2, 1, 2.50m);
+			line.DiscountReasonId = new BusinessId(7);
+			order.AddOrderLine(line);
+			EventContext context = Sale(customer.Id.Value, order);
+			CalculateDiscounts(context);
+
+			Assert.Single((ArrayList)context.Dictionary["Discounts"]);
+			Assert.Equal(0.50m, ((AmountDiscount)line.DiscountApplied).DiscountAmt);
+		}
+
+		[Fact]
 		public void CategoryRuleCoversOnlyItsCategoryNotTheDepartment()
 		{
 			// 10% off the Snacks category (2) of the Grocery department, whose Beverages hold items 1 and 2.
@@ -422,6 +447,17 @@ namespace GARLAVEX.Tests
 			Assert.True(create.IsProcessReady());
 			Assert.Equal(2, create.Execute(out exceptions));
 			Assert.Empty(exceptions);
+			// An expiration whose month is past 12 is refused like any other bad payment method.
+			Customer mia = NewCustomer("Mia", 0m);
+			mia.CreditCard = new BusinessString("4111111111111111");
+			mia.Expiration = new BusinessString("1326");
+			mia.Save();
+			ClubMembership unpaid = new ClubMembership(club, mia);
+			unpaid.Save();
+			Hashtable refused = new Hashtable();
+			refused[unpaid.Id.Value] = null;
+			Assert.Equal(0, new ValidateClubOrders(club.Id.Value, refused).Execute(out exceptions));
+			Assert.Contains("1326", ((BusinessException)Assert.Single(exceptions)).Reason);
 
 			OrderGroup group = BusinessRegistry.Factory.CreateOrderGroup();
 			Assert.True(group.Load(new BusinessId(create.OrderGroupId)));
