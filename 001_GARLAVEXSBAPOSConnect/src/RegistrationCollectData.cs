@@ -1145,8 +1145,17 @@ namespace GARLAVEX.SBA.POSConnect
                 // Now update the registration with the web service.
                 com.beldavex.Services svc = new GARLAVEX.SBA.POSConnect.com.beldavex.Services();
 
-                // Attempt to connect.
-                if (svc.ConnectorRegister("", reg))
+                // Attempt to connect; a service that can't be reached or times out fails the same
+                // way as a refused registration.
+                bool registered = false;
+                try
+                {
+                    registered = svc.ConnectorRegister("", reg);
+                }
+                catch (Exception)
+                {
+                }
+                if (registered)
                 {
 					// Set the flags.
 					RegistrationHelper.RegistrationStatus status = (RegistrationHelper.RegistrationStatus)GlobalRegistry.MachineConfig.RegistrationStatus;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
 using GARLAVEX.Platform;
@@ -105,15 +106,18 @@ namespace GARLAVEX.Tests
 			AddInTests.InstallAddIn();
 			GlobalRegistry.MachineConfig.RegistrationStatus = (int)RegistrationHelper.RegistrationStatus.statusFirstTime;
 			string company = "Harbor Goods " + Guid.NewGuid().ToString("N").Substring(0, 8);
-			bool stateRequired = false;
+			bool stateRequired = false, unreachable = true, finished = false;
+			List<Form> warning = null;
 
 			// One click a tick, as a user clicks: Register, the three pages, Finish.
-			List<Form> pages = Answering(RegistrationHelper.ShowRegistrationPages, delegate(Form form)
+			Action<Form> register = delegate(Form form)
 			{
 				if (form is RegistrationBenefits)
 					Click(form, "registerButton");
 				else if (form is RegistrationConfirmation)
 					((Button)form.AcceptButton).PerformClick();
+				else if (!(form is RegistrationCollectData) || finished)
+					Dismiss(form);
 				else if (Field(form, "companyNameText").Visible && Field(form, "companyNameText").Text.Length == 0)
 				{
 					// A company abroad types its state; without it Next stays disabled.
@@ -139,9 +143,36 @@ namespace GARLAVEX.Tests
 					Click(form, "nextButton");
 				}
 				else
-					Click(form, "nextButton");
-			});
+				{
+					// The first time, the hub can't be reached when Finish is clicked.
+					finished = true;
+					if (unreachable)
+					{
+						WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", 9);
+						warning = Answering(delegate { Click(form, "nextButton"); }, Dismiss);
+					}
+					else
+						Click(form, "nextButton");
+				}
+			};
+			IWebProxy proxy = WebRequest.DefaultWebProxy;
+			List<Form> pages;
+			try
+			{
+				pages = Answering(RegistrationHelper.ShowRegistrationPages, register);
+			}
+			finally
+			{
+				WebRequest.DefaultWebProxy = proxy;
+			}
+			// The warning, and the pages end with the registration to be retried.
+			Assert.Equal(2, pages.Count);
+			Assert.Equal("Product Registration", Assert.Single(warning).Text);
+			int status = Registry.GetIntegerKey(@"SOFTWARE\BeldaVex", "Settings", "RegistrationStatus", 0);
+			Assert.Equal((int)RegistrationHelper.RegistrationStatus.statusRetrying, status & (int)RegistrationHelper.RegistrationStatus.statusMask);
 
+			unreachable = finished = false;
+			pages = Answering(RegistrationHelper.ShowRegistrationPages, register);
 			Assert.True(stateRequired);
 			Assert.Equal(3, pages.Count);
 			Assert.IsType<RegistrationBenefits>(pages[0]);
