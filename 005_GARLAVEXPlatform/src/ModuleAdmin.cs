@@ -109,7 +109,7 @@ namespace GARLAVEX.Platform
       }
       else
       {
-        GlobalRegistry.SolutionManifest.AddModule(ModuleName, ModuleLayer, moduleConfig.AdminLocation, Assembly.GetExecutingAssembly(), null, currFilemask);
+        GlobalRegistry.SolutionManifest.AddModule(ModuleName, ModuleLayer, ModuleLocation.ApplicationPath, GetType().Assembly, null, currFilemask);
       }
     }
 		#endregion
@@ -244,7 +244,7 @@ namespace GARLAVEX.Platform
           destPath = GlobalRegistry.MachineConfig.CommonConfigPath;
           break;
         case ConfigFileType.Client:
-          destPath = GlobalRegistry.MachineConfig.CommonConfigPath;
+          destPath = GlobalRegistry.MachineConfig.ClientConfigPath;
           break;
         case ConfigFileType.Machine:
           destPath = GlobalRegistry.MachineConfig.MachineConfigPath;

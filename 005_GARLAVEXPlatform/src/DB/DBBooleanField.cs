@@ -178,7 +178,7 @@ namespace GARLAVEX.Platform.DB
 		public override FieldTypes FieldType			{ get { return FieldTypes.Guid; } }
 		public override string DbType					{ get { return "uniqueidentifier"; } }
 		public override System.Type DotNetType			{ get { return typeof(Guid); } }
-		public override int SqlType						{ get { return (int) SqlDbType.Timestamp; } }
+		public override int SqlType						{ get { return (int) SqlDbType.UniqueIdentifier; } }
 
 		public override bool QuotesNeeded() { return true; }
 
@@ -225,9 +225,8 @@ namespace GARLAVEX.Platform.DB
 			int ordinal = dbRead.GetOrdinal(this.Name);
 			if (!dbRead.IsDBNull(ordinal))
 			{
-				// Reads at most 10240 bytes from offset 0. The returned array is always 10240
-				// bytes long, so a shorter value leaves trailing zeros.
-				dbRead.GetBytes(ordinal,0,result,0,DBImageField.BufferSize);
+				// The stored value at its own length, as the DataRow path gives it.
+				result = (byte[])dbRead.GetValue(ordinal);
 			}
 			return result;
 		}
@@ -236,8 +235,6 @@ namespace GARLAVEX.Platform.DB
 			byte[] result = new byte[DBImageField.BufferSize];
 			if (!row.IsNull(this.Name))
 			{
-				// This path returns the stored array at its own length, so its size can differ
-				// from the reader path.
 				result = (byte[])row[this.Name];
 			}
 			return result;

@@ -492,7 +492,7 @@ namespace GARLAVEX.Platform.IO
 				CryptoRC4 Crypto = new CryptoRC4();
 				Crypto.EncryptionKey	= "ENCRYPTION_KEY_PLACEHOLDER";
 			
-				bool bMore = true;
+				bool bMore = true, bEncrypted = true;
 				int nBytesInput = 0, nDataInBlobSize = 10000;
 				byte[] inData = new byte[nDataInBlobSize];
 				while(bMore)
@@ -503,7 +503,7 @@ namespace GARLAVEX.Platform.IO
 					if (false == Crypto.Encrypt(ref inData, nBytesInput))
 					{
 						Logger.LogError(Logger.Logs.IO, "DoFilePack() - Error encrypting/decrypting source text", null, null, Source);
-						bMore = false;
+						bMore = bEncrypted = false;
 					}
 					else
 					{
@@ -526,7 +526,7 @@ namespace GARLAVEX.Platform.IO
 				fsOut.Close();
 				br.Close();
 				fsIn.Close();
-				bReturn = true;
+				bReturn = bEncrypted;
 			}
 			catch( Exception e )
 			{

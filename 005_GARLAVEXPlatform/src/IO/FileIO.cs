@@ -304,6 +304,7 @@ namespace GARLAVEX.Platform.IO
         /// <returns></returns>
 		public bool Rename(string Source, string Target)
 		{
+			m_Status = FSTATUS.Success;
 			try
 			{
 				File.Move(Source, Target);
@@ -321,8 +322,6 @@ namespace GARLAVEX.Platform.IO
 				LogError(FSTATUS.FailException, ref Source, ref Target);
 			}
 
-			// m_Status is not reset in this method, so the result also reflects any failure still
-			// held from an earlier call.
 			if (m_Status != FSTATUS.Success)
 			{
 				return false;
